@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class DrawLightEffect : MonoBehaviour 
+{
+	public UISprite m_Light;
+	private float m_StartTime;
+
+	public float m_Speed = 1;
+
+	// Use this for initialization
+	void Start () 
+	{
+		m_StartTime = Time.time;
+	}
+
+	void Update()
+	{
+		if(gameObject.activeSelf && gameObject.activeInHierarchy)
+		{
+			m_Light.alpha = 0.8f * Mathf.Abs(Mathf.Sin(((Time.time - m_StartTime) % m_Speed) / m_Speed * Mathf.PI));
+		}
+	}
+}

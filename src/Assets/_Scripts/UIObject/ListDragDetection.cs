@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ListDragDetection : MonoBehaviour {
+    [HideInInspector]
+    public AdventurerBook m_AdventurerBook;
+
+    void OnDrag(Vector2 Delta)
+    {
+    }
+}

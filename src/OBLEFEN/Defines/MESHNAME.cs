@@ -1,0 +1,9 @@
+namespace OBLEFEN.Defines
+{
+    public enum MESHNAME
+    {
+        FACE,
+        BODY,
+        LENGTH,
+    }
+}

@@ -1,0 +1,7 @@
+namespace OBLEFEN.Defines
+{
+    public enum MESHTAG
+    {
+        LENGTH,
+    }
+}

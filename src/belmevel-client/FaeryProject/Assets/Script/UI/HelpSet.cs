@@ -1,0 +1,30 @@
+using UnityEngine;
+using LC.Controller;
+using WhiteCat.EXD;
+using WhiteCat.EXD.Main;
+using WhiteCat.EXD.FileStruct;
+using WhiteCat.EXD.FileSchema;
+using WhiteCat.Form;
+using WhiteCat.Json.Emit;
+using WhiteCat.Json.Form;
+
+public class HelpSet : MonoBehaviour
+{
+	public UILabel m_BtnTitle;
+	public HelpControl m_HelpControl;
+
+	private void BigTilteClick()
+	{
+		if (m_HelpControl != null)
+		{
+			m_HelpControl.GotoSub(m_BtnTitle.text);
+		}
+	}
+	private void SmallTitleClick()
+	{
+		if (m_HelpControl != null)
+		{
+			m_HelpControl.GotoContent(m_BtnTitle.text);
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace TELRELIN.NetworkTasks
+{
+	public enum ConnectStatus
+	{
+		IDLE,
+		Connecting,
+		Connected,
+		FailedConnect,
+		DisConnected
+	}
+}
