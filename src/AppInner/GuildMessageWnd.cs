@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using FY;
 using FY.GameData;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 
 public class GuildMessageWnd : UIBaseAnime<GuildMessageWnd>
 {

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using FY;
 using FY.GameData;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 using TELRELIN.NetworkTasks;
 using TELRELIN.Tasks.Base;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using FY;
 using FY.GameData;
-using TELRELIN.Tasks.Task_3D;
 using UnityEngine;
 public class TutorialMsg : MonoBehaviour
 {

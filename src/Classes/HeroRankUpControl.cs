@@ -413,7 +413,7 @@ public class HeroRankUpControl : MonoBehaviour
 
 	}
 
-	bool HeroSetClickFilter( DB_HERO_DATA HeroData , HeroSet Hero )
+	bool HeroSetClickFilter( DB_HERO_DATA HeroData , HeroSet NowHero )
 	{
 		List<uint> ItemMaterial = HeroData.GetRankUpItemMaterial();
 		List<uint> HeroMaterial = HeroData.GetRankUpHeroMaterial();

@@ -4,10 +4,10 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using FY;
+using TELRELIN;
 using FY.GameData;
-using FY.Network;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 
 public class BattleWnd : MonoBehaviour
 {
@@ -1616,7 +1616,7 @@ public class BattleWnd : MonoBehaviour
 		if (NowLoading.g_Instance != null) return CommonAskWnd.Get("AskBattleReborn") == null;
 
 		 
-		 NetworkTasks.NetworkTask.PostPacket (
+		 TELRELIN.NetworkTasks.NetworkTask.PostPacket (
 			(ProtocolBase)new C2M_BattleResult () {
 				orders = m_BattleAI.Orders,
 				SerialNum= m_ActiveSerialNumber,
@@ -1813,7 +1813,7 @@ public class BattleWnd : MonoBehaviour
 
 	bool OnReborn()
 	{
-		NetworkTasks.NetworkTask.PostPacket(new C2M_BattleReborn() { order_count = (short)m_BattleAI.Orders.Length});
+		TELRELIN.NetworkTasks.NetworkTask.PostPacket(new C2M_BattleReborn() { order_count = (short)m_BattleAI.Orders.Length});
 		return false;
 	}
 

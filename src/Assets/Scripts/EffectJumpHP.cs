@@ -1,5 +1,5 @@
 using UnityEngine;
-using BattleAI;
+using static BattleAI;
 
 public class EffectJumpHP: EffectBase
 {
@@ -36,9 +36,9 @@ public class EffectJumpHP: EffectBase
         if(hr == null || hr.delta == 0)
             m_Text.color = Color.white;
         else if(hr.delta > 0)
-            m_Text.color =FY.Utility.NewColor(82,254,84,255);
+            m_Text.color =TELRELIN.Utility.NewColor(82,254,84,255);
         else
-            m_Text.color =FY.Utility.NewColor(255,56,63,255);
+            m_Text.color =TELRELIN.Utility.NewColor(255,56,63,255);
         if(m_Ar is HPResult)
         {
             m_fStartTime += (m_Ar as HPResult).hit * 0.2f ;

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using FY;
 using FY.GameData;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 using TELRELIN.NetworkTasks;
 
 public class GuildBossListUnit : UIListElementBase<GuildBossListUnit>

@@ -2,10 +2,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using GameNetwork = FY.Network;
-using GameProtocol = FY.Network.Protocols;
+using GameProtocol = TELRELIN.Network.Protocols;
 using TRTask = TELRELIN.NetworkTasks;
-using GPGameServer = FY.Network.Protocols.GameClient.GameServer;
-using GameData = FY.GameData;
+using GPGameServer = TELRELIN.Network.Protocols.GameClient.GameServer;
+using GameData = TELRELIN.GameData;
 using NetTask = TELRELIN.NetworkTasks.NetworkTask;
 
 public class HeroGiftControl : MonoBehaviour
@@ -334,7 +334,7 @@ public class HeroGiftControl : MonoBehaviour
                     Dialog.pAtlas = LAtlas;
                     Dialog.pSprite = LSprite;
                     List<GameData._STRINGDATA_> StrList = GameData._STRINGDATA_.RangeData(2601, 2699);
-                    int _Index = FY.Utility.GetRandomInt(0, StrList.Count - 1);
+                    int _Index = TELRELIN.Utility.GetRandomInt(0, StrList.Count - 1);
                     Dialog.pText = StrList[_Index].pString;
                     break;
                 case 3:

@@ -20,7 +20,7 @@ public class MapSet : MonoBehaviour
 	
 	private static UIAtlas m_HeadPhoto = null;
 	
-	public FY.GameData._VESTIGESDATA_ m_VesData;
+	public TELRELIN.GameData._VESTIGESDATA_ m_VesData;
 	public byte m_AwardType;
 
 	[HideInInspector]
@@ -30,7 +30,7 @@ public class MapSet : MonoBehaviour
 	{
 	}
 
-	public void SetData(FY.GameData._VESTIGESDATA_ Vestiges)
+	public void SetData(TELRELIN.GameData._VESTIGESDATA_ Vestiges)
 	{
 		m_VesData = Vestiges;
 
@@ -39,7 +39,7 @@ public class MapSet : MonoBehaviour
 			return;
 		}
 
-		FY.GameData._POINTDATA_ pPoint = null;
+		TELRELIN.GameData._POINTDATA_ pPoint = null;
 
 		if (m_HeadPhoto == null)
 		{
@@ -48,18 +48,18 @@ public class MapSet : MonoBehaviour
 
 		if (Vestiges.id == 4000) // 精英地圖
 		{
-			FY.Network.Protocols.GameClient.GameServer.DB_ACTIVITY_DATA activitydata = GData.PlayerParams.GetWorldBoss();
+			TELRELIN.Network.Protocols.GameClient.GameServer.DB_ACTIVITY_DATA activitydata = GData.PlayerParams.GetWorldBoss();
 			if (activitydata != null)
 			{
 				SetActivityEx(activitydata);
 	
-				pPoint = FY.GameData._POINTDATA_.GetData(activitydata.target);
+				pPoint = TELRELIN.GameData._POINTDATA_.GetData(activitydata.target);
 				if(pPoint != null && pPoint.Valid)
 				{
-					FY.GameData._MONSTERDATA_ PointBoss = null;
+					TELRELIN.GameData._MONSTERDATA_ PointBoss = null;
 					if(pPoint.uBoss.Length > 0)
 					{
-						PointBoss = FY.GameData._MONSTERDATA_.GetData(pPoint.uBoss[0]);
+						PointBoss = TELRELIN.GameData._MONSTERDATA_.GetData(pPoint.uBoss[0]);
 					}
 					
 					if(PointBoss != null && PointBoss.Valid)
@@ -104,8 +104,8 @@ public class MapSet : MonoBehaviour
 		else
 		{
 			//設定icon，一定要做到最後一個點才有boss
-			System.Collections.Generic.List<FY.GameData._POINTDATA_> PointList = new System.Collections.Generic.List<FY.GameData._POINTDATA_>();
-			PointList = FY.GameData._POINTDATA_.GetMapData(m_VesData.id);
+			System.Collections.Generic.List<TELRELIN.GameData._POINTDATA_> PointList = new System.Collections.Generic.List<TELRELIN.GameData._POINTDATA_>();
+			PointList = TELRELIN.GameData._POINTDATA_.GetMapData(m_VesData.id);
 
 			if(PointList.Count <= 0)
 			{
@@ -113,10 +113,10 @@ public class MapSet : MonoBehaviour
 			}
 			pPoint = PointList[PointList.Count - 1];
 
-			FY.GameData._MONSTERDATA_ PointBoss = null;
+			TELRELIN.GameData._MONSTERDATA_ PointBoss = null;
 			if(pPoint.uBoss.Length > 0 && pPoint.Valid)
 			{
-				PointBoss = FY.GameData._MONSTERDATA_.GetData(pPoint.uBoss[0]);
+				PointBoss = TELRELIN.GameData._MONSTERDATA_.GetData(pPoint.uBoss[0]);
 			}
 			
 			if(PointBoss != null && PointBoss.Valid)
@@ -167,7 +167,7 @@ public class MapSet : MonoBehaviour
                 {
                     if (GData.PlayerParams.m_Map.ContainsKey(101))
                     {
-                        FY.GameData._POINTDATA_ NowPoint = FY.GameData._POINTDATA_.GetData(GData.PlayerParams.m_Map[101]);
+                        TELRELIN.GameData._POINTDATA_ NowPoint = TELRELIN.GameData._POINTDATA_.GetData(GData.PlayerParams.m_Map[101]);
                         m_Clear.SetActive(NowPoint.id >= pPoint.id);
                     }
                     else
@@ -187,7 +187,7 @@ public class MapSet : MonoBehaviour
 		}
 	}
 	
-	public bool SetActivity(FY.Network.Protocols.GameClient.GameServer.DB_ACTIVITY_DATA activitydata)
+	public bool SetActivity(TELRELIN.Network.Protocols.GameClient.GameServer.DB_ACTIVITY_DATA activitydata)
 	{
 		if(activitydata == null || !activitydata.IsActive(GData.ServerTime))
 		{
@@ -196,34 +196,34 @@ public class MapSet : MonoBehaviour
 		}
 		
 		
-		FY.GameData._STRINGDATA_ pString;
+		TELRELIN.GameData._STRINGDATA_ pString;
 		if (activitydata.VestigesDrop > 100 && activitydata.VestigesExp > 100 && activitydata.VestigesMoney > 100)
 		{
-			pString = FY.GameData._STRINGDATA_.GetData(183);
+			pString = TELRELIN.GameData._STRINGDATA_.GetData(183);
 		}
 		else if (activitydata.VestigesDrop > 100 && activitydata.VestigesExp > 100)
 		{
-			pString = FY.GameData._STRINGDATA_.GetData(184);
+			pString = TELRELIN.GameData._STRINGDATA_.GetData(184);
 		}
 		else if (activitydata.VestigesDrop > 100 && activitydata.VestigesMoney > 100)
 		{
-			pString = FY.GameData._STRINGDATA_.GetData(185);
+			pString = TELRELIN.GameData._STRINGDATA_.GetData(185);
 		}
 		else if (activitydata.VestigesExp > 100 && activitydata.VestigesMoney > 100)
 		{
-			pString = FY.GameData._STRINGDATA_.GetData(186);
+			pString = TELRELIN.GameData._STRINGDATA_.GetData(186);
 		}
 		else if (activitydata.VestigesDrop > 100)
 		{
-			pString = FY.GameData._STRINGDATA_.GetData(187);
+			pString = TELRELIN.GameData._STRINGDATA_.GetData(187);
 		}
 		else if (activitydata.VestigesExp > 100)
 		{
-			pString = FY.GameData._STRINGDATA_.GetData(188);
+			pString = TELRELIN.GameData._STRINGDATA_.GetData(188);
 		}
 		else if (activitydata.VestigesMoney > 100)
 		{
-			pString = FY.GameData._STRINGDATA_.GetData(189);
+			pString = TELRELIN.GameData._STRINGDATA_.GetData(189);
 		}
 		else
 		{
@@ -241,7 +241,7 @@ public class MapSet : MonoBehaviour
 		
 		if (activitydata.VestigesDecAP < 100)
 		{
-			pString = FY.GameData._STRINGDATA_.GetData(258);
+			pString = TELRELIN.GameData._STRINGDATA_.GetData(258);
 			if (pString != null)
 			{
 				m_ActivityText.text += pString.pString;
@@ -256,7 +256,7 @@ public class MapSet : MonoBehaviour
 		return true;
 	}
 	
-	public void SetActivityEx(FY.Network.Protocols.GameClient.GameServer.DB_ACTIVITY_DATA activitydata)
+	public void SetActivityEx(TELRELIN.Network.Protocols.GameClient.GameServer.DB_ACTIVITY_DATA activitydata)
 	{
 		System.TimeSpan timeSpan = activitydata.Remains(GData.ServerTime);
 		if (timeSpan.Days >= 1)
@@ -266,13 +266,13 @@ public class MapSet : MonoBehaviour
 		else if (timeSpan.Hours >= 1)
 		{
 			m_ActivityText.text = string.Format(
-				FY.GameData._STRINGDATA_.GetData(205).pString,
+				TELRELIN.GameData._STRINGDATA_.GetData(205).pString,
 				timeSpan.Hours, timeSpan.Minutes);
 		}
 		else
 		{
 			m_ActivityText.text = string.Format(
-				FY.GameData._STRINGDATA_.GetData(206).pString,
+				TELRELIN.GameData._STRINGDATA_.GetData(206).pString,
 				timeSpan.Minutes);
 		}
 	}
@@ -283,11 +283,11 @@ public class MapSet : MonoBehaviour
 
 		if (AwardType == 22)
 		{
-			m_MapName.text = FY.GameData._STRINGDATA_.GetData(1501).pString;
+			m_MapName.text = TELRELIN.GameData._STRINGDATA_.GetData(1501).pString;
 		}
 		else
 		{
-			m_MapName.text = FY.GameData._STRINGDATA_.GetData(1501u + AwardType).pString;
+			m_MapName.text = TELRELIN.GameData._STRINGDATA_.GetData(1501u + AwardType).pString;
 		}
 
 		UpdateAwardCount();

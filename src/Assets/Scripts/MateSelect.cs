@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class MateSelect : MonoBehaviour 
 {
-	public delegate void Click(FY.Network.Protocols.GameClient.GameServer.DB_HERO_DATA Leader, string MateID, bool IsFriend);
+	public delegate void Click(TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA Leader, string MateID, bool IsFriend);
 	
 	public HeroSet m_MateLeader;
 	public UILabel m_MateName;
@@ -20,9 +20,9 @@ public class MateSelect : MonoBehaviour
 	private bool m_IsFriend;
 	private static UIAtlas m_TypeAtlas = null;
 
-	private FY.Network.Protocols.GameClient.GameServer.DB_HERO_DATA m_Leader;
+	private TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA m_Leader;
 
-	public void SetData(FY.Network.Protocols.GameClient.GameServer.M2C_DB_FRIEND_DATA data)
+	public void SetData(TELRELIN.Network.Protocols.GameClient.GameServer.M2C_DB_FRIEND_DATA data)
 	{
 		m_MateName.text = data.pFriendName;
 		m_MateLevel.text = "LV." + data.cLevel.ToString();
@@ -35,7 +35,7 @@ public class MateSelect : MonoBehaviour
 			m_MateLeader.SetData(data.Leader);
 		}
 
-		m_MateRelation.text = FY.GameData._STRINGDATA_.GetData((uint)(data.pUserID != string.Empty ? 155 : 156)).pString;
+		m_MateRelation.text = TELRELIN.GameData._STRINGDATA_.GetData((uint)(data.pUserID != string.Empty ? 155 : 156)).pString;
 		m_FriendPoint.text = (data.pUserID != string.Empty ? 10 : 5).ToString();
 
 		if (m_TypeAtlas == null)
@@ -43,17 +43,17 @@ public class MateSelect : MonoBehaviour
 			m_TypeAtlas = GData.dataLoadManager.LoadObject("Atlas/atlas2").GetComponent<UIAtlas>();
 		}
 		m_MateType.atlas = m_TypeAtlas;
-		m_MateType.spriteName = FY.GameData._HERODATA_.GetHeroType(data.Type);
+		m_MateType.spriteName = TELRELIN.GameData._HERODATA_.GetHeroType(data.Type);
 		m_MateType.MakePixelPerfect();
 
 		if (data.lLoginTime != 0)
 		{
 			System.TimeSpan timeSpan = GData.ServerTime - new System.DateTime(data.lLoginTime);
-			m_MateLoginTime.text = string.Format(FY.GameData._STRINGDATA_.GetData(1).pString, TimeCal(timeSpan.TotalSeconds));
+			m_MateLoginTime.text = string.Format(TELRELIN.GameData._STRINGDATA_.GetData(1).pString, TimeCal(timeSpan.TotalSeconds));
 		}
 		else
 		{
-			m_MateLoginTime.text = string.Format(FY.GameData._STRINGDATA_.GetData(1).pString, TimeCal(0));
+			m_MateLoginTime.text = string.Format(TELRELIN.GameData._STRINGDATA_.GetData(1).pString, TimeCal(0));
 		}
 
 		if (m_PowerCost != null)
@@ -65,7 +65,7 @@ public class MateSelect : MonoBehaviour
 			}
 			else
 			{
-				m_PowerCost.text = string.Format(FY.GameData._STRINGDATA_.GetData(268).pString, data.Leader.GetPowerCost());
+				m_PowerCost.text = string.Format(TELRELIN.GameData._STRINGDATA_.GetData(268).pString, data.Leader.GetPowerCost());
 			}
 		}
 	}
@@ -74,19 +74,19 @@ public class MateSelect : MonoBehaviour
 	{
 		if (time > 86400)
 		{
-			return string.Format(FY.GameData._STRINGDATA_.GetData(5).pString, ((int)(time / 86400)).ToString());
+			return string.Format(TELRELIN.GameData._STRINGDATA_.GetData(5).pString, ((int)(time / 86400)).ToString());
 		}
 		else if (time > 3600)
 		{
-			return string.Format(FY.GameData._STRINGDATA_.GetData(4).pString, ((int)(time / 3600)).ToString());
+			return string.Format(TELRELIN.GameData._STRINGDATA_.GetData(4).pString, ((int)(time / 3600)).ToString());
 		}
 		else if (time > 60)
 		{
-			return string.Format(FY.GameData._STRINGDATA_.GetData(3).pString, ((int)(time / 60)).ToString());	
+			return string.Format(TELRELIN.GameData._STRINGDATA_.GetData(3).pString, ((int)(time / 60)).ToString());	
 		}
 		else
 		{
-			return string.Format(FY.GameData._STRINGDATA_.GetData(2).pString, ((int)time).ToString());	
+			return string.Format(TELRELIN.GameData._STRINGDATA_.GetData(2).pString, ((int)time).ToString());	
 		}
 	}
 		

@@ -34,7 +34,7 @@ public class MateSelectControl : MonoBehaviour
 	private uint m_PointID;
 	private SortedList<int, MateSelect> m_MateList = new SortedList<int, MateSelect>();
 	private string m_MateID = string.Empty;
-	private FY.Network.Protocols.GameClient.GameServer.DB_HERO_DATA m_MateHero;
+	private TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA m_MateHero;
 	private bool m_IsFriend;
 
 	public float m_fMoveTimeDelta = 0.05f;
@@ -233,7 +233,7 @@ public class MateSelectControl : MonoBehaviour
 		}
 		m_MateGrid.DetachChildren();
 		UnityEngine.Object res = Resources.Load("THSGUIEx/VestigesWnd/Mate");
-		List<FY.Network.Protocols.GameClient.GameServer.M2C_DB_FRIEND_DATA> MateList = GData.PlayerParams.GetMate();
+		List<TELRELIN.Network.Protocols.GameClient.GameServer.M2C_DB_FRIEND_DATA> MateList = GData.PlayerParams.GetMate();
 		for (int Index = 0; Index < MateList.Count; Index++)
 		{
 			GameObject btn = Instantiate(res) as GameObject;
@@ -248,7 +248,7 @@ public class MateSelectControl : MonoBehaviour
 		}
 	}
 	
-	private void Click(FY.Network.Protocols.GameClient.GameServer.DB_HERO_DATA Leader, string MateID, bool IsFriend)
+	private void Click(TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA Leader, string MateID, bool IsFriend)
 	{
 		m_MateHero = Leader;
 		m_MateID = MateID;
@@ -256,7 +256,7 @@ public class MateSelectControl : MonoBehaviour
 		Leave("TeamSelect");
 	}
 
-	private void IconClick(FY.Network.Protocols.GameClient.GameServer.DB_HERO_DATA Hero, HeroSet NowHero)
+	private void IconClick(TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA Hero, HeroSet NowHero)
 	{
 		if (m_HeroDetail == null)
 		{
@@ -300,7 +300,7 @@ public class MateSelectControl : MonoBehaviour
 
 	private void MateUpdate()
 	{
-		List<FY.Network.Protocols.GameClient.GameServer.M2C_DB_FRIEND_DATA> MateList = GData.PlayerParams.GetMate();
+		List<TELRELIN.Network.Protocols.GameClient.GameServer.M2C_DB_FRIEND_DATA> MateList = GData.PlayerParams.GetMate();
 		if (MateList.Count == m_MateList.Count)
 		{
 			for (int Index = 0; Index < MateList.Count; Index++)

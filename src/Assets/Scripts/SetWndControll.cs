@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using FY.Network;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 using FY.GameData;
 using TELRELIN.NetworkTasks;
 using FY;
@@ -325,7 +325,7 @@ public class SetWndControll : MonoBehaviour
 
     void MKAccountLock()
     {
-        FY.Native.OpenUrl(_GAMEDATA_<uint, _STRINGDATA_>.GetData(257).pString,
+        TELRELIN.Native.OpenUrl(_GAMEDATA_<uint, _STRINGDATA_>.GetData(257).pString,
             name, "OnBindMK", "openid.mode=id_res");
         
     }
@@ -337,21 +337,21 @@ public class SetWndControll : MonoBehaviour
 
     private bool IsOK()
     {
-        FY.Native.OpenUrl(_GAMEDATA_<uint, _STRINGDATA_>.GetData(250).pString,
+        TELRELIN.Native.OpenUrl(_GAMEDATA_<uint, _STRINGDATA_>.GetData(250).pString,
             name, "OnBindFacebook", "access_token=");
         return true;
     }
 
     private bool IsOK2()
     {
-        FY.Native.OpenUrl(_GAMEDATA_<uint, _STRINGDATA_>.GetData(251).pString,
+        TELRELIN.Native.OpenUrl(_GAMEDATA_<uint, _STRINGDATA_>.GetData(251).pString,
             name, "OnBindGoogle", "access_token=");
         return true;
     }
 
     IEnumerator OnBindFacebook(string ReceivedCode)
     {
-        System.Collections.Hashtable table = FY.Utility.ParseQuery(ReceivedCode);
+        System.Collections.Hashtable table = TELRELIN.Utility.ParseQuery(ReceivedCode);
         if (table.ContainsKey("access_token") == false)
         {
             yield break;
@@ -384,7 +384,7 @@ public class SetWndControll : MonoBehaviour
 
     IEnumerator OnBindGoogle(string ReceivedCode)
     {
-        System.Collections.Hashtable table = FY.Utility.ParseQuery(ReceivedCode);
+        System.Collections.Hashtable table = TELRELIN.Utility.ParseQuery(ReceivedCode);
         if (table.ContainsKey("access_token") == false)
         {
             yield break;
@@ -431,7 +431,7 @@ public class SetWndControll : MonoBehaviour
 
         Debug.Log("index = " + Index);
 
-        System.Collections.Hashtable table = FY.Utility.ParseQuery(Rechange.Substring(Index + 1));
+        System.Collections.Hashtable table = TELRELIN.Utility.ParseQuery(Rechange.Substring(Index + 1));
         if (table.ContainsKey("openid.identity") == false)
         {
             Debug.Log("table ContainsKey(openid.identity) false\n");

@@ -4,9 +4,9 @@ using System.Text;
 using FY.GameData;
 using TELRELIN.Tasks.Base;
 using System.Linq;
-using FY.Network;
+using TELRELIN.Network;
 using TELRELIN.NetworkTasks;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 
 
 public class MainScreenControll : MonoBehaviour

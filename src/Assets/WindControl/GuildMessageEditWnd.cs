@@ -3,7 +3,7 @@ using System;
 
 using FY;
 using FY.GameData;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 using NetworkTasks = TELRELIN.NetworkTasks.NetworkTask;
 
 public class GuildMessageEditWnd : UIBase<GuildMessageEditWnd>

@@ -95,7 +95,7 @@ public class MessageReply : UIListElementBase<MessageReply>
 
     private bool RequestDeletePostReply()
     {
-        NetworkTasks.NetworkTask.PostPacket(new C2M_DeletePostGuildMsg() { lPostID = m_CurrentMessage.lPostID,lUniqID = m_CurrentMessage.lUniqueID});
+        TELRELIN.NetworkTasks.NetworkTask.PostPacket(new C2M_DeletePostGuildMsg() { lPostID = m_CurrentMessage.lPostID,lUniqID = m_CurrentMessage.lUniqueID});
 
         return true;
     }

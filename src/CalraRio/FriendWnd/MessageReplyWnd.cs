@@ -185,7 +185,7 @@ public class MessageReplyWnd : UIBaseAnime<MessageReplyWnd>
 
     private bool RequestGuildMessage()
     {
-        NetworkTasks.NetworkTask.PostPacket(new C2M_GetGuildMsg() { lGuildID = m_CurrentMessage.lGuildID });
+        TELRELIN.NetworkTasks.NetworkTask.PostPacket(new C2M_GetGuildMsg() { lGuildID = m_CurrentMessage.lGuildID });
         return true;
     }
 
@@ -205,7 +205,7 @@ public class MessageReplyWnd : UIBaseAnime<MessageReplyWnd>
 
     private bool PostReplyMessage()
     {
-        NetworkTasks.NetworkTask.PostPacket(new C2M_PostGuildMsg()
+        TELRELIN.NetworkTasks.NetworkTask.PostPacket(new C2M_PostGuildMsg()
         {
             lGuildID = m_CurrentMessage.lGuildID,
             lPostID = m_CurrentMessage.lPostID,

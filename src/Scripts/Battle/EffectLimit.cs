@@ -1,5 +1,5 @@
 using UnityEngine;
-using BattleAI;
+using static BattleAI;
 
 public class EffectLimit : EffectBase
 {
@@ -245,7 +245,7 @@ public class EffectLimit : EffectBase
                 m_BattleWnd.m_Background.gameObject.SetActive(false);
             }
 
-            GData.m_CameraBattle.camera.backgroundColor = FY.Utility.NewColor((m_BackgroundS + time * 70f) % 360f, 1f, 0.7f, 1f);
+            GData.m_CameraBattle.camera.backgroundColor = TELRELIN.Utility.NewColor((m_BackgroundS + time * 70f) % 360f, 1f, 0.7f, 1f);
 
             if (m_PauseTime <= 0f)
             {
@@ -505,7 +505,7 @@ public class EffectLimit : EffectBase
                 m_BattleWnd.m_Background.gameObject.SetActive(false);
             }
 
-            GData.m_CameraBattle.camera.backgroundColor = FY.Utility.NewColor((m_BackgroundS + time * 70f) % 360f, 1f, 0.7f, 1f);
+            GData.m_CameraBattle.camera.backgroundColor = TELRELIN.Utility.NewColor((m_BackgroundS + time * 70f) % 360f, 1f, 0.7f, 1f);
 
 
             float value = (m_Ar as LimitResult).limit / 5f;

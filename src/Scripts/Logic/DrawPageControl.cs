@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
-using TELRELIN.Network.Protocols.GameClient.ChatServer;
 using TELRELIN.Network;
 using TELRELIN.Tasks.Base;
 using TELRELIN.NetworkTasks;
@@ -1205,7 +1204,7 @@ public class DrawPageControl : MonoBehaviour
 
 	private bool HeroExpandOK()
 	{
-		DB_ITEM_DATA item = GData.PlayerParams.m_Items.Values.ToList<DB_ITEM_DATA>().Find(x => x.ItemData.cType == (byte)ItemType.HEROEXPAND);
+		DB_ITEM_DATA item = GData.PlayerParams.m_Items.Values.ToList<DB_ITEM_DATA>().Find(x => x.ItemData.cType == (byte)_ITEMDATA_.ITEMTYPE.HERO_FILED_RESUME);
 		if (item != null)
 		{
 			NetworkTask.PostPacket(new C2M_UseItem { ItemUID = item.UniqID });

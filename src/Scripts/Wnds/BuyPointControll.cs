@@ -1,12 +1,11 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using FY;
+using TELRELIN;
 using FY.GameData;
 using Newtonsoft.Json.Linq;
-using FY.InAppBilling;
 using TELRELIN.NetworkTasks;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 
 public class BuyPointControll : MonoBehaviour {
 	private class InAppBilling {

@@ -1,8 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 using FY.GameData;
-using FY.Network;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 using TELRELIN.NetworkTasks;
 
 public class CrystalChangeControll : MonoBehaviour {

@@ -23,14 +23,14 @@ public class VesTeamSet : MonoBehaviour
 
 	public delegate void Reset();
 
-	public void SetData(int TeamNumber, FY.Network.Protocols.GameClient.GameServer.DB_HERO_DATA MateHero, bool IsFriend)
+	public void SetData(int TeamNumber, TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA MateHero, bool IsFriend)
 	{
         m_TotalPowerCost = 0;
-        List<FY.Network.Protocols.GameClient.GameServer.DB_HERO_DATA> HeroDatas = new List<FY.Network.Protocols.GameClient.GameServer.DB_HERO_DATA>();
+        List<TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA> HeroDatas = new List<TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA>();
 		List<_PECULIARITYDATA_> TmepPecuiliaritys = new List<_PECULIARITYDATA_>();
 		for (int i = 0; i < 4; i++)
 		{
-			FY.Network.Protocols.GameClient.GameServer.DB_HERO_DATA TmepData = new FY.Network.Protocols.GameClient.GameServer.DB_HERO_DATA();
+			TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA TmepData = new TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA();
 
 			if (GData.PlayerParams.m_Heros.TryGetValue(GData.PlayerParams.m_Team[TeamNumber * 4 + i], out TmepData))
 			{

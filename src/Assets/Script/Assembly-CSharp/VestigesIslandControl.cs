@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Collections;
 using FY;
 using FY.GameData;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 
 public class VestigesIslandControl : MonoBehaviour
 {

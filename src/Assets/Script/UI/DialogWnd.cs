@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using TELRELIN.GameData;
-using TELRELIN.Configure;
 
 public class DialogWnd : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
-using TELRELIN.Configure;
 using TELRELIN.GameData;
 
 

@@ -15,11 +15,11 @@ public class CDFlicker : MonoBehaviour
         {
             if (m_Sprite != null)
             {
-                m_Sprite.color = FY.Utility.NewColor(0.0f, Mathf.Sin(((Time.realtimeSinceStartup - m_StartTime) % 1.0f) * 3.1415926f), 1.0f, 1.0f);
+                m_Sprite.color = TELRELIN.Utility.NewColor(0.0f, Mathf.Sin(((Time.realtimeSinceStartup - m_StartTime) % 1.0f) * 3.1415926f), 1.0f, 1.0f);
             }
             if (m_Label != null)
             {
-                m_Label.color = FY.Utility.NewColor(0.0f, Mathf.Sin(((Time.realtimeSinceStartup - m_StartTime) % 1.0f) * 3.1415926f), 1.0f, 1.0f);
+                m_Label.color = TELRELIN.Utility.NewColor(0.0f, Mathf.Sin(((Time.realtimeSinceStartup - m_StartTime) % 1.0f) * 3.1415926f), 1.0f, 1.0f);
             }
         }
     }
@@ -32,11 +32,11 @@ public class CDFlicker : MonoBehaviour
         {
             if (m_Sprite != null)
             {
-                m_Sprite.color = FY.Utility.NewColor(0.0f, 0.0f, 1.0f, 1.0f);
+                m_Sprite.color = TELRELIN.Utility.NewColor(0.0f, 0.0f, 1.0f, 1.0f);
             }
             if (m_Label != null)
             {
-                m_Label.color = FY.Utility.NewColor(0.0f, 0.0f, 1.0f, 1.0f);
+                m_Label.color = TELRELIN.Utility.NewColor(0.0f, 0.0f, 1.0f, 1.0f);
             }
         }
     }

@@ -1,13 +1,10 @@
 using UnityEngine;
 
 using TELRELIN;
-using Basic;
 using TELRELIN.GameData;
 using TELRELIN.Network;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
 using TELRELIN.NetworkTasks;
-using TELRELIN.Loader;
-using TELRELIN.Platform;
 using System.IO;
 
 public class ContributionCheckWnd : UIBase<ContributionCheckWnd>

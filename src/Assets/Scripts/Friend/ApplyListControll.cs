@@ -3,9 +3,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using FY.UI;
-using FY.Network.Communicate;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 
 
 public class ApplyListControll : UIBase<ApplyListControll>

@@ -1,15 +1,15 @@
 using UnityEngine;
 using TELRELIN.Tasks;
 using TELRELIN.Tasks.Base;
-using FY.Network;
+using TELRELIN.Network;
 using FY.GameData;
 using TELRELIN.Data;
 using Oblefen.Tasks;
 
 
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 
-static public class GData
+static public partial class GData
 {
     public enum SERVERTYPE : byte
     {
@@ -249,6 +249,12 @@ static public class GData
     static public void SendMessageForFieldTask(int messageID, object param)
     {
         taskScheduler.PostMessage(TaskType.FieldTask, messageID, param);
+    }
+
+    // 文字列テーブル
+    static public _STRINGDATA_ GetData(uint id)
+    {
+        return _GAMEDATA_<uint, _STRINGDATA_>.GetData(id);
     }
 
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.IO;
 using System.Xml;
 using FY;
-using FY.Network;
+using TELRELIN.Network;
 using TELRELIN.NetworkTasks;
 using TELRELIN.Data;
 using TELRELIN.Tasks;
@@ -11,7 +11,7 @@ using FY.GameData;
 using TELRELIN.Debug;
 
 using Oblefen.Tasks;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 
 public class GameMainObject : MonoBehaviour
 {
@@ -60,7 +60,7 @@ public class GameMainObject : MonoBehaviour
 
     private void Awake()
     {
-        FY.Utility.Initialize();
+        TELRELIN.Utility.Initialize();
 
         Application.runInBackground = true;
 
@@ -139,11 +139,11 @@ public class GameMainObject : MonoBehaviour
 
         if (g_ServerType == GData.SERVERTYPE.FY)
         {
-            StartCoroutine(FY.Native.GetNotifyTokenCo(this, "OnNotifyToken"));
+            StartCoroutine(TELRELIN.Native.GetNotifyTokenCo(this, "OnNotifyToken"));
         }
         else if (g_ServerType == GData.SERVERTYPE.TW_TEST || g_ServerType == GData.SERVERTYPE.TW)
         {
-            StartCoroutine(FY.Native.GetNotifyTokenCo(this, "OnNotifyToken"));
+            StartCoroutine(TELRELIN.Native.GetNotifyTokenCo(this, "OnNotifyToken"));
 
             //MyCard 脫機初始化(不等國際版啟動就初始化沒網路的話會卡啟動!遊戲不會啟動無法取得StringData文字!!)
             if ((m_bMelmelin && m_MyCardSDK != null))

@@ -82,7 +82,7 @@ public class SDWalk : MonoBehaviour
         }
         else
         {
-            m_NowAction = (Action)(FY.Utility.GetRandomInt(100) % 2);
+            m_NowAction = (Action)(TELRELIN.Utility.GetRandomInt(100) % 2);
 
             switch (m_NowAction)
             {

@@ -4,20 +4,13 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using TELRELIN;
-using TELRELIN.Input;
-using TELRELIN.Tasks.Main;
 using TELRELIN.Tasks.Base;
 using TELRELIN.GameData;
 using TELRELIN.NetworkTasks;
-using FlatBuffers;
 using TELRELIN.Network;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
-using TELRELIN.Stages;
 using Oblefen.Tasks;
-using Global;
-using THSGUIEx;
 
-using LitJson;
 
 public class WorldBossAwardControl : MonoBehaviour
 {

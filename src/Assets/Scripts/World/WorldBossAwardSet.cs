@@ -1,12 +1,8 @@
 using UnityEngine;
 using TELRELIN;
-using TELRELIN.Input;
-using TELRELIN.Tasks.Main;
 using TELRELIN.Tasks.Base;
 using TELRELIN.GameData;
 using TELRELIN.NetworkTasks;
-using FlatBuffers;
-using Global;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
 
 public class WorldBossAwardSet : MonoBehaviour

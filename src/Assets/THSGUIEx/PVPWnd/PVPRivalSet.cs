@@ -1,4 +1,4 @@
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 using UnityEngine;
 
 public class PVPRivalSet : MonoBehaviour

@@ -5,7 +5,6 @@ using TELRELIN.GameData;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
 using TELRELIN.NetworkTasks;
 using TELRELIN;
-using DataAnalysis;
 
 public class GuildListControll : UIBase<GuildListControll> {
 	#region 變數

@@ -8,7 +8,7 @@ public class AdventurerBookToken : MonoBehaviour
     public delegate void Release();
     [HideInInspector]
     public Release m_ReleaseFunc;
-    public delegate void Press(FY.Network.Protocols.GameClient.GameServer.DB_HERO_DATA Hero, HeroSet NowHero);
+    public delegate void Press(TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA Hero, HeroSet NowHero);
     [HideInInspector]
     public Press m_PressFunc;
 
@@ -16,12 +16,12 @@ public class AdventurerBookToken : MonoBehaviour
     public UISprite m_ADFrame;
     public UISprite m_Question;
     public UILabel m_ADSetNO;
-    private FY.Network.Protocols.GameClient.GameServer.DB_HEROBOOK_DATA m_HeroBookData;
-    private FY.GameData._HERODATA_ m_HeroData;
+    private TELRELIN.Network.Protocols.GameClient.GameServer.DB_HEROBOOK_DATA m_HeroBookData;
+    private TELRELIN.GameData._HERODATA_ m_HeroData;
 
     public AdventurerBook m_AdventurerBook; 
 
-    public void SetData(int no, FY.GameData._HERODATA_ heroData, FY.Network.Protocols.GameClient.GameServer.DB_HEROBOOK_DATA book)
+    public void SetData(int no, TELRELIN.GameData._HERODATA_ heroData, TELRELIN.Network.Protocols.GameClient.GameServer.DB_HEROBOOK_DATA book)
     {
         m_ADSetHeadPhoto.atlas = GData.dataLoadManager.LoadObject("Data/icon1/icon1").GetComponent<UIAtlas>();
         m_ADSetHeadPhoto.spriteName = heroData.pSprite;

@@ -3,10 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using Oblefen.Tasks;
 using TELRELIN.NetworkTasks;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 using FY.GameData;
-using Oblefen.ResManagers;
-using Oblefen.ApplicationManagers;
 using System.Linq;
 
 public class AchievementWndControl : MonoBehaviour

@@ -5,7 +5,7 @@ public class ServerSet : MonoBehaviour
 {
     public UILabel m_ServerName;
     public TitleControll m_TitleControll;
-    public FY.GameData._CONNECTION_ m_ConnectionData;
+    public TELRELIN.GameData._CONNECTION_ m_ConnectionData;
 
     //選擇伺服器
 	void ServerSelect()

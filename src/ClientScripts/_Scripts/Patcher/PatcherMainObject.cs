@@ -64,20 +64,20 @@ public class PatcherMainObject : MonoBehaviour
         CommonAskWnd ask = null;
         while (version == string.Empty)
         {
-            FY.GameData._STRINGDATA_ askContent = null;
+            TELRELIN.GameData._STRINGDATA_ askContent = null;
             if (GData.g_ServerType == GData.SERVERTYPE.LOCAL || GData.g_ServerType == GData.SERVERTYPE.FY ||
                 GData.g_ServerType == GData.SERVERTYPE.TW_TEST || GData.g_ServerType == GData.SERVERTYPE.TW)
             {
-                askContent = FY.GameData._GAMEDATA_<uint, FY.GameData._STRINGDATA_>.GetData(686);
+                askContent = TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(686);
             }
             else if (GData.g_ServerType == GData.SERVERTYPE.CN_TEST || GData.g_ServerType == GData.SERVERTYPE.CN_BILI ||
                      GData.g_ServerType == GData.SERVERTYPE.CN_UO || GData.g_ServerType == GData.SERVERTYPE.CN_IOS)
             {
-                askContent = FY.GameData._GAMEDATA_<uint, FY.GameData._STRINGDATA_>.GetData(687);
+                askContent = TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(687);
             }
             else if (GData.g_ServerType == GData.SERVERTYPE.JP_TEST || GData.g_ServerType == GData.SERVERTYPE.JP)
             {
-                askContent = FY.GameData._GAMEDATA_<uint, FY.GameData._STRINGDATA_>.GetData(688);
+                askContent = TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(688);
             }
 
             if (ask == null)
@@ -189,20 +189,20 @@ public class PatcherMainObject : MonoBehaviour
         m_UpdateStateText.transform.parent.gameObject.SetActive(total > 0);
         if (total <= 0)
             return;
-        FY.GameData._STRINGDATA_ strData = null;
+        TELRELIN.GameData._STRINGDATA_ strData = null;
         if (GData.g_ServerType == GData.SERVERTYPE.LOCAL || GData.g_ServerType == GData.SERVERTYPE.FY ||
                 GData.g_ServerType == GData.SERVERTYPE.TW_TEST || GData.g_ServerType == GData.SERVERTYPE.TW)
         {
-            strData = FY.GameData._GAMEDATA_<uint, FY.GameData._STRINGDATA_>.GetData(681);
+            strData = TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(681);
         }
         else if (GData.g_ServerType == GData.SERVERTYPE.CN_TEST || GData.g_ServerType == GData.SERVERTYPE.CN_BILI ||
                  GData.g_ServerType == GData.SERVERTYPE.CN_UO || GData.g_ServerType == GData.SERVERTYPE.CN_IOS)
         {
-            strData = FY.GameData._GAMEDATA_<uint, FY.GameData._STRINGDATA_>.GetData(682);
+            strData = TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(682);
         }
         else if (GData.g_ServerType == GData.SERVERTYPE.JP_TEST || GData.g_ServerType == GData.SERVERTYPE.JP)
         {
-            strData = FY.GameData._GAMEDATA_<uint, FY.GameData._STRINGDATA_>.GetData(683);
+            strData = TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(683);
         }
         if(strData != null)
             m_UpdateStateText.text = string.Format(strData.pString, current / 1024 / 1024 == 0 ? 1 : current / 1024 / 1024, total / 1024 / 1024 == 0 ? 1 : total / 1024 / 1024);

@@ -1,5 +1,5 @@
 using UnityEngine;
-using BattleAI;
+using static BattleAI;
 
 public class EffectAttackerParticle : EffectBase
 {

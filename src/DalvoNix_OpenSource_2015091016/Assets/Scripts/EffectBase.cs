@@ -1,6 +1,6 @@
 using UnityEngine;
 using FY.GameData;
-using BattleAI;
+using static BattleAI;
 
 public class EffectBase : MonoBehaviour
 {

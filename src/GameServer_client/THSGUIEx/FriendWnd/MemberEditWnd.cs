@@ -1,29 +1,11 @@
 using System.Text;
 using UnityEngine;
-using GCGame;
-using GCGame.Table;
-using GCGame.Table.Client;
-using GCGame.Manager;
-using GCGame.Obselete;
-using GCGame.Mgr;
-using GCGame.UI.Net;
-using GCGame.UI.Net.GET;
-using GCGame.UI.Resource;
-using GCGame.UI.Script;
-using FY.Network;
-using FY.Network.Protocols;
-using FY.Network.Protocols.GameClient;
-using FY.Network.Protocols.GameClient.GameDB;
-using FY.Network.Protocols.GameClient.GameServer;
-using FY.Network.Protocols.RelationServer;
+using TELRELIN.Network;
+using TELRELIN.Network.Protocols;
+using TELRELIN.Network.Protocols.GameClient;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 using TELRELIN.NetworkTasks;
-using TELRELIN.NetworkTasks.GameClient.GameDB;
-using TELRELIN.NetworkTasks.GameClient.GameServer;
-using TELRELIN.NetworkTasks.RelationServer;
 using FY.GameData;
-using THGame;
-using THNetwork;
-using THSGUI;
 
 public class MemberEditWnd : UIBase<MemberEditWnd>
 {

@@ -27,8 +27,8 @@ public class EffectDead : EffectBase {
         
         m_Pos = transform.position;
 
-        float dirx = FY.Utility.GetRandomFloat(0, 400);
-        m_fHeight = FY.Utility.GetRandomFloat(100, 350);
+        float dirx = TELRELIN.Utility.GetRandomFloat(0, 400);
+        m_fHeight = TELRELIN.Utility.GetRandomFloat(100, 350);
 
         gameObject.transform.position += new Vector3(0, 0,-5);
 

@@ -51,7 +51,7 @@ namespace Oblefen.Tasks
                     
                     switch( (int)protocol.ID )
                     {
-                    case (int)TELRELIN.Network.Protocols.GameClient.GameServer.PROTOCOLID.A2C_NameRepeat:
+                    case (int)TELRELIN.Network.Protocols.GameClient.GameServer.ProtocolID.A2C_NameRepeat:
                         {
                             TELRELIN.Network.Protocols.GameClient.GameServer.A2C_NameRepeat recv = new TELRELIN.Network.Protocols.GameClient.GameServer.A2C_NameRepeat();
                             recv.Unpack( protocol.Data );
@@ -60,7 +60,7 @@ namespace Oblefen.Tasks
                         }
                         break;
                     
-                    case (int)TELRELIN.Network.Protocols.GameClient.GameServer.PROTOCOLID.A2C_CreateCharacter:
+                    case (int)TELRELIN.Network.Protocols.GameClient.GameServer.ProtocolID.A2C_CreateCharacter:
                         {
                             TELRELIN.Network.Protocols.GameClient.GameServer.A2C_CreateCharacter recv = new TELRELIN.Network.Protocols.GameClient.GameServer.A2C_CreateCharacter();
                             recv.Unpack( protocol.Data );
@@ -82,12 +82,12 @@ namespace Oblefen.Tasks
                         }
                         break;
                     
-                    case (int)TELRELIN.Network.Protocols.GameClient.GameServer.PROTOCOLID.A2C_ResponseToContinueCode:
+                    case (int)TELRELIN.Network.Protocols.GameClient.GameServer.ProtocolID.A2C_ResponseToContinueCode:
                         Switching.CreateSwitching();
                         ShowCreateCharacterWnd();
                         break;
                     
-                    case (int)TELRELIN.Network.Protocols.GameClient.GameServer.PROTOCOLID.A2C_Note:
+                    case (int)TELRELIN.Network.Protocols.GameClient.GameServer.ProtocolID.A2C_Note:
                         {
                             TELRELIN.Network.Protocols.GameClient.GameServer.A2C_Note recv = new TELRELIN.Network.Protocols.GameClient.GameServer.A2C_Note();
                             recv.Unpack( protocol.Data );
@@ -111,7 +111,7 @@ namespace Oblefen.Tasks
                         }
                         break;
                     
-                    case (int)TELRELIN.Network.Protocols.GameClient.GameServer.PROTOCOLID.A2C_InputContinueCode:
+                    case (int)TELRELIN.Network.Protocols.GameClient.GameServer.ProtocolID.A2C_InputContinueCode:
                         {
                             TELRELIN.Network.Protocols.GameClient.GameServer.A2C_InputContinueCode recv = new TELRELIN.Network.Protocols.GameClient.GameServer.A2C_InputContinueCode();
                             recv.Unpack( protocol.Data );
@@ -120,7 +120,7 @@ namespace Oblefen.Tasks
                         }
                         break;
                         
-                    case (int)TELRELIN.Network.Protocols.GameClient.GameServer.PROTOCOLID.A2C_EntryWorld :
+                    case (int)TELRELIN.Network.Protocols.GameClient.GameServer.ProtocolID.A2C_EntryWorld :
                     {
                             TitleClick();
                     }

@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using FY.Network;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 using FY.GameData;
 using TELRELIN.NetworkTasks;
 using UnityEngine;

@@ -7,7 +7,6 @@ using TELRELIN.NetworkTasks;
 using TELRELIN.Network.Protocols;
 using TELRELIN.Network.Protocols.GameClient;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
-using TELRELIN.Network.Protocols.GameClient.OSS;
 
 public class VestigesItemTest : MonoBehaviour 
 {

@@ -7,11 +7,10 @@ using System.Text;
 using UnityEngine;
 
 using TELRELIN.Tasks.Base;
-using FY.Network;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 using FY.GameData;
 using TELRELIN.NetworkTasks;
-using FY.EngineSource.UI.NControls;
 
 namespace Oblefen.Tasks {
     public class MainTask : Task
@@ -183,12 +182,12 @@ namespace Oblefen.Tasks {
              M2C_Heros recvparam = new M2C_Heros();
              recvparam.Unpack(protocol.Data);
 
-            foreach (FY.Network.Protocols.GameClient.GameServer.DB_HERO_DATA hero in recvparam.heros)
+            foreach (TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA hero in recvparam.heros)
             {
                 GData.PlayerParams.m_Heros.Remove(hero.uniqID);
             }
 
-            foreach (FY.Network.Protocols.GameClient.GameServer.DB_HERO_DATA hero in recvparam.heros)
+            foreach (TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA hero in recvparam.heros)
             {
                 GData.PlayerParams.m_Heros.Add(hero.uniqID, hero);
             }
@@ -204,12 +203,12 @@ namespace Oblefen.Tasks {
              M2C_Items recvparam = new M2C_Items();
              recvparam.Unpack(protocol.Data);
 
-            foreach (FY.Network.Protocols.GameClient.GameServer.DB_ITEM_DATA item in recvparam.items)
+            foreach (TELRELIN.Network.Protocols.GameClient.GameServer.DB_ITEM_DATA item in recvparam.items)
             {
                 GData.PlayerParams.m_Items.Remove(item.UniqID);
             }
 
-            foreach (FY.Network.Protocols.GameClient.GameServer.DB_ITEM_DATA item in recvparam.items)
+            foreach (TELRELIN.Network.Protocols.GameClient.GameServer.DB_ITEM_DATA item in recvparam.items)
             {
                 GData.PlayerParams.m_Items.Add(item.UniqID, item);
             }
@@ -288,7 +287,7 @@ namespace Oblefen.Tasks {
              M2C_BattleResult(recvparam);           
         }
 
-        public void M2C_BattleResult(FY.Network.Protocols.GameClient.GameServer.M2C_BattleResult recvparam)        
+        public void M2C_BattleResult(TELRELIN.Network.Protocols.GameClient.GameServer.M2C_BattleResult recvparam)        
         {
             Switching.CreateSwitching();
 
@@ -380,7 +379,7 @@ namespace Oblefen.Tasks {
              GData.PlayerParams.LoadGovernment(recvparam.governmentlist);
         } 
         
-        public void M2C_ReloadBase(FY.Network.Protocols.GameClient.GameServer.M2C_ReloadBase protocol)
+        public void M2C_ReloadBase(TELRELIN.Network.Protocols.GameClient.GameServer.M2C_ReloadBase protocol)
         { 
             foreach (M2C_DB_FRIEND_DATA data in protocol.new_friends)
             {
@@ -644,7 +643,7 @@ namespace Oblefen.Tasks {
 
              GData.PlayerParams.m_MemberAdventurerList.Clear();
 
-             foreach (FY.Network.Protocols.GameClient.GameServer.M2C_DB_ADVENTURER_DATA _data in recvparam.adventurers)
+             foreach (TELRELIN.Network.Protocols.GameClient.GameServer.M2C_DB_ADVENTURER_DATA _data in recvparam.adventurers)
              {
                  GData.PlayerParams.m_MemberAdventurerList.Add(_data.lUniqueID, _data);
              }
@@ -785,7 +784,7 @@ namespace Oblefen.Tasks {
              M2C_CombineHero(recvparam);  
         }
 
-        public void M2C_CombineHero(FY.Network.Protocols.GameClient.GameServer.M2C_CombineHero recvparam)
+        public void M2C_CombineHero(TELRELIN.Network.Protocols.GameClient.GameServer.M2C_CombineHero recvparam)
         {
            
             if (GData.PlayerParams.m_Heros.ContainsKey(recvparam.Eater.uniqID))
@@ -1080,7 +1079,7 @@ namespace Oblefen.Tasks {
              recvparam.Unpack(protocol.Data);
 
 
-             FY.Native.AskToConfirm(recvparam.pToken);
+             TELRELIN.Native.AskToConfirm(recvparam.pToken);
 
             foreach (string product in recvparam.pDeposited)
             {
@@ -2056,11 +2055,11 @@ namespace Oblefen.Tasks {
                  return;
              }
 
-             if (GData.PlayerParams.m_AwardRecords.ContainsKey((byte)FY.Network.Protocols.GameClient.GameServer.AWARDRECORD_TYPE.MONTHLOGIN))
+             if (GData.PlayerParams.m_AwardRecords.ContainsKey((byte)TELRELIN.Network.Protocols.GameClient.GameServer.AWARDRECORD_TYPE.MONTHLOGIN))
              {
-                 GData.PlayerParams.m_AwardRecords.Remove((byte)FY.Network.Protocols.GameClient.GameServer.AWARDRECORD_TYPE.MONTHLOGIN);
+                 GData.PlayerParams.m_AwardRecords.Remove((byte)TELRELIN.Network.Protocols.GameClient.GameServer.AWARDRECORD_TYPE.MONTHLOGIN);
              }
-             GData.PlayerParams.m_AwardRecords.Add((byte)FY.Network.Protocols.GameClient.GameServer.AWARDRECORD_TYPE.MONTHLOGIN, recvparam.AwardRecord);
+             GData.PlayerParams.m_AwardRecords.Add((byte)TELRELIN.Network.Protocols.GameClient.GameServer.AWARDRECORD_TYPE.MONTHLOGIN, recvparam.AwardRecord);
 
              GData.PlayerParams.LoadResources(recvparam.Resources);
              GData.PlayerParams.LoadPoints(recvparam.Points);

@@ -3,9 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using FY;
 using FY.GameData;
+using GameData = TELRELIN.GameData;
 using TELRELIN.NetworkTasks;
-using FY.Network.Protocols.GameClient;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 
 public class SendMailControl : MonoBehaviour {
 

@@ -32,7 +32,7 @@ public class PVPRecordControl : MonoBehaviour
     HeroSet m_NowHeroDetail;
 
     Vector3 m_RecordTitleStartPos;
-    FY.Network.Protocols.GameClient.GameServer.DB_PVP_DATA m_Rival;
+    TELRELIN.Network.Protocols.GameClient.GameServer.DB_PVP_DATA m_Rival;
 
     bool m_MenuLock = false;
     public Scene m_NowScene;
@@ -245,7 +245,7 @@ public class PVPRecordControl : MonoBehaviour
         m_RecordGrid.DetachChildren();
 
         Object list_ = Resources.Load("THSGUIEx/VestigesWnd/PVPRecord");
-        System.Collections.Generic.List<FY.Network.Protocols.GameClient.GameServer.DB_PVP_RECORD> Records = GData.PlayerParams.m_PVPRecords;
+        System.Collections.Generic.List<TELRELIN.Network.Protocols.GameClient.GameServer.DB_PVP_RECORD> Records = GData.PlayerParams.m_PVPRecords;
         for (int i = 0; i < Records.Count; i++)
         {
             GameObject item_ = Instantiate(list_) as GameObject;
@@ -257,7 +257,7 @@ public class PVPRecordControl : MonoBehaviour
             m_RecordSets.Add(record);
         }
     }
-    void BattleTipOpen(FY.Network.Protocols.GameClient.GameServer.DB_PVP_DATA Rival ,FY.Network.Protocols.GameClient.GameServer.DB_HERO_DATA[] DefTeams)
+    void BattleTipOpen(TELRELIN.Network.Protocols.GameClient.GameServer.DB_PVP_DATA Rival ,TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA[] DefTeams)
     {
         m_NowScene = Scene.TIP;
         m_BattleTip.SetActive(true);
@@ -283,7 +283,7 @@ public class PVPRecordControl : MonoBehaviour
     }
     public void SetAtkTeam()
     {
-        FY.Network.Protocols.GameClient.GameServer.DB_HERO_DATA[] AtkTeam = GData.PlayerParams.m_PVP.AtkTeams.ToArray();
+        TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA[] AtkTeam = GData.PlayerParams.m_PVP.AtkTeams.ToArray();
         for (int i = 0; i < m_AtkTeam.Length; i++)
         {
             if (i < AtkTeam.Length)
@@ -316,18 +316,18 @@ public class PVPRecordControl : MonoBehaviour
         }
         m_MenuLock = true;
 
-        TELRELIN.NetworkTasks.NetworkTask.PostPacket(new FY.Network.Protocols.GameClient.GameServer.C2M_CreateBattle()
+        TELRELIN.NetworkTasks.NetworkTask.PostPacket(new TELRELIN.Network.Protocols.GameClient.GameServer.C2M_CreateBattle()
         {
             uPoint = 5000,
             pInvite = string.Empty,
-            PVPAtkTeam = GData.PlayerParams.m_PVP.AtkTeams.ToArray<FY.Network.Protocols.GameClient.GameServer.DB_HERO_DATA>(),
+            PVPAtkTeam = GData.PlayerParams.m_PVP.AtkTeams.ToArray<TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA>(),
             Rival = m_Rival
         
         }, this);
 
     }
 
-    void HeroClick(FY.Network.Protocols.GameClient.GameServer.DB_HERO_DATA HeroData, HeroSet Heroset)
+    void HeroClick(TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA HeroData, HeroSet Heroset)
     {
         Organize();
     }
@@ -345,7 +345,7 @@ public class PVPRecordControl : MonoBehaviour
         m_PVPDefControl.Open();
     }
 
-    void HeroPress(FY.Network.Protocols.GameClient.GameServer.DB_HERO_DATA Hero, HeroSet NowHero)
+    void HeroPress(TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA Hero, HeroSet NowHero)
     {
         m_NowScene = Scene.DETAIL;
         m_NowHeroDetail = NowHero;

@@ -9,11 +9,11 @@ public class PVPRecordSet : MonoBehaviour
     public UILabel m_PVPName;
     public UILabel m_PVPLevel;
 
-    private FY.Network.Protocols.GameClient.GameServer.DB_PVP_RECORD m_PVPRecord;
-    public delegate void Click(FY.Network.Protocols.GameClient.GameServer.DB_PVP_DATA PVP, FY.Network.Protocols.GameClient.GameServer.DB_HERO_DATA[] DefTeams);
+    private TELRELIN.Network.Protocols.GameClient.GameServer.DB_PVP_RECORD m_PVPRecord;
+    public delegate void Click(TELRELIN.Network.Protocols.GameClient.GameServer.DB_PVP_DATA PVP, TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA[] DefTeams);
     public Click m_ClickFunc;
 
-    public void SetData(FY.Network.Protocols.GameClient.GameServer.DB_PVP_RECORD Data)
+    public void SetData(TELRELIN.Network.Protocols.GameClient.GameServer.DB_PVP_RECORD Data)
     {
         if (Data == null)
         {
@@ -21,7 +21,7 @@ public class PVPRecordSet : MonoBehaviour
         }
         m_PVPRecord = Data;
 
-        FY.Network.Protocols.GameClient.GameServer.DB_PVP_DATA cplayer = m_PVPRecord.Rival;
+        TELRELIN.Network.Protocols.GameClient.GameServer.DB_PVP_DATA cplayer = m_PVPRecord.Rival;
 
         if (cplayer.DefTeams.Length > 0 )
         {
@@ -45,11 +45,11 @@ public class PVPRecordSet : MonoBehaviour
         {
             if (m_PVPRecord.IsAtkFail)
             {
-                m_PVPType.text = FY.GameData._GAMEDATA_<uint, FY.GameData._STRINGDATA_>.GetData(1424).pString; //失敗挑戰
+                m_PVPType.text = TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(1424).pString; //失敗挑戰
             }
             else
             {
-                m_PVPType.text = FY.GameData._GAMEDATA_<uint, FY.GameData._STRINGDATA_>.GetData(1423).pString; //勝利挑戰
+                m_PVPType.text = TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(1423).pString; //勝利挑戰
             }
             
         }
@@ -57,11 +57,11 @@ public class PVPRecordSet : MonoBehaviour
         {
             if (m_PVPRecord.IsAtkFail)
             {
-                m_PVPType.text = FY.GameData._GAMEDATA_<uint, FY.GameData._STRINGDATA_>.GetData(1421).pString; // 失敗敵人挑戰
+                m_PVPType.text = TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(1421).pString; // 失敗敵人挑戰
             }
             else
             {
-                m_PVPType.text = FY.GameData._GAMEDATA_<uint, FY.GameData._STRINGDATA_>.GetData(1422).pString; // 勝利敵人挑戰
+                m_PVPType.text = TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(1422).pString; // 勝利敵人挑戰
             }
         }
 
@@ -75,20 +75,20 @@ public class PVPRecordSet : MonoBehaviour
     {
         if(time>86400)
         {
-            return string.Format(FY.GameData._GAMEDATA_<uint, FY.GameData._STRINGDATA_>.GetData(5).pString, ((int)(time / 86400.0)).ToString());
+            return string.Format(TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(5).pString, ((int)(time / 86400.0)).ToString());
         }
         else if(time.CompareTo(3600) > 0)
         {
-            return string.Format(FY.GameData._GAMEDATA_<uint, FY.GameData._STRINGDATA_>.GetData(4).pString, ((int)(time / 3600.0)).ToString());
+            return string.Format(TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(4).pString, ((int)(time / 3600.0)).ToString());
         }
         else if(time.CompareTo(60) > 0)
         {
-            return string.Format(FY.GameData._GAMEDATA_<uint, FY.GameData._STRINGDATA_>.GetData(3).pString, ((int)(time / 60.0)).ToString());
+            return string.Format(TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(3).pString, ((int)(time / 60.0)).ToString());
 
         }
         else
         {
-            return string.Format(FY.GameData._GAMEDATA_<uint, FY.GameData._STRINGDATA_>.GetData(2).pString, ((int)time).ToString());
+            return string.Format(TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(2).pString, ((int)time).ToString());
         }
     }
     void Select()

@@ -5,13 +5,11 @@ using System.Collections.Generic;
 using System.Linq;
 using TELRELIN.GameData;
 using Oblefen.Tasks;
-using TELRELIN.Common.Language;
 using TELRELIN.Tasks;
 using TELRELIN.Tasks.Base;
 using TELRELIN.Network;
 using TELRELIN.NetworkTasks;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
-using LobbyServer = TELRELIN.Network.Protocols.GameClient.LobbyServer;
 
 public class HeroExploreControl  : MonoBehaviour {
 	
@@ -1141,7 +1139,7 @@ public class HeroExploreControl  : MonoBehaviour {
         }
         foreach(HeroSet HeroObj in m_Heros.Values)//檢查所有武角
         {
-            HeroObj.SetMark(m_SelectHeros.Count);
+            HeroObj.SetMark(m_SelectHeros.Count, MAX_EXPLORE_NUMBER);
         }
         CalData();//計算already/maxexplore
         SetEnterSprite();//設定確認鈕貼圖
@@ -1320,7 +1318,7 @@ public class HeroExploreControl  : MonoBehaviour {
         foreach(HeroSet HeroObj in m_Heros.Values)//檢查所有武角
         {
             HeroObj.SetSelect(false,0);//取消選取
-            HeroObj.SetMark(m_SelectHeros.Count);//設定資料
+            HeroObj.SetMark(m_SelectHeros.Count, MAX_EXPLORE_NUMBER);//設定資料
         }
         CalData();//計算武將數量
         SetEnterSprite();//設定確定鈕

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using THSGUIEx.DBModel;
 using TELRELIN.GameData;
-using TELRELIN.GameData.GameModel;
 using TELRELIN.Network.Protocols.GameClient;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
 
@@ -98,7 +96,7 @@ public class CommonAskWnd : MonoBehaviour
 	/// <param name="ok"> OK按钮的功能委托 </ param>
 	/// <param name="cancel"> Cancel按钮的功能委托 </ param>
 	/// <returns> 创建好的Ask UI </ returns>
-	public static CommonAskWnd CreateCommonAskWnd(string title, string content, Func ok, Func cancel)
+	public static CommonAskWnd CreateCommonAskWnd(string title, string content, Func ok = null, Func cancel = null)
 	{
 		GameObject askPrefab = GData.dataLoadManager.LoadObject("THSGUIEx/Common/CommonAskWnd");
 		if (askPrefab == null)

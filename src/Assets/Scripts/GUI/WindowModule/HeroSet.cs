@@ -3,7 +3,7 @@ using UnityEngine;
 using System.Collections;
 
 using TELRELIN;
-using TELRELIN.CommonConstValue;
+using GameData = TELRELIN.GameData;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
 
 public class HeroSet : MonoBehaviour

@@ -3,9 +3,7 @@ using TELRELIN.Network;
 using TELRELIN.GameData;
 using TELRELIN.NetworkTasks;
 using TELRELIN.Network.Protocols;
-using TELRELIN.Network.Protocols.GameClient.BattleMessageArgs;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
-using TELRELIN.Network.Protocols.LobbyClient.GameServer;
 
 public class MailEditWnd : UIBase<MailEditWnd>
 {

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using TELRELIN;
+using GameData = TELRELIN.GameData;
 using TELRELIN.Network;
 using TELRELIN.NetworkTasks;
 using UnityEngine;

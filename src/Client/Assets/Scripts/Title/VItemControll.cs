@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using FY.GameData;
 using System.Collections.Generic;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 using TELRELIN.NetworkTasks;
 
 public class VItemControll : MonoBehaviour {

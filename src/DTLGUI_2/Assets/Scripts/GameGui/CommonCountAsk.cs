@@ -1,5 +1,5 @@
 using UnityEngine;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 
 public class CommonCountAsk : MonoBehaviour
 {

@@ -29,7 +29,7 @@ public class NowLoading : MonoBehaviour
 
   public bool m_ShowBlock = true;
 
-  public static NowLoading CreateNowLoading(float maxtime, MonoBehaviour target)
+  public static NowLoading CreateNowLoading(float maxtime, MonoBehaviour target = null)
   {
     if (g_Instance == null)
     {
@@ -42,25 +42,25 @@ public class NowLoading : MonoBehaviour
 
     g_Instance.m_Target = target;
 
-    FY.GameData._STRINGDATA_ data = null;
+    TELRELIN.GameData._STRINGDATA_ data = null;
     if ( GData.g_ServerType == GData.SERVERTYPE.LOCAL ||
         GData.g_ServerType == GData.SERVERTYPE.FY ||
         GData.g_ServerType == GData.SERVERTYPE.TW_TEST ||
         GData.g_ServerType == GData.SERVERTYPE.TW)
     {
-        data = FY.GameData._GAMEDATA_<uint, FY.GameData._STRINGDATA_>.GetData(686);
+        data = TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(686);
     }
     else if (GData.g_ServerType == GData.SERVERTYPE.CN_TEST || 
             GData.g_ServerType == GData.SERVERTYPE.CN_BILI ||
             GData.g_ServerType == GData.SERVERTYPE.CN_UO ||
             GData.g_ServerType == GData.SERVERTYPE.CN_IOS)
     {
-        data = FY.GameData._GAMEDATA_<uint, FY.GameData._STRINGDATA_>.GetData(687);
+        data = TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(687);
     }
     else if (GData.g_ServerType == GData.SERVERTYPE.JP_TEST ||
             GData.g_ServerType == GData.SERVERTYPE.JP)
     {
-        data = FY.GameData._GAMEDATA_<uint, FY.GameData._STRINGDATA_>.GetData(688);
+        data = TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(688);
     }
 
     if (data != null)
@@ -106,7 +106,7 @@ public class NowLoading : MonoBehaviour
 
     m_Block.SetActive( m_ShowBlock );
 
-    uint himeNowRead = (uint)FY.Utility.GetRandomInt(4);
+    uint himeNowRead = (uint)TELRELIN.Utility.GetRandomInt(4);
     if ( himeNowRead == 3 )
         himeNowRead++;
     himeNowRead += 1000;

@@ -1,6 +1,6 @@
 using UnityEngine;
-using FY.Network.Protocols.GameClient;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 using Protocols = FY.Network.Protocols;
 using FY.GameData;
 

@@ -168,7 +168,7 @@ public class PVPWndControl : MonoBehaviour
 
         // 设置挑战次数.
         int nBattleTimes = 0;                                               // 可攻打次数.
-        int nCompleteTimes = FY.GameData._PRICEDATA_.GetPVPTimes();    // 最大挑战次数.
+        int nCompleteTimes = TELRELIN.GameData._PRICEDATA_.GetPVPTimes();    // 最大挑战次数.
         DateTime UpdateTime = new DateTime(GData.PlayerParams.m_PVP.UpdateTime);
         if (GData.ServerTime.Date != UpdateTime.Date)
         {
@@ -238,7 +238,7 @@ public class PVPWndControl : MonoBehaviour
         }
         m_MenuLock = true;
 
-        FY.Network.Protocols.GameClient.GameServer.C2M_GetRivals pPacket = new FY.Network.Protocols.GameClient.GameServer.C2M_GetRivals();
+        TELRELIN.Network.Protocols.GameClient.GameServer.C2M_GetRivals pPacket = new TELRELIN.Network.Protocols.GameClient.GameServer.C2M_GetRivals();
         TELRELIN.NetworkTasks.NetworkTask.PostPacket(pPacket, this);
 
     }
@@ -261,7 +261,7 @@ public class PVPWndControl : MonoBehaviour
         }
         m_MenuLock = true;
 
-        FY.Network.Protocols.GameClient.GameServer.C2M_PVPRecord pPacket = new FY.Network.Protocols.GameClient.GameServer.C2M_PVPRecord();
+        TELRELIN.Network.Protocols.GameClient.GameServer.C2M_PVPRecord pPacket = new TELRELIN.Network.Protocols.GameClient.GameServer.C2M_PVPRecord();
         TELRELIN.NetworkTasks.NetworkTask.PostPacket(pPacket, this);
 
     }

@@ -174,7 +174,7 @@ public class IabActivityControll
         
     }
 
-    public void ClickAward(FY.Network.Protocols.GameClient.GameServer.DB_ACTIVITYAWARD_DATA data)
+    public void ClickAward(TELRELIN.Network.Protocols.GameClient.GameServer.DB_ACTIVITYAWARD_DATA data)
     {
         if (!data.bLock)
         {
@@ -237,7 +237,7 @@ public class IabActivityControll
                     break;
             }
 
-            FY.Network.Protocols.GameClient.GameServer.C2M_SaveAward Protocol = new FY.Network.Protocols.GameClient.GameServer.C2M_SaveAward();
+            TELRELIN.Network.Protocols.GameClient.GameServer.C2M_SaveAward Protocol = new TELRELIN.Network.Protocols.GameClient.GameServer.C2M_SaveAward();
             Protocol.uAwardID = data.UniqID;
             Protocol.cType = 1;
             TELRELIN.NetworkTasks.NetworkTask.PostPacket(Protocol, this);
@@ -251,7 +251,7 @@ public class IabActivityControll
         return;
     }
 
-    public void BuyPoint(FY.Network.Protocols.GameClient.GameServer.DB_ACTIVITYAWARD_DATA data)
+    public void BuyPoint(TELRELIN.Network.Protocols.GameClient.GameServer.DB_ACTIVITYAWARD_DATA data)
     {
         int nTypeSum = 0;
         int nBuyPoint = 0;
@@ -329,18 +329,18 @@ public class IabActivityControll
     void OnBuyPointCN(_IABDATA_ iabdata) {
         NowLoading.CreateNowLoading(float.MaxValue, null);
 
-        var checkNetData = new global::FY.Network.Protocols.GameClient.GameServer.C2M_CheckIfPurchaseFinishedForCN();
+        var checkNetData = new global::TELRELIN.Network.Protocols.GameClient.GameServer.C2M_CheckIfPurchaseFinishedForCN();
         checkNetData.lLoginID = GData.PlayerParams.m_lLoginID;
         checkNetData.tradeNo = string.Empty;
         TELRELIN.NetworkTasks.NetworkTask.PostPacket(checkNetData, this);
 
-        var lBigTime = FY.Utility.BigTime();
+        var lBigTime = TELRELIN.Utility.BigTime();
 
         BSGameSdk.pay(GData.g_bsgameUserID, GData.g_bsgameUserName, GData.PlayerParams.m_pName, "0",
             iabdata.nPrice * 10, iabdata.nPoint, lBigTime.ToString(), iabdata.pSku, iabdata.pName, TitleControll.m_ConnectionData.id.ToString());
     }
     
-    public void setInfoLabel( FY.Network.Protocols.GameClient.GameServer.DB_ACTIVITYAWARD_DATA data)
+    public void setInfoLabel( TELRELIN.Network.Protocols.GameClient.GameServer.DB_ACTIVITYAWARD_DATA data)
     {
         if (data == null)
         {
@@ -472,12 +472,12 @@ public class IabActivityControll
     {
         m_MenuLock = false;
 
-        FY.Network.Protocols.GameClient.GameServer.C2M_EnergyResume Protocol = new FY.Network.Protocols.GameClient.GameServer.C2M_EnergyResume();
+        TELRELIN.Network.Protocols.GameClient.GameServer.C2M_EnergyResume Protocol = new TELRELIN.Network.Protocols.GameClient.GameServer.C2M_EnergyResume();
         TELRELIN.NetworkTasks.NetworkTask.PostPacket(Protocol, this);
         return true;
     }
 
-    public void RequesetMateResponse(FY.Network.Protocols.GameClient.GameServer.M2C_RequestMate Protocol)
+    public void RequesetMateResponse(TELRELIN.Network.Protocols.GameClient.GameServer.M2C_RequestMate Protocol)
     {
         m_MenuLock = false;
         GData.PlayerParams.SetStanger(Protocol);
@@ -588,7 +588,7 @@ public class IabActivityControll
         Back();
     }
 
-    public void SaveAwardRespose(FY.Network.Protocols.GameClient.GameServer.M2C_SaveAward Protocol)
+    public void SaveAwardRespose(TELRELIN.Network.Protocols.GameClient.GameServer.M2C_SaveAward Protocol)
     {
         Reload();
 
@@ -672,7 +672,7 @@ public class IabActivityControll
 
             if (!GData.PlayerParams.m_HeroBookList.ContainsKey(cell.heroID))
             {
-                GData.PlayerParams.m_HeroBookList.Add(cell.heroID, FY.Network.Protocols.GameClient.GameServer.DB_HEROBOOK_DATA.CreateHeroBook(cell.heroID));
+                GData.PlayerParams.m_HeroBookList.Add(cell.heroID, TELRELIN.Network.Protocols.GameClient.GameServer.DB_HEROBOOK_DATA.CreateHeroBook(cell.heroID));
                 List<_VESTIGESDATA_> VestigesList = GData.PlayerParams.GetBook();
             }
         }

@@ -2,7 +2,7 @@ using UnityEngine;
 using FY.GameData;
 using System;
 using System.Collections.Generic;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 
 public class ExploreSet : MonoBehaviour
 {

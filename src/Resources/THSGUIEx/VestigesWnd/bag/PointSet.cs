@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using FY.GameData;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 
 public class PointSet : MonoBehaviour
 {

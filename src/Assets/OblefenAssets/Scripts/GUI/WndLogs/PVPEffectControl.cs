@@ -1,18 +1,15 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Oblefen.Communications;
-using Oblefen.Utils;
 using Oblefen.Tasks;
 
 using FY;
 
 using TELRELIN.Tasks;
 using TELRELIN.Tasks.Base;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 using FY.GameData;
 using TELRELIN.NetworkTasks;
-using FY.Framework.UI;
 
 public class PVPAwardControl : MonoBehaviour
 {

@@ -268,7 +268,7 @@ namespace TELRELIN.Tasks
                         return node.Value.HandleMessage( msg );
                     }
                 }
-                else if( msg.TargetTaskType == TaskType.Void || msg.TargetTaskType == node.Value.TaskType )
+                else if( msg.TargetTaskType == TaskType.Broadcast || msg.TargetTaskType == node.Value.TaskType )
                 {
                     projectedReturn = node.Value.HandleMessage ( msg ); 
                 }

@@ -139,7 +139,7 @@ public class GuildEditControll : MonoBehaviour
         }
         if (m_DismissBtn != null)
         {
-            if (UIBase<GuildControll>.Self.MemberType == PB.emGuildMemberType.LEADER)
+            if (UIBase<GuildControll>.Self.MemberType == (byte)EnumGuildUserRole.gurLeader)
             {
                 UIEventListener.Get(m_DismissBtn).onClick = DismissGuild;
             }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
 using FY.GameData;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 using UnityEngine;
 
 /// <summary>
@@ -94,7 +94,7 @@ public class MonthLoginControl : MonoBehaviour
 	/// <summary>
 	/// 月カード獲得情報
 	/// </summary>
-	private FY.Network.Protocols.GameClient.GameServer.DB_AWARD_RECORD m_AwardRecord;
+	private TELRELIN.Network.Protocols.GameClient.GameServer.DB_AWARD_RECORD m_AwardRecord;
 
 	/// <summary>
 	/// 現在の月カードスタンプ押印
@@ -178,7 +178,7 @@ public class MonthLoginControl : MonoBehaviour
 	/// ウィンドウを開く
 	/// </summary>
 	/// <param name="AwardRecord">月カード獲得情報</param>
-	public void Open(FY.Network.Protocols.GameClient.GameServer.DB_AWARD_RECORD AwardRecord)
+	public void Open(TELRELIN.Network.Protocols.GameClient.GameServer.DB_AWARD_RECORD AwardRecord)
 	{
 		m_AwardRecord = AwardRecord;
 		

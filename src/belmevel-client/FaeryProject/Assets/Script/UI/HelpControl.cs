@@ -3,14 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using LC.Controller;
-using WhiteCat.EXD;
-using WhiteCat.EXD.Main;
-using WhiteCat.EXD.FileStruct;
-using WhiteCat.EXD.FileSchema;
-using WhiteCat.Form;
-using WhiteCat.Json.Emit;
-using WhiteCat.Json.Form;
 using FY.GameData;
 
 public class HelpControl : MonoBehaviour
@@ -136,7 +128,7 @@ public class HelpControl : MonoBehaviour
 		string bigTitle = string.Empty;
 		string smallTitle = string.Empty;
 		
-		foreach (var v in FY.GameData._GAMEDATA_<uint, _STRINGDATA_>.RangeData(801, 1000))
+		foreach (var v in TELRELIN.GameData._GAMEDATA_<uint, _STRINGDATA_>.RangeData(801, 1000))
 		{
 			if (v.id %2 != 0)
 			{

@@ -1,12 +1,4 @@
 using UnityEngine;
-using LC.Controller;
-using WhiteCat.EXD;
-using WhiteCat.EXD.Main;
-using WhiteCat.EXD.FileStruct;
-using WhiteCat.EXD.FileSchema;
-using WhiteCat.Form;
-using WhiteCat.Json.Emit;
-using WhiteCat.Json.Form;
 
 public class HelpSet : MonoBehaviour
 {

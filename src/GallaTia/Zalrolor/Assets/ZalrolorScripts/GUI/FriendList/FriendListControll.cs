@@ -4,10 +4,9 @@ using System.Security.Cryptography;
 using System.Collections;
 using System.Collections.Generic;
 using FY.GameData;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 using TELRELIN.Tasks.Base;
 using TELRELIN.NetworkTasks;
-using FY.WaitTimes;
 public class FriendListControll : MonoBehaviour
 {
     #region 场景物件

@@ -1,6 +1,6 @@
 using UnityEngine;
 using FY.GameData;
-using FY.Network.Protocols.GameClient.GameServer;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
 public class FriendMessageControll : MonoBehaviour 
 {
     #region 好友资料介面物件
