@@ -8,7 +8,7 @@ using System.Linq;
 using UnityEngine;
 namespace TELRELIN.Data
 {
-public class PlayerParams
+public partial class PlayerParams
 	{
 		public uint m_uFlag;
 		public string m_pMessage = string.Empty;

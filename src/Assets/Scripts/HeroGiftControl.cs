@@ -8,7 +8,7 @@ using GPGameServer = TELRELIN.Network.Protocols.GameClient.GameServer;
 using GameData = TELRELIN.GameData;
 using NetTask = TELRELIN.NetworkTasks.NetworkTask;
 
-public class HeroGiftControl : MonoBehaviour
+public partial class HeroGiftControl : MonoBehaviour
 {
     public enum Scene : int
     {

@@ -12,7 +12,7 @@ using TELRELIN.Tasks.Base;
 using System.Linq;
 using Object = UnityEngine.Object;
 
-public class TutorialWnd : MonoBehaviour 
+public partial class TutorialWnd : MonoBehaviour 
 {
 	public UISprite m_CachedBackground;
 	public UISprite m_CachedMark;
@@ -1058,7 +1058,7 @@ public class TutorialWnd : MonoBehaviour
 		GData.PlayerParams.m_Team[M2C_Team.IndexOf(0, 4)] = 0;
 
 		MainScreenControll.g_Instance.m_HeroWndControl.m_HeroOrganizeControl.SelectHeroRespons();
-		while (MainScreenControll.g_Instance.m_HeroWndControl.m_HeroOrganizeControl.m_NowScene != HeroOrganizeControl.Scene.ORGANIZE_RIGHT)
+		while (MainScreenControll.g_Instance.m_HeroWndControl.m_HeroOrganizeControl.m_NowScene != HeroOrganizeControl.Scene.MAINMENU)
 		{
 			yield return null;
 		}
@@ -1125,7 +1125,7 @@ public class TutorialWnd : MonoBehaviour
 		ClearGarbages();
 		
 		MainScreenControll.g_Instance.m_HeroWndControl.m_HeroOrganizeControl.SelectHeroRespons();
-		while (MainScreenControll.g_Instance.m_HeroWndControl.m_HeroOrganizeControl.m_NowScene != HeroOrganizeControl.Scene.ORGANIZE_RIGHT)
+		while (MainScreenControll.g_Instance.m_HeroWndControl.m_HeroOrganizeControl.m_NowScene != HeroOrganizeControl.Scene.MAINMENU)
 		{
 			yield return null;
 		}
@@ -1425,7 +1425,7 @@ public class TutorialWnd : MonoBehaviour
 		ResetCollider();
 		ClearGarbages();
 		(param as TutorialMsg).gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-		while (MainScreenControll.g_Instance.m_HeroWndControl.m_HeroCombineControl == null || MainScreenControll.g_Instance.m_HeroWndControl.m_HeroCombineControl.m_NowScene != HeroCombineControl.Scene.LIST)
+		while (MainScreenControll.g_Instance.m_HeroWndControl.m_HeroCombineControl == null || MainScreenControll.g_Instance.m_HeroWndControl.m_HeroCombineControl.m_NowScene != HeroCombineControl.Scene.MAINHERO)
 		{
 			yield return null;
 		}
@@ -1453,7 +1453,7 @@ public class TutorialWnd : MonoBehaviour
 		ResetCollider();
 		ClearGarbages();
 		(param as TutorialMsg).gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-		while (MainScreenControll.g_Instance.m_HeroWndControl.m_HeroCombineControl == null || MainScreenControll.g_Instance.m_HeroWndControl.m_HeroCombineControl.m_NowScene != HeroCombineControl.Scene.LIST)
+		while (MainScreenControll.g_Instance.m_HeroWndControl.m_HeroCombineControl == null || MainScreenControll.g_Instance.m_HeroWndControl.m_HeroCombineControl.m_NowScene != HeroCombineControl.Scene.MAINHERO)
 		{
 			yield return null;
 		}
@@ -1724,7 +1724,7 @@ public class TutorialWnd : MonoBehaviour
 		ClearGarbages();
 		
 		MainScreenControll.g_Instance.m_VestigesWndControll.m_VestigesMapControll.m_PVPWndControl.m_PVPDefControl.SelectHeroRespons();
-		while (MainScreenControll.g_Instance.m_VestigesWndControll.m_VestigesMapControll.m_PVPWndControl.m_PVPDefControl.m_NowScene != PVPDefControl.Scene.ORGANIZE)
+		while (MainScreenControll.g_Instance.m_VestigesWndControll.m_VestigesMapControll.m_PVPWndControl.m_PVPDefControl.m_NowScene != PVPDefControl.Scene.MAINMENU)
 		{
 			yield return null;
 		}
@@ -1759,7 +1759,7 @@ public class TutorialWnd : MonoBehaviour
 		ClearGarbages();
 		
 		MainScreenControll.g_Instance.m_VestigesWndControll.m_VestigesMapControll.m_PVPWndControl.m_PVPRivalControl.m_PVPDefControl.SelectHeroRespons();
-		while (MainScreenControll.g_Instance.m_VestigesWndControll.m_VestigesMapControll.m_PVPWndControl.m_PVPRivalControl.m_PVPDefControl.m_NowScene != PVPDefControl.Scene.ORGANIZE)
+		while (MainScreenControll.g_Instance.m_VestigesWndControll.m_VestigesMapControll.m_PVPWndControl.m_PVPRivalControl.m_PVPDefControl.m_NowScene != PVPDefControl.Scene.MAINMENU)
 		{
 			yield return null;
 		}

@@ -9,7 +9,7 @@ using TELRELIN.NetworkTasks;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
 
 
-public class MainScreenControll : MonoBehaviour
+public partial class MainScreenControll : MonoBehaviour
 {
     public enum Wnd
     {
@@ -399,7 +399,7 @@ public class MainScreenControll : MonoBehaviour
 
     public void VestigesOnClick()
     {
-        if (m_NowWnd == Wnd.VESTIGES && m_VestigesWndControll != null && m_VestigesWndControll.m_NowScene == VestigesWndControll.Scene.VESTIGES) return;
+        if (m_NowWnd == Wnd.VESTIGES && m_VestigesWndControll != null && m_VestigesWndControll.m_NowScene == VestigesWndControll.Scene.MAIN) return;
         CallLeave("VestigesWnd");
 
         CheckTime();
@@ -407,7 +407,7 @@ public class MainScreenControll : MonoBehaviour
 
     public void HeroOnClick()
     {
-        if (m_NowWnd == Wnd.HERO && m_HeroWndControl != null && m_HeroWndControl.m_NowScene == HeroWndControl.Scene.MAIN) return;
+        if (m_NowWnd == Wnd.HERO && m_HeroWndControl != null && m_HeroWndControl.m_NowScene == HeroWndControl.Scene.MAINMENU) return;
 
         CallLeave("HeroWnd");
 
@@ -415,7 +415,7 @@ public class MainScreenControll : MonoBehaviour
     }
     public void ShopOnClick()
     {
-        if (m_NowWnd == Wnd.SHOP && m_ShopWndControll != null && m_ShopWndControll.m_NowSence == ShopWndControll.Scene.MAIN) return;
+        if (m_NowWnd == Wnd.SHOP && m_ShopWndControll != null && m_ShopWndControll.m_NowSence == ShopWndControll.Scene.MAINMENU) return;
         CallLeave("ShopWnd");
 
         CheckTime();
@@ -423,7 +423,7 @@ public class MainScreenControll : MonoBehaviour
 
     public void DrawOnClick()
     {
-        if (m_NowWnd != Wnd.DRAW || (m_DrawWndControl != null && m_DrawWndControl.m_NowScene != DrawWndControl.Scene.SCENE_DRAW))
+        if (m_NowWnd != Wnd.DRAW || (m_DrawWndControl != null && m_DrawWndControl.m_NowScene != DrawWndControl.Scene.MAIN))
         {
             CallLeave("DrawWnd");
 

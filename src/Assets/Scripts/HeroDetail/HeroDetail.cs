@@ -6,7 +6,7 @@ using TELRELIN.GameData;
 using TELRELIN.NetworkTasks;
 using TELRELIN;
 
-public class HeroDetail : UIBase<HeroDetail> {
+public partial class HeroDetail : UIBase<HeroDetail> {
 
     public enum Scene
     {

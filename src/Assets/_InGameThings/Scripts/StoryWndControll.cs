@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public class StoryWndControll : MonoBehaviour
+public partial class StoryWndControll : MonoBehaviour
 {
     public enum Scene
 	{

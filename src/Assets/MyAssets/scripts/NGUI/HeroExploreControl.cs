@@ -726,12 +726,12 @@ public class HeroExploreControl  : MonoBehaviour {
         if( _EXPLOREDATA_.g_Reputation.nProbs[l_AwardCount] != 0)
         {    
             m_AWardDetailCommont.text = string.Format( _GAMEDATA_<uint, _STRINGDATA_>.GetData( (uint)eTextCode.PublicReputation_N ).pString ,  _EXPLOREDATA_.g_Reputation.nProbs[l_AwardCount]);
-            m_AwardDetailSet.SetTipData("reputation",(uint)_EXPLOREDATA_.g_Reputation.nProbs[l_AwardCount]);
+            m_AwardDetailSet.SetTipData("reputation",(uint)_EXPLOREDATA_.g_Reputation.nProbs[l_AwardCount], null);
         }
         else if(_EXPLOREDATA_.g_Money.nProbs[l_AwardCount] != 0)
         {
             m_AWardDetailCommont.text = string.Format( _GAMEDATA_<uint, _STRINGDATA_>.GetData( (uint)eTextCode.Coins_N ).pString ,  _EXPLOREDATA_.g_Money.nProbs[l_AwardCount]);
-            m_AwardDetailSet.SetTipData("money" ,(uint)_EXPLOREDATA_.g_Money.nProbs[l_AwardCount]);
+            m_AwardDetailSet.SetTipData("money" ,(uint)_EXPLOREDATA_.g_Money.nProbs[l_AwardCount], null);
         }
         else if(_EXPLOREDATA_.g_Item.nProbs[l_AwardCount] != 0)
         {
@@ -739,7 +739,7 @@ public class HeroExploreControl  : MonoBehaviour {
             if(p_ItemData!=null)
             {
                 m_AWardDetailCommont.text = p_ItemData.pName;
-                m_AwardDetailSet.SetTipData("item" ,(uint)_EXPLOREDATA_.g_Item.nProbs[l_AwardCount]);
+                m_AwardDetailSet.SetTipData("item" ,(uint)_EXPLOREDATA_.g_Item.nProbs[l_AwardCount], null);
             }
         }
         else if(_EXPLOREDATA_.g_Hero.nProbs[l_AwardCount] != 0)

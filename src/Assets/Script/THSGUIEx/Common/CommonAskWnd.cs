@@ -121,7 +121,7 @@ public class CommonAskWnd : MonoBehaviour
 	/// <param name="ok"> OK按钮的功能委托 </ param>
 	/// <param name="cancel"> Cancel按钮的功能委托 </ param>
 	/// <returns> 创建好的Ask UI </ returns>
-	public static CommonAskWnd CreateCommonYesNoWnd(string title, string content, Func ok, Func cancel)
+	public static CommonAskWnd CreateCommonYesNoWnd(string title, string content, Func ok, Func cancel = null)
 	{
 		GameObject askPrefab = GData.dataLoadManager.LoadObject("THSGUIEx/Common/CommonYesNoWnd");
 		if (askPrefab == null)

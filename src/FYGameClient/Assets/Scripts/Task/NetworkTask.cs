@@ -366,12 +366,12 @@ namespace TELRELIN.NetworkTasks
 			return null;
 		}
 		
-		public static object PostPacket(ProtocolBase protocolBase)
+		public static NetworkTask PostPacket(ProtocolBase protocolBase)
 		{
 			return PostPacket(protocolBase, null);
 		}
 		
-		public static object PostPacket(ProtocolBase protocolBase, MonoBehaviour target)
+		public static NetworkTask PostPacket(ProtocolBase protocolBase, MonoBehaviour target)
 		{
 			object ret = GData.PostMessage(TaskType.NetworkTask, (int)MessageID.MessageHandle_SendPacket, protocolBase);
 			if (target != null)
@@ -381,7 +381,7 @@ namespace TELRELIN.NetworkTasks
 					NowLoading.g_Instance.m_Target = target;
                 }
 			}
-			return ret;
+			return ret as NetworkTask;
 		}
 
 		//! プロトコル受信時のハンドラ

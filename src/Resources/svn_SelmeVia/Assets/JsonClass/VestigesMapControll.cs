@@ -417,7 +417,7 @@ public class VestigesMapControll : MonoBehaviour
                             {
                                 m_StoryWndControll.m_DataEnd = true;
                                 m_StoryWndControll._NaginaThanksButton.gameObject.SetActive(true);
-                                m_StoryWndControll._NaginaThanksButton.active = true;
+                                m_StoryWndControll._NaginaThanksButton.gameObject.active = true;
                                 m_StoryWndControll._NaginaThanksButton.isEnabled = true;
                             }
                             

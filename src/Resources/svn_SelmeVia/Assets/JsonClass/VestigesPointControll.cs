@@ -13,17 +13,26 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
         MAIN = 0,
         TIP,
         SELECT_MATE,
+        WORLDBOSS_RANK,
+        WORLDBOSS_AWARD,
     }
 
     public GameObject m_PointTitle;
     public GameObject m_PointMenu;
     public UIGrid m_PointGrid;
     public UILabel m_PointLabel;
+    public GameObject m_WorldBossAward;                         // Boss奖励 (button: WorldBossAwardOpen)
 
     [HideInInspector]
     public VestigesMapControll m_VestigesMapControll;
     [HideInInspector]
     public MateSelectControl m_MateSelectControl;
+    [HideInInspector]
+    public WorldBossSet m_WorldBossSet;                         // 世界BOSS主界面
+    [HideInInspector]
+    public WorldBossRankControl m_WorldBossRankControl;         // 世界BOSS排行榜
+    [HideInInspector]
+    public WorldBossAwardControl m_WorldBossAwardControl;       // 世界BOSS奖励展示
 
     public Scene m_NowScene = Scene.MAIN;
 
@@ -34,6 +43,7 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
     private uint m_MapID;
     private uint m_PointID;
     private List<PointSet> m_Points = new List<PointSet>();
+    private bool m_WorldBossRankIsLast;                         // the ranking asked for is the last (ended) world boss's
 
     public static VestigesPointControll Create(Transform parentTransform)
     {
@@ -71,6 +81,7 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
         m_PointTitle.SetActive(true);
         m_PointMenu.SetActive(true);
         RefreshClear();
+        WorldBossOpen();
     }
 
     // 関卡一覧を作り直す (このマップの関卡のうち、進度まで)
@@ -107,10 +118,33 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
         _POINTDATA_ point = _GAMEDATA_<uint, _POINTDATA_>.GetData(PointID);
         if (point == null)
             return;
+        // 体力不足: offer to refill it with points when they suffice, else just say so
+        if (point.nAp < GData.PlayerParams.GetEnergyLimit() && point.nAp > GData.PlayerParams.GetEnergy() && GData.PlayerParams.GetPoint() + GData.PlayerParams.GetFreePoint() >= _PRICEDATA_.GetEnergyResume(GData.PlayerParams.m_uBuyEnergyTimes))
+        {
+            m_NowScene = Scene.TIP;
+            string Tip = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(334).pString, _PRICEDATA_.GetEnergyResume(GData.PlayerParams.m_uBuyEnergyTimes), GData.PlayerParams.GetEnergyResumeTimesLimit());
+            CommonAskWnd.CreateCommonYesNoWnd(_GAMEDATA_<uint, _STRINGDATA_>.GetData(1011).pString, Tip, EnergyResume, OnTipClose);
+            return;
+        }
         if (point.nAp > GData.PlayerParams.GetEnergy())
         {
             m_NowScene = Scene.TIP;
             CommonAskWnd.CreateCommonAskWnd(_GAMEDATA_<uint, _STRINGDATA_>.GetData(1011).pString, _GAMEDATA_<uint, _STRINGDATA_>.GetData(141).pString, OnTipClose, OnTipClose);
+            return;
+        }
+        // 背包已满: the battle's drops would not fit
+        if (GData.PlayerParams.IsHeroFull())
+        {
+            m_NowScene = Scene.TIP;
+            string Tip = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(2507).pString, (GData.PlayerParams.m_Heros.Count - GData.PlayerParams.GetALLHeroLimit()).ToString());
+            CommonAskWnd.CreateCommonAskWnd(_GAMEDATA_<uint, _STRINGDATA_>.GetData(1011).pString, Tip, OnTipClose, OnTipClose);
+            return;
+        }
+        if (GData.PlayerParams.IsItemFull())
+        {
+            m_NowScene = Scene.TIP;
+            string Tip = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(2508).pString, (GData.PlayerParams.GetItemList().Count - GData.PlayerParams.GetALLItemLimit()).ToString());
+            CommonAskWnd.CreateCommonAskWnd(_GAMEDATA_<uint, _STRINGDATA_>.GetData(1011).pString, Tip, OnTipClose, OnTipClose);
             return;
         }
         m_PointID = PointID;
@@ -120,6 +154,14 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
     bool OnTipClose()
     {
         m_NowScene = Scene.MAIN;
+        return true;
+    }
+
+    // 体力兑换请求 (answered by M2C_UpdatePoint / the player's energy)
+    bool EnergyResume()
+    {
+        m_NowScene = Scene.MAIN;
+        TELRELIN.NetworkTasks.NetworkTask.PostPacket(new C2M_EnergyResume(), this);
         return true;
     }
 
@@ -133,6 +175,12 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
             case Scene.SELECT_MATE:
                 m_MateSelectControl.ChangeScene(NextWnd);
                 break;
+            case Scene.WORLDBOSS_RANK:
+                m_WorldBossRankControl.ChangeScene(NextWnd);
+                break;
+            case Scene.WORLDBOSS_AWARD:
+                m_WorldBossAwardControl.ChangeScene(NextWnd);
+                break;
         }
     }
 
@@ -145,6 +193,12 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
                 break;
             case Scene.SELECT_MATE:
                 m_MateSelectControl.TouchBack();
+                break;
+            case Scene.WORLDBOSS_RANK:
+                m_WorldBossRankControl.TouchBack();
+                break;
+            case Scene.WORLDBOSS_AWARD:
+                m_WorldBossAwardControl.TouchBack();
                 break;
         }
     }
@@ -228,5 +282,89 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
     public void UpdateDataResponse()
     {
         RefreshClear();
+    }
+
+    // 世界BOSS: on the world boss map (activity map 4000) the boss panel and its award button show
+    void WorldBossOpen()
+    {
+        bool IsWorldBossMap = m_Type == 1001 && m_MapID == 4000;
+        if (m_WorldBossAward != null)
+            m_WorldBossAward.SetActive(IsWorldBossMap && GData.PlayerParams.GetWorldBoss() != null);
+        if (!IsWorldBossMap)
+        {
+            if (m_WorldBossSet != null)
+                m_WorldBossSet.gameObject.SetActive(false);
+            return;
+        }
+        if (m_WorldBossSet == null)
+        {
+            m_WorldBossSet = NGUITools.AddChild(m_PointMenu, Resources.Load("THSGUIEx/VestigesWnd/WorldBoss") as GameObject).GetComponent<WorldBossSet>();
+            m_WorldBossSet.m_UpdateFunc = WorldBossUpdate;
+            m_WorldBossSet.m_AttackFunc = WorldBossAttack;
+            m_WorldBossSet.m_RankFunc = WorldBossRankOpen;
+        }
+        m_WorldBossSet.gameObject.SetActive(true);
+        m_WorldBossSet.SetData();
+    }
+
+    void WorldBossUpdate()
+    {
+        m_WorldBossSet.SetData();
+    }
+
+    // 挑战世界BOSS: its point, through the mate selection like any point
+    void WorldBossAttack(DB_ACTIVITY_DATA WorldBoss)
+    {
+        if (WorldBoss == null)
+            return;
+        SelectPoint(WorldBoss.target);
+    }
+
+    // 排行榜: asks for the ranking, opened by WorldBossRank when it comes
+    void WorldBossRankOpen(DB_ACTIVITY_DATA WorldBoss)
+    {
+        if (m_NowScene != Scene.MAIN)
+            return;
+        m_WorldBossRankIsLast = WorldBoss == null;
+        TELRELIN.NetworkTasks.NetworkTask.PostPacket(new C2M_GetWorldBossRank());
+    }
+
+    public void WorldBossRank()
+    {
+        if (m_NowScene != Scene.MAIN)
+            return;
+        m_NowScene = Scene.WORLDBOSS_RANK;
+        m_PointTitle.SetActive(false);
+        m_PointMenu.SetActive(false);
+        if (m_WorldBossRankControl == null)
+        {
+            m_WorldBossRankControl = (Instantiate(Resources.Load("THSGUIEx/VestigesWnd/VES_WORLDBOSS_RANK")) as GameObject).GetComponent<WorldBossRankControl>();
+            m_WorldBossRankControl.transform.parent = transform.parent;
+            m_WorldBossRankControl.m_VestigesPointControll = this;
+        }
+        m_WorldBossRankControl.Open(m_WorldBossRankIsLast);
+    }
+
+    // 奖励一览 (m_WorldBossAward pressed)
+    public void WorldBossAwardOpen()
+    {
+        if (m_NowScene != Scene.MAIN)
+            return;
+        m_NowScene = Scene.WORLDBOSS_AWARD;
+        m_PointTitle.SetActive(false);
+        m_PointMenu.SetActive(false);
+        if (m_WorldBossAwardControl == null)
+        {
+            m_WorldBossAwardControl = (Instantiate(Resources.Load("THSGUIEx/VestigesWnd/VES_WORLDBOSS_AWARD")) as GameObject).GetComponent<WorldBossAwardControl>();
+            m_WorldBossAwardControl.transform.parent = transform.parent;
+            m_WorldBossAwardControl.m_VestigesPointControll = this;
+        }
+        m_WorldBossAwardControl.Open();
+    }
+
+    public void WorldBossResumeResponse()
+    {
+        if (m_WorldBossSet != null)
+            m_WorldBossSet.SetData();
     }
 }

@@ -7,6 +7,7 @@ using TELRELIN;
 using TELRELIN.Network;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
 using TELRELIN.NetworkTasks;
+using GameData = TELRELIN.GameData;
 using Newtonsoft.Json;
 using System.Text.RegularExpressions;
 

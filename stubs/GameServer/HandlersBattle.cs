@@ -1,0 +1,430 @@
+// Game server stand-in: vestiges battles, PVP, ranks, world boss, achievements bonus and the adventurer book (jobs 11 to 15).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TELRELIN.Network;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
+
+namespace GameServer
+{
+	public partial class Handlers
+	{
+		const int RANK_PVP = 1, RANK_LEVEL = 2, RANK_WORLDBOSS = 3;
+
+		/// <summary>The battle in progress of each account: point, mate, PVP rival.</summary>
+		class Battle
+		{
+			public uint m_uPoint;
+			public Account m_Mate;
+			public Account m_Rival;
+			public int m_nSeed;
+			public short m_nReborn;
+		}
+		readonly Dictionary<Account, Battle> m_Battles = new Dictionary<Account, Battle>();
+
+		uint PointEnergy(uint point)
+		{
+			Dictionary<string, string> row = m_World.m_Settings.Row("_POINTDATA_", point);
+			foreach (string f in new[] { "uAP", "nAP", "uEnergy", "nEnergy", "cEnergy" })
+			{
+				uint v = Settings.Get(row, f);
+				if (v > 0)
+					return v;
+			}
+			return 5;
+		}
+
+		DB_HERO_DATA[] Team(Account a, int team)
+		{
+			List<DB_HERO_DATA> list = new List<DB_HERO_DATA>();
+			for (int i = 0; i < 4; i++)
+			{
+				int k = team * 4 + i;
+				DB_HERO_DATA h;
+				if (k < a.m_Team.Length && a.m_Heros.TryGetValue(a.m_Team[k], out h))
+					list.Add(h);
+			}
+			return list.ToArray();
+		}
+
+		void On(Session s, C2M_CreateBattle req)
+		{
+			Account a = Me(s);
+			if (a == null)
+				return;
+			Battle b = new Battle() { m_uPoint = req.uPoint, m_nSeed = m_World.m_Random.Next(1, int.MaxValue) };
+			List<DB_HERO_DATA> heroes;
+			if (req.Rival != null && !string.IsNullOrEmpty(req.Rival.Name))
+			{
+				// PVP: the attack team the client chose against the rival's defence
+				b.m_Rival = m_World.ByName(req.Rival.Name);
+				heroes = (req.PVPAtkTeam ?? new DB_HERO_DATA[0]).Where(h => a.m_Heros.ContainsKey(h.uniqID)).Select(h => a.m_Heros[h.uniqID]).ToList();
+				if (b.m_Rival == null || heroes.Count == 0)
+				{
+					Note(s, NOTE_NOT_FOUND, "No such rival.");
+					return;
+				}
+			}
+			else
+			{
+				if (!m_World.m_Settings.Rows("_POINTDATA_").Any() || m_World.m_Settings.Row("_POINTDATA_", req.uPoint) != null)
+				{
+					if (!SpendEnergy(a, (int)PointEnergy(req.uPoint)))
+					{
+						Note(s, NOTE_NOT_ENOUGH_ENERGY, "Not enough energy.");
+						return;
+					}
+				}
+				else
+				{
+					Note(s, NOTE_NOT_FOUND, "No such point.");
+					return;
+				}
+				heroes = Team(a, Math.Max(0, req.nTeam)).ToList();
+				b.m_Mate = m_World.ByInvite(req.pInvite);
+				if (b.m_Mate != null && b.m_Mate != a)
+					heroes.Add(Leader(b.m_Mate));
+			}
+			m_Battles[a] = b;
+			s.Send(new M2C_CreateBattle()
+			{
+				point = req.uPoint,
+				FriendID = b.m_Mate != null ? b.m_Mate.InviteId : string.Empty,
+				param = b.m_Rival != null ? b.m_Rival.InviteId : string.Empty,
+				heros = heroes.ToArray(),
+				seed = b.m_nSeed,
+				reborn_ticket = new short[0],
+			});
+			s.Send(Resources(a));
+		}
+
+		/// <summary>Reborn in battle costs crystals (price row 7).</summary>
+		void On(Session s, C2M_BattleReborn req)
+		{
+			Account a = Me(s);
+			Battle b;
+			if (a == null || !m_Battles.TryGetValue(a, out b))
+				return;
+			if (!SpendPoints(a, Price(7, "Point", 5)))
+			{
+				Note(s, NOTE_NOT_ENOUGH_POINT, "Not enough crystals.");
+				return;
+			}
+			b.m_nReborn++;
+			s.Send(new M2C_BattleReborn() { points = Points(a), ticket = req.order_count });
+		}
+
+		/// <summary>The client played the battle (BattleAI) to a win: rewards, point cleared, record counted.</summary>
+		void On(Session s, C2M_BattleResult req)
+		{
+			Account a = Me(s);
+			Battle b;
+			if (a == null || !m_Battles.TryGetValue(a, out b))
+				return;
+			m_Battles.Remove(a);
+			M2C_BattleResult r = new M2C_BattleResult();
+			if (b.m_Rival != null)
+			{
+				int add = 20;
+				a.m_nPVPScore += add;
+				b.m_Rival.m_nPVPScore = Math.Max(0, b.m_Rival.m_nPVPScore - add / 2);
+				DB_PVP_RECORD rec = new DB_PVP_RECORD() { Rival = PVPData(b.m_Rival), AtkerID = a.InviteId, IsAtkFail = false, RecordTime = DateTime.Now.Ticks };
+				a.m_PVPRecords.Insert(0, rec);
+				b.m_Rival.m_PVPRecords.Insert(0, new DB_PVP_RECORD() { Rival = PVPData(a), AtkerID = a.InviteId, IsAtkFail = false, RecordTime = rec.RecordTime });
+				r.PVPAddScore = add;
+				r.money = 300;
+				r.exp = 30;
+			}
+			else
+			{
+				uint lv = Math.Max(1u, b.m_uPoint % 100);
+				r.money = (int)(100 * lv);
+				r.exp = (int)(20 * lv);
+				if (!a.m_Map.Contains(b.m_uPoint))
+					a.m_Map.Add(b.m_uPoint);
+				DB_POINT_RECORD pr;
+				if (!a.m_PointRecords.TryGetValue(b.m_uPoint, out pr))
+				{
+					pr = new DB_POINT_RECORD() { point = b.m_uPoint };
+					a.m_PointRecords.Add(b.m_uPoint, pr);
+				}
+				pr.count++;
+				pr.update_time = DateTime.Now.Ticks;
+				r.point_record = pr;
+				// a drop: one of the point's monsters' items when the table names one, else the first item
+				List<uint> items = m_World.ItemIds();
+				if (items.Count > 0)
+				{
+					DB_ITEM_DATA it = m_World.AddItem(a, items[(int)(b.m_uPoint % items.Count)], 1);
+					r.drop_items = new long[] { it.UniqID };
+					s.Send(new M2C_Items() { items = new DB_ITEM_DATA[] { it } });
+				}
+				if (b.m_Mate != null && !a.m_Friends.Contains(b.m_Mate.m_uInviteID))
+					r.Friend = FriendData(a, b.m_Mate);
+			}
+			a.m_lMoney += r.money;
+			AddExp(a, r.exp);
+			foreach (DB_HERO_DATA h in Team(a, 0))
+				h.exp += r.exp;
+			r.resources = Resources(a);
+			r.map = a.m_Map.ToArray();
+			r.point = b.m_uPoint;
+			r.SerialNumber = req.SerialNum ?? string.Empty;
+			s.Send(r);
+		}
+
+		void On(Session s, C2M_QuickBattle req)
+		{
+			Account a = Me(s);
+			if (a == null)
+				return;
+			if (!a.m_Map.Contains(req.uPoint))
+			{
+				Note(s, NOTE_REFUSED, "Clear the point first.");
+				return;
+			}
+			int times = req.cType == 1 ? 10 : 1;
+			if (!SpendEnergy(a, (int)PointEnergy(req.uPoint) * times))
+			{
+				Note(s, NOTE_NOT_ENOUGH_ENERGY, "Not enough energy.");
+				return;
+			}
+			uint lv = Math.Max(1u, req.uPoint % 100);
+			a.m_lMoney += 100 * lv * times;
+			AddExp(a, 20 * lv * times);
+			s.Send(Resources(a));
+		}
+
+		/// <summary>Takes the awards of the vestiges (normal _AWARDDATA_ ids and activity awards) that are due.</summary>
+		void On(Session s, C2M_FastGet req)
+		{
+			Account a = Me(s);
+			if (a == null)
+				return;
+			List<uint> taken = new List<uint>();
+			int money = 0;
+			foreach (uint id in req.uNormalAward ?? new uint[0])
+			{
+				if (a.m_Awards.ContainsKey(id))
+					continue;
+				a.m_Awards.Add(id, new M2C_DB_AWARD_DATA() { uAwardID = id, lFinishTime = DateTime.Now.Ticks });
+				money += (int)Math.Max(100u, Settings.Get(m_World.m_Settings.Row("_AWARDDATA_", id), "Money"));
+				taken.Add(id);
+			}
+			a.m_lMoney += money;
+			s.Send(new M2C_FastGet() { Money = money, Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0], uNormalAward = taken.ToArray(), uActivityAward = new uint[0] });
+		}
+
+		void On(Session s, C2M_SaveAward req)
+		{
+			Account a = Me(s);
+			if (a == null)
+				return;
+			if (a.m_Awards.ContainsKey(req.uAwardID))
+			{
+				Note(s, NOTE_ALREADY, "The award was taken already.");
+				return;
+			}
+			a.m_Awards.Add(req.uAwardID, new M2C_DB_AWARD_DATA() { uAwardID = req.uAwardID, lFinishTime = DateTime.Now.Ticks });
+			int money = (int)Math.Max(100u, Settings.Get(m_World.m_Settings.Row("_AWARDDATA_", req.uAwardID), "Money"));
+			a.m_lMoney += money;
+			s.Send(new M2C_SaveAward() { Money = money, Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0], cType = req.cType, uAwardID = req.uAwardID });
+		}
+
+		// ---- PVP
+
+		public DB_PVP_DATA PVPData(Account x)
+		{
+			DB_HERO_DATA[] def = x.m_PVPDefTeam.Where(i => x.m_Heros.ContainsKey(i)).Select(i => x.m_Heros[i]).ToArray();
+			DB_HERO_DATA[] atk = Team(x, 0);
+			return new DB_PVP_DATA() { Name = x.m_pName, Level = x.m_cLevel, Score = x.m_nPVPScore, DefTeams = def, DefTeamIDs = def.Select(h => h.uniqID).ToArray(), AtkTeams = atk, AtkTeamIDs = atk.Select(h => h.uniqID).ToArray() };
+		}
+
+		void On(Session s, C2M_GetSelfPVP req)
+		{
+			Account a = Me(s);
+			if (a != null)
+				s.Send(new M2C_GetSelfPVP() { PVPData = PVPData(a) });
+		}
+
+		void On(Session s, C2M_GetRivals req)
+		{
+			Account a = Me(s);
+			if (a == null)
+				return;
+			s.Send(new M2C_GetRivals() { Self = PVPData(a), Rivals = m_World.Others(a).OrderBy(x => Math.Abs(x.m_nPVPScore - a.m_nPVPScore)).Take(3).Select(PVPData).ToArray() });
+		}
+
+		void On(Session s, C2M_PVPTeam req)
+		{
+			Account a = Me(s);
+			if (a == null || !a.m_Heros.ContainsKey(req.HeroUID))
+				return;
+			List<long> team = (req.IsDef ? a.m_PVPDefTeam : Team(a, 0).Select(h => h.uniqID).ToArray()).ToList();
+			team.Remove(req.HeroUID);
+			if (!req.IsCancel)
+				team.Insert(Math.Max(0, Math.Min(team.Count, req.Pos)), req.HeroUID);
+			if (team.Count > 4)
+				team.RemoveRange(4, team.Count - 4);
+			if (req.IsDef)
+				a.m_PVPDefTeam = team.ToArray();
+			s.Send(new M2C_PVPTeam() { Self = PVPData(a) });
+		}
+
+		void On(Session s, C2M_PVPRecord req)
+		{
+			Account a = Me(s);
+			if (a != null)
+				s.Send(new M2C_PVPRecord() { Records = a.m_PVPRecords.Take(20).ToArray() });
+		}
+
+		void On(Session s, C2M_PVPFinish req)
+		{
+			Account a = Me(s);
+			if (a != null)
+				s.Send(new M2C_PVPFinish() { PVP = PVPData(a), flag = a.m_uFlag });
+		}
+
+		/// <summary>The PVP award for the score reached: once a day.</summary>
+		void On(Session s, C2M_PVPAward req)
+		{
+			Account a = Me(s);
+			if (a == null)
+				return;
+			uint key = (uint)(DateTime.Today.Ticks / TimeSpan.TicksPerDay);
+			if (a.m_TakenRankAwards.Contains(key))
+			{
+				Note(s, NOTE_ALREADY, "The award was taken already.");
+				return;
+			}
+			a.m_TakenRankAwards.Add(key);
+			int money = a.m_nPVPScore;
+			a.m_lMoney += money;
+			s.Send(new M2C_PVPAward() { Self = PVPData(a), Money = money, Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0] });
+		}
+
+		// ---- ranks
+
+		int Count(Account x, uint type)
+		{
+			return type == RANK_PVP ? x.m_nPVPScore : type == RANK_WORLDBOSS ? (int)x.m_uWorldBossScore : x.m_cLevel;
+		}
+
+		void On(Session s, C2M_GetRank req)
+		{
+			List<Account> all = m_World.m_Accounts.Values.OrderByDescending(x => Count(x, req.RankType)).ThenBy(x => x.m_uInviteID).ToList();
+			s.Send(new M2C_GetRank() { Ranks = all.Select((x, i) => RankData(x, i + 1, (int)req.RankType, Count(x, req.RankType))).ToArray(), RankType = req.RankType });
+		}
+
+		void On(Session s, C2M_GetActivityRankData req)
+		{
+			s.Send(new M2C_GetActivityRankData() { VestigesID = m_World.m_Settings.Ids("_VESTIGESDATA_").FirstOrDefault(), ItemID = m_World.ItemIds().FirstOrDefault() });
+		}
+
+		/// <summary>The activity rank award by the account's place in the level ranking: once.</summary>
+		void On(Session s, C2M_GetActivityRankAward req)
+		{
+			Account a = Me(s);
+			if (a == null)
+				return;
+			if (a.m_TakenRankAwards.Contains(1))
+			{
+				Note(s, NOTE_ALREADY, "The award was taken already.");
+				return;
+			}
+			a.m_TakenRankAwards.Add(1);
+			int place = m_World.m_Accounts.Values.Count(x => x.m_cLevel > a.m_cLevel) + 1;
+			int money = Math.Max(1000, 10000 / place);
+			a.m_lMoney += money;
+			s.Send(new M2C_GetActivityRankAward() { Money = money, Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0] });
+		}
+
+		// ---- world boss
+
+		public DB_WORLDBOSS_DATA WorldBossData(Account a)
+		{
+			int rank = m_World.m_Accounts.Values.Count(x => x.m_uWorldBossScore > a.m_uWorldBossScore) + 1;
+			return new DB_WORLDBOSS_DATA() { Score = a.m_uWorldBossScore, Rank = a.m_uWorldBossScore == 0 ? 0u : (uint)rank, LastScore = a.m_uWorldBossScore, LastRank = (uint)rank, Leader = Leader(a), Level = a.m_cLevel, Name = a.m_pName };
+		}
+
+		void On(Session s, C2M_GetWorldBossAward req)
+		{
+			Account a = Me(s);
+			if (a == null)
+				return;
+			if (a.m_bWorldBossAwardTaken || a.m_uWorldBossScore == 0)
+			{
+				Note(s, NOTE_ALREADY, "No world boss award to take.");
+				return;
+			}
+			a.m_bWorldBossAwardTaken = true;
+			DB_WORLDBOSS_DATA wb = WorldBossData(a);
+			int money = Math.Max(1000, 10000 / (int)Math.Max(1u, wb.Rank));
+			a.m_lMoney += money;
+			s.Send(new M2C_GetWorldBossAward() { WorldBoss = wb, Money = money, Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0] });
+		}
+
+		/// <summary>(The client asks the world boss ranking by M2C_GetWorldBossRank's ID through C2M_GetRank's world boss type.)</summary>
+		public M2C_GetWorldBossRank WorldBossRank()
+		{
+			return new M2C_GetWorldBossRank() { WorldBosses = m_World.m_Accounts.Values.Where(x => x.m_uWorldBossScore > 0).OrderByDescending(x => x.m_uWorldBossScore).Select(WorldBossData).ToArray() };
+		}
+
+		// ---- achievements bonus and adventurer book
+
+		/// <summary>The bonus of the nIndex-th achievement of the list (by id): once, when its count is reached.</summary>
+		void On(Session s, C2M_GetAchievementBonus req)
+		{
+			Account a = Me(s);
+			if (a == null)
+				return;
+			List<DB_ACHIEVEMENT_DATA> list = a.m_Achievements.Values.ToList();
+			bool ok = req.nIndex >= 0 && req.nIndex < list.Count && !a.m_AchievementBonus.Contains(list[req.nIndex].uAchievementID) && list[req.nIndex].nFincnt1 > 0;
+			List<DB_ITEM_DATA> items = new List<DB_ITEM_DATA>();
+			if (ok)
+			{
+				a.m_AchievementBonus.Add(list[req.nIndex].uAchievementID);
+				List<uint> ids = m_World.ItemIds();
+				if (ids.Count > 0)
+				{
+					DB_ITEM_DATA it = new DB_ITEM_DATA() { ItemID = ids[0], Num = 1, UniqID = m_World.NewUniq() };
+					a.m_Items.Add(it.UniqID, it);
+					items.Add(it);
+				}
+			}
+			s.Send(new M2C_GetAchievementBonus() { item = items.ToArray(), bIsSuccess = ok, nIndex = req.nIndex });
+		}
+
+		void On(Session s, C2M_RequestInitAdventurerBook req)
+		{
+			Account a = Me(s);
+			if (a == null)
+				return;
+			foreach (DB_HERO_DATA h in a.m_Heros.Values)
+				if (!a.m_HeroBook.ContainsKey(h.heroID))
+					a.m_HeroBook.Add(h.heroID, new DB_HEROBOOK_DATA() { hero = h.heroID });
+			s.Send(new M2C_UpdateAdventurerBook() { dbBookData = a.m_HeroBook.Values.ToArray() });
+			// the book's bonus: 10 free crystals for each hero whose feeling reached 100, once
+			foreach (DB_HEROBOOK_DATA book in a.m_HeroBook.Values.Where(b => b.feeling >= 100 && !a.m_HeroBookBonus.Contains(b.hero)).ToList())
+			{
+				a.m_HeroBookBonus.Add(book.hero);
+				a.m_lFreePoints += 10;
+				a.m_lTotalFreePoints += 10;
+				s.Send(new M2C_GettAdventurerBookBonus() { dbBookData = book, bonusData = new DB_ACTIVITYAWARD_DATA() { Point = 10, Name = "Adventurer book" } });
+			}
+		}
+
+		void On(Session s, C2M_MKCheck req)
+		{
+			s.Send(new M2C_MKCheck() { MKID = req.MKID ?? string.Empty, IsBind = false });
+		}
+
+		void On(Session s, C2M_AccountLock req)
+		{
+			Account a = Me(s);
+			if (a == null)
+				return;
+			s.Send(new M2C_AccountLock() { cLockType = req.cLockType, pResult = a.m_pAccount });
+		}
+	}
+}

@@ -1,0 +1,447 @@
+// Game server stand-in: the guild, its members, messages, contribution, shop and bosses (job 10).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TELRELIN.Network;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
+
+namespace GameServer
+{
+	public partial class Handlers
+	{
+		const byte GUILD_MASTER = 1, GUILD_VICE = 2, GUILD_MEMBER = 3;
+		readonly Dictionary<uint, int> m_ContributionsToday = new Dictionary<uint, int>();
+
+		Guild MyGuild(Account a)
+		{
+			Guild g;
+			return a != null && a.m_lGuildID != 0 && m_World.m_Guilds.TryGetValue(a.m_lGuildID, out g) ? g : null;
+		}
+
+		DB_GUILDMEMBER_DATA[] Members(Guild g)
+		{
+			return g == null ? new DB_GUILDMEMBER_DATA[0] : g.m_Members.Select(i => m_World.ByInvite(i)).Where(x => x != null).Select(x => MemberData(x, g.m_lID)).ToArray();
+		}
+
+		DB_GUILDMEMBER_DATA[] Applicants(Guild g)
+		{
+			return g == null ? new DB_GUILDMEMBER_DATA[0] : g.m_Applicants.Select(i => m_World.ByInvite(i)).Where(x => x != null).Select(x => MemberData(x, g.m_lID)).ToArray();
+		}
+
+		void Join(Guild g, Account x, byte type)
+		{
+			g.m_Applicants.Remove(x.m_uInviteID);
+			foreach (Guild o in m_World.m_Guilds.Values)
+				o.m_Applicants.Remove(x.m_uInviteID);
+			x.m_GuildApplies.Clear();
+			if (!g.m_Members.Contains(x.m_uInviteID))
+				g.m_Members.Add(x.m_uInviteID);
+			x.m_lGuildID = g.m_lID;
+			x.m_cGuildType = type;
+			x.m_lGuildJoinTime = DateTime.Now.Ticks;
+			x.m_lContribution = 0;
+		}
+
+		void Leave(Guild g, Account x)
+		{
+			g.m_Members.Remove(x.m_uInviteID);
+			x.m_lGuildID = 0;
+			x.m_cGuildType = 0;
+			x.m_pGuildTitle = string.Empty;
+		}
+
+		void On(Session s, C2M_IsGuildMember req)
+		{
+			Account a = Me(s);
+			if (a == null)
+				return;
+			Guild g = MyGuild(a);
+			DB_GUILD_DATA[] list = g != null ? new DB_GUILD_DATA[] { GuildData(g) } : m_World.m_Guilds.Values.Select(GuildData).ToArray();
+			s.Send(new M2C_IsGuildMember() { Member = MemberData(a, g != null ? g.m_lID : 0), guildList = list });
+		}
+
+		void On(Session s, C2M_FindGuild req)
+		{
+			Guild g = m_World.m_Guilds.Values.FirstOrDefault(x => !string.IsNullOrEmpty(req.pName) && x.m_pName.IndexOf(req.pName, StringComparison.OrdinalIgnoreCase) >= 0);
+			s.Send(new M2C_FindGuild() { bIsFind = g != null, Guild = GuildData(g) });
+		}
+
+		void On(Session s, C2M_CreateGuild req)
+		{
+			Account a = Me(s);
+			if (a == null)
+				return;
+			const long cost = 10000;
+			if (string.IsNullOrEmpty(req.pGuildName) || MyGuild(a) != null || m_World.m_Guilds.Values.Any(x => x.m_pName == req.pGuildName))
+			{
+				s.Send(new M2C_CreateGuild() { cResult = 1, Guild = new DB_GUILD_DATA() });
+				return;
+			}
+			if (a.m_lMoney < cost)
+			{
+				s.Send(new M2C_CreateGuild() { cResult = 2, Guild = new DB_GUILD_DATA() });
+				return;
+			}
+			a.m_lMoney -= cost;
+			Guild g = new Guild() { m_lID = m_World.NewUniq(), m_pName = req.pGuildName, m_pIntroduction = req.pGuildIntroduction ?? string.Empty, m_uPic = req.uGuildPic };
+			m_World.m_Guilds.Add(g.m_lID, g);
+			Join(g, a, GUILD_MASTER);
+			s.Send(new M2C_CreateGuild() { cResult = 0, Guild = GuildData(g) });
+			s.Send(Resources(a));
+		}
+
+		void On(Session s, C2M_GuildApply req)
+		{
+			Account a = Me(s);
+			Guild g;
+			if (a == null)
+				return;
+			if (!m_World.m_Guilds.TryGetValue(req.lGuildID, out g))
+				s.Send(new M2C_GuildApply() { cResult = 1, member = MemberData(a, 0) });
+			else if (MyGuild(a) != null)
+				s.Send(new M2C_GuildApply() { cResult = 2, member = MemberData(a, 0) });
+			else if (g.m_Applicants.Contains(a.m_uInviteID))
+				s.Send(new M2C_GuildApply() { cResult = 3, member = MemberData(a, g.m_lID) });
+			else
+			{
+				g.m_Applicants.Add(a.m_uInviteID);
+				a.m_GuildApplies.Add(g.m_lID);
+				s.Send(new M2C_GuildApply() { cResult = 0, member = MemberData(a, g.m_lID) });
+			}
+		}
+
+		bool Leads(Account a)
+		{
+			return a.m_cGuildType == GUILD_MASTER || a.m_cGuildType == GUILD_VICE;
+		}
+
+		void On(Session s, C2M_AdoptGuildApply req)
+		{
+			Account a = Me(s);
+			Guild g = MyGuild(a);
+			Account x = m_World.ByInvite((uint)req.lMemberID);
+			if (g == null || !Leads(a) || x == null || !g.m_Applicants.Contains(x.m_uInviteID) || MyGuild(x) != null)
+			{
+				s.Send(new M2C_AdoptGuildApply() { cResult = 1, memberList = Applicants(g), guild = GuildData(g) });
+				return;
+			}
+			Join(g, x, GUILD_MEMBER);
+			s.Send(new M2C_AdoptGuildApply() { cResult = 0, memberList = Applicants(g), guild = GuildData(g) });
+		}
+
+		void On(Session s, C2M_RejectGuildApply req)
+		{
+			Account a = Me(s);
+			Guild g = MyGuild(a);
+			Account x = m_World.ByInvite((uint)req.lMemberID);
+			if (g == null || !Leads(a) || x == null || !g.m_Applicants.Remove(x.m_uInviteID))
+			{
+				s.Send(new M2C_RejectGuildApply() { cResult = 1, waitApplyList = Applicants(g), guild = GuildData(g) });
+				return;
+			}
+			x.m_GuildApplies.Remove(g.m_lID);
+			s.Send(new M2C_RejectGuildApply() { cResult = 0, waitApplyList = Applicants(g), guild = GuildData(g) });
+		}
+
+		void On(Session s, C2M_GetMember req)
+		{
+			Account a = Me(s);
+			Guild g;
+			if (a == null || !m_World.m_Guilds.TryGetValue(req.lGuildID != 0 ? req.lGuildID : a.m_lGuildID, out g))
+				return;
+			s.Send(new M2C_GetMember() { applyList = g.m_lID == a.m_lGuildID && Leads(a) ? Applicants(g) : new DB_GUILDMEMBER_DATA[0], MemberList = Members(g) });
+		}
+
+		void On(Session s, C2M_GetApply req)
+		{
+			Account a = Me(s);
+			Guild g;
+			if (a == null || !m_World.m_Guilds.TryGetValue(req.lGuildID != 0 ? req.lGuildID : a.m_lGuildID, out g))
+				return;
+			s.Send(new M2C_GetApply() { Applys = Applicants(g) });
+		}
+
+		void On(Session s, C2M_EditGuild req)
+		{
+			Account a = Me(s);
+			Guild g = MyGuild(a);
+			if (g == null || a.m_cGuildType != GUILD_MASTER || req.Guild == null || string.IsNullOrEmpty(req.Guild.pName))
+			{
+				s.Send(new M2C_EditGuild() { cResult = 1 });
+				return;
+			}
+			if (m_World.m_Guilds.Values.Any(x => x != g && x.m_pName == req.Guild.pName))
+			{
+				s.Send(new M2C_EditGuild() { cResult = 2 });
+				return;
+			}
+			g.m_pName = req.Guild.pName;
+			g.m_pIntroduction = req.Guild.pIntroduction ?? string.Empty;
+			g.m_uPic = req.Guild.uPic;
+			s.Send(new M2C_EditGuild() { cResult = 0 });
+		}
+
+		void On(Session s, C2M_EditGuildMember req)
+		{
+			Account a = Me(s);
+			Guild g = MyGuild(a);
+			Account x = req.member == null ? null : m_World.ByInvite((uint)req.member.lUniqueID);
+			if (g == null || x == null || x.m_lGuildID != g.m_lID || (x != a && !Leads(a)))
+			{
+				s.Send(new M2C_EditGuildMember() { cResult = 1, member = req.member ?? new DB_GUILDMEMBER_DATA() });
+				return;
+			}
+			x.m_pGuildTitle = req.member.pTitle ?? string.Empty;
+			s.Send(new M2C_EditGuildMember() { cResult = 0, member = MemberData(x, g.m_lID) });
+		}
+
+		/// <summary>cType is the competence asked for the target: 1 hands the master over, 2 makes a vice, 3 a plain member.</summary>
+		void On(Session s, C2M_EditGuildCompetence req)
+		{
+			Account a = Me(s);
+			Guild g = MyGuild(a);
+			Account x = m_World.ByInvite((uint)req.lTargetID);
+			if (g == null || x == null || x == a || x.m_lGuildID != g.m_lID || a.m_cGuildType != GUILD_MASTER || req.cType < GUILD_MASTER || req.cType > GUILD_MEMBER)
+			{
+				s.Send(new M2C_EditGuildCometence() { cResult = 1, guild = GuildData(g), memberList = Members(g) });
+				return;
+			}
+			if (req.cType == GUILD_MASTER)
+				a.m_cGuildType = GUILD_VICE;
+			x.m_cGuildType = req.cType;
+			s.Send(new M2C_EditGuildCometence() { cResult = 0, guild = GuildData(g), memberList = Members(g) });
+		}
+
+		void On(Session s, C2M_KickMember req)
+		{
+			Account a = Me(s);
+			Guild g = MyGuild(a);
+			Account x = m_World.ByInvite((uint)req.lMemberID);
+			if (g == null || x == null || x == a || x.m_lGuildID != g.m_lID || !Leads(a) || x.m_cGuildType <= a.m_cGuildType)
+			{
+				s.Send(new M2C_KickMember() { cResult = 1, guild = GuildData(g), memberList = Members(g) });
+				return;
+			}
+			Leave(g, x);
+			s.Send(new M2C_KickMember() { cResult = 0, guild = GuildData(g), memberList = Members(g) });
+		}
+
+		void On(Session s, C2M_LeaveGuild req)
+		{
+			Account a = Me(s);
+			Guild g = MyGuild(a);
+			if (g == null || (a.m_cGuildType == GUILD_MASTER && g.m_Members.Count > 1))
+			{
+				s.Send(new M2C_LeaveGuild() { cResult = 1 });
+				return;
+			}
+			Leave(g, a);
+			if (g.m_Members.Count == 0)
+				m_World.m_Guilds.Remove(g.m_lID);
+			s.Send(new M2C_LeaveGuild() { cResult = 0 });
+		}
+
+		void On(Session s, C2M_DismissGuild req)
+		{
+			Account a = Me(s);
+			Guild g = MyGuild(a);
+			if (g == null || a.m_cGuildType != GUILD_MASTER)
+			{
+				s.Send(new M2C_DismissGuild() { uDismissGuildCase = 1 });
+				return;
+			}
+			foreach (uint i in g.m_Members.ToList())
+			{
+				Account x = m_World.ByInvite(i);
+				if (x != null)
+					Leave(g, x);
+			}
+			m_World.m_Guilds.Remove(g.m_lID);
+			s.Send(new M2C_DismissGuild() { uDismissGuildCase = 0 });
+		}
+
+		/// <summary>Worshipping a member gives the worshipper one of the first item and the member contribution.</summary>
+		void On(Session s, C2M_WorshipMember req)
+		{
+			Account a = Me(s);
+			Guild g = MyGuild(a);
+			Account x = m_World.ByInvite((uint)req.lMemberID);
+			if (g == null || x == null || x == a || x.m_lGuildID != g.m_lID)
+				return;
+			x.m_lContribution += 1;
+			List<DB_ITEM_DATA> items = new List<DB_ITEM_DATA>();
+			List<uint> ids = m_World.ItemIds();
+			if (ids.Count > 0)
+				items.Add(m_World.AddItem(a, ids[0], 1));
+			s.Send(new M2C_WorshipMember() { itemList = items.ToArray(), guild = GuildData(g), memberList = Members(g) });
+		}
+
+		M2C_DB_GUILDMSG_DATA[] GuildMessages(Guild g, long post)
+		{
+			return g.m_Messages.Where(m => m.lPostID == post).OrderByDescending(m => m.lPostTime).ToArray();
+		}
+
+		void On(Session s, C2M_GetGuildMsg req)
+		{
+			Account a = Me(s);
+			Guild g;
+			if (a == null || !m_World.m_Guilds.TryGetValue(req.lGuildID != 0 ? req.lGuildID : a.m_lGuildID, out g))
+			{
+				s.Send(new M2C_GetGuildMsg() { cResult = 1 });
+				return;
+			}
+			s.Send(new M2C_GetGuildMsg() { cResult = 0, GuildMsgs = GuildMessages(g, 0), memberList = Members(g) });
+		}
+
+		void On(Session s, C2M_GetPostGuildMsg req)
+		{
+			Account a = Me(s);
+			Guild g = MyGuild(a);
+			if (g == null)
+				return;
+			s.Send(new M2C_GetPostGuildMsg() { GuildMsgAll = GuildMessages(g, req.lPostID) });
+		}
+
+		/// <summary>A message (lPostID 0) or a reply to message lPostID.</summary>
+		void On(Session s, C2M_PostGuildMsg req)
+		{
+			Account a = Me(s);
+			Guild g = MyGuild(a);
+			if (g == null || (req.lGuildID != 0 && req.lGuildID != g.m_lID))
+			{
+				s.Send(new M2C_PostGuildMsg() { cResult = 1 });
+				return;
+			}
+			if (string.IsNullOrEmpty(req.pContent) && string.IsNullOrEmpty(req.pTitle))
+			{
+				s.Send(new M2C_PostGuildMsg() { cResult = 2 });
+				return;
+			}
+			g.m_Messages.Add(new M2C_DB_GUILDMSG_DATA() { lUniqueID = m_World.NewUniq(), lGuildID = g.m_lID, lPostID = req.lPostID, pPostName = a.m_pName, pPostTitle = req.pTitle ?? string.Empty, pPostContent = req.pContent ?? string.Empty, lPostTime = DateTime.Now.Ticks });
+			s.Send(new M2C_PostGuildMsg() { cResult = 0, GuildMsgAll = GuildMessages(g, req.lPostID), memberList = Members(g) });
+		}
+
+		bool DeleteMessage(Account a, Guild g, long uniq)
+		{
+			M2C_DB_GUILDMSG_DATA m = g.m_Messages.FirstOrDefault(x => x.lUniqueID == uniq);
+			if (m == null || (m.pPostName != a.m_pName && !Leads(a)))
+				return false;
+			g.m_Messages.RemoveAll(x => x == m || x.lPostID == m.lUniqueID);
+			return true;
+		}
+
+		void On(Session s, C2M_DeleteGuildMsg req)
+		{
+			Account a = Me(s);
+			Guild g = MyGuild(a);
+			if (g == null || !DeleteMessage(a, g, req.lUniqID))
+			{
+				s.Send(new M2C_DeleteGuildMsg() { cResult = 1 });
+				return;
+			}
+			s.Send(new M2C_DeleteGuildMsg() { cResult = 0, memberList = Members(g), GuildMsgAll = GuildMessages(g, 0) });
+		}
+
+		void On(Session s, C2M_DeletePostGuildMsg req)
+		{
+			Account a = Me(s);
+			Guild g = MyGuild(a);
+			if (g == null || !DeleteMessage(a, g, req.lUniqID))
+			{
+				s.Send(new M2C_DeletePostGuildMsg() { cResult = 1 });
+				return;
+			}
+			s.Send(new M2C_DeletePostGuildMsg() { cResult = 0, GuildMsgAll = GuildMessages(g, req.lPostID) });
+		}
+
+		/// <summary>Contribution with money (cType 0) or crystals (1): costs and guild points by DB_GUILD_SHOP_DATA's rules, rising with the day's count.</summary>
+		void On(Session s, C2M_GuildContribution req)
+		{
+			Account a = Me(s);
+			Guild g = MyGuild(a);
+			if (g == null)
+			{
+				s.Send(new M2C_GuildContribution() { cResult = 1 });
+				return;
+			}
+			int times;
+			m_ContributionsToday.TryGetValue(a.m_uInviteID, out times);
+			long money = 0, point = 0, add;
+			if (req.cType == 0)
+			{
+				money = DB_GUILD_SHOP_DATA.GetSpendMoney(times);
+				add = DB_GUILD_SHOP_DATA.GetReturnGuildPointByMoney(times);
+				if (a.m_lMoney < money)
+				{
+					s.Send(new M2C_GuildContribution() { cResult = 2 });
+					return;
+				}
+				a.m_lMoney -= money;
+			}
+			else
+			{
+				point = DB_GUILD_SHOP_DATA.GetSpendPoint(times);
+				add = DB_GUILD_SHOP_DATA.GetReturnGuildPointByPoint(times);
+				if (!SpendPoints(a, point))
+				{
+					s.Send(new M2C_GuildContribution() { cResult = 3 });
+					return;
+				}
+			}
+			m_ContributionsToday[a.m_uInviteID] = times + 1;
+			a.m_lGuildPoint += add;
+			a.m_lContribution += add;
+			g.m_uContribution += (uint)add;
+			g.m_lExp += add;
+			s.Send(new M2C_GuildContribution() { cResult = 0, Guild = GuildData(g), Member = MemberData(a, g.m_lID), lDecPoint = point, lDecMoney = money, lAddGuildPoint = add });
+			s.Send(Resources(a));
+			s.Send(Points(a));
+		}
+
+		void On(Session s, C2M_GetGuildShop req)
+		{
+			s.Send(new M2C_GetGuildShop() { guildShopList = m_World.m_GuildShop.ToArray(), lNextTime = DateTime.Today.AddDays(1).Ticks });
+		}
+
+		void On(Session s, C2M_BuyGuildShop req)
+		{
+			Account a = Me(s);
+			DB_GUILD_SHOP_DATA shop = m_World.m_GuildShop.FirstOrDefault(x => x.lUID == req.lGuildShopID);
+			if (a == null || shop == null || MyGuild(a) == null)
+				return;
+			if (a.m_lGuildPoint < shop.uNeedGuildPoint)
+			{
+				Note(s, NOTE_NOT_ENOUGH_MONEY, "Not enough guild points.");
+				return;
+			}
+			a.m_lGuildPoint -= shop.uNeedGuildPoint;
+			DB_ITEM_DATA it = m_World.AddItem(a, shop.uItemID, 1);
+			s.Send(Resources(a));
+			s.Send(new M2C_BuyGuildShop() { guildShopData = shop, itemList = new DB_ITEM_DATA[] { it }, heroList = new DB_HERO_DATA[0] });
+		}
+
+		void On(Session s, C2M_RequestGuildBossList req)
+		{
+			Account a = Me(s);
+			Guild g;
+			if (a == null || !m_World.m_Guilds.TryGetValue(req.lGUID != 0 ? req.lGUID : a.m_lGuildID, out g))
+				return;
+			s.Send(new M2C_RequestGuildBossList() { guildBossList = g.m_Bosses.ToArray() });
+		}
+
+		void On(Session s, C2M_RequestOpenGuildBoss req)
+		{
+			Account a = Me(s);
+			Guild g = MyGuild(a);
+			const uint cost = 100;
+			if (g == null || !Leads(a) || g.m_uContribution < cost || g.m_Bosses.Any(b => b.uXmlID == req.uXml))
+			{
+				Note(s, NOTE_REFUSED, "The guild boss cannot be opened.");
+				return;
+			}
+			g.m_uContribution -= cost;
+			g.m_Bosses.Add(new DB_GUILDBOSS_DATA() { uXmlID = req.uXml, lUniqeID = m_World.NewUniq() });
+			s.Send(new M2C_RequestOpenGuildBoss() { guild = GuildData(g), guildBossList = g.m_Bosses.ToArray() });
+		}
+	}
+}

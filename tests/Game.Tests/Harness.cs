@@ -1,0 +1,61 @@
+using System.IO;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	/// <summary>The server stand-in, started once in-process, and a fresh start scene for each test.</summary>
+	public sealed class GameFixture : IDisposable
+	{
+		public readonly GameServer.Server Server = new GameServer.Server();
+
+		public GameFixture()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+			Environment.SetEnvironmentVariable("UNITY_DATA_DIR", dir);
+			GameServer.Server.g_Quiet = true;
+			string settings = GameServer.Server.FindSettingDir();
+			Server.Start(GameServer.Server.DefaultHttpPort, GameServer.Server.ConnectionPort(settings), settings);
+		}
+
+		public void Dispose()
+		{
+			Server.Stop();
+		}
+	}
+
+	[CollectionDefinition("game")]
+	public class GameCollection : ICollectionFixture<GameFixture> { }
+
+	public static class Game
+	{
+		// Clears the scene and the saved account, then starts the game as the host example does.
+		public static void Start(bool clearAccount = true)
+		{
+			foreach (GameObject go in PlayerLoop.AllGameObjects())
+				if (go != null && go.transform.parent == null)
+					UnityEngine.Object.DestroyImmediate(go);
+			if (clearAccount)
+				PlayerPrefs.DeleteAll();
+			StartScene.Build();
+		}
+
+		// Plays frames until the condition holds (the network answers on its own threads).
+		public static bool Until(Func<bool> condition, int frames = 600)
+		{
+			for (int i = 0; i < frames; i++)
+			{
+				if (condition())
+					return true;
+				StartScene.Frames(1);
+			}
+			return condition();
+		}
+
+		public static bool Shows(string text)
+		{
+			return StartScene.Screen().Contains(text);
+		}
+	}
+}
