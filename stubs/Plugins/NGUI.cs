@@ -216,6 +216,7 @@ public class UIInput : MonoBehaviour
 }
 
 /// <summary>Plays the atlas sprites whose names start with namePrefix, in name order; a one-shot disables itself at its end.</summary>
+[RequireComponent(typeof(UISprite))]
 public class UISpriteAnimation : MonoBehaviour
 {
 	public int framesPerSecond = 30;

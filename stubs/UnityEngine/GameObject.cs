@@ -185,7 +185,8 @@ namespace UnityEngine
                 if (m == null) continue;
                 any = true;
                 ParameterInfo[] ps = m.GetParameters();
-                PlayerLoop.Call(c, m, ps.Length == 0 ? null : new object[] { value });
+                object r = PlayerLoop.Call(c, m, ps.Length == 0 ? null : new object[] { value });
+                if (r is System.Collections.IEnumerator) ((MonoBehaviour)c).StartCoroutine((System.Collections.IEnumerator)r);  // a message may be a coroutine
             }
             return any;
         }

@@ -78,6 +78,12 @@ namespace UnityEngine
             {
                 if (!IsArtPath(path)) return null;
                 o = new GameObject(LastName(path), false);
+                // an atlas or font prefab is a GameObject carrying NGUI's UIAtlas / UIFont
+                foreach (string art in new[] { "UIAtlas", "UIFont" })
+                {
+                    Type t = PrefabBuilder.FindType(art);
+                    if (t != null) ((GameObject)o).AddComponent(t);
+                }
             }
             else if (typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(TextAsset)) return null;
             else
@@ -315,7 +321,7 @@ namespace UnityEngine
                 {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || (f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly) continue;
+                        if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || (f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly || f.IsDefined(typeof(HideInInspector), false)) continue;
                         object v = f.GetValue(c);
                         if (f.FieldType.IsArray)
                         {
@@ -347,6 +353,8 @@ namespace UnityEngine
                 if (type == typeof(Transform)) return go.transform;
                 Component c = (Component)Object.CreateInstance(type);
                 go.AddTemplateComponent(c);
+                foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
+                    if (rc.m_Type0 != null && go.GetComponent(rc.m_Type0) == null) go.AddTemplateComponent((Component)Object.CreateInstance(rc.m_Type0));
                 if (IsGameType(type))
                 {
                     go.m_ActiveSelf = false;
