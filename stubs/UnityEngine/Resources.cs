@@ -9,6 +9,7 @@
 //   m_Field = Child/Path                   a field referring to a child of this prefab (its GameObject, Transform or component)
 //   m_Field = Other/Path                   otherwise a reference to the prefab or asset loaded by that path (Resources.Load)
 //   m_Field = A/B, C/D                     an array or List of such references
+//   m_Field = null                         left null: no placeholder
 //   Child/Path.m_Field = ...               the same for a field of a component on a child
 // Component names are looked up by class name in every loaded assembly. The field goes to the first component
 // of the object that has a field of that name. Values are trimmed; a string value may be quoted "like this".
@@ -20,7 +21,7 @@
 //
 // Other files: P.txt, P.xml, P.bytes, P.json or P with no extension is a TextAsset.
 // A path with no file gives: for an asked art type (Texture, Material, AudioClip, Shader, Font...) a blank object of that type;
-// for GameObject a blank GameObject template when the path is art (its first folder is Data, Atlas, Font(s),
+// for GameObject a blank GameObject template carrying UIAtlas, UIFont, UITexture and the particle components when the path is art (its first folder is Data, Atlas, Font(s),
 // Texture(s), Sound(s), Particle(s), Effect(s), Material(s)), else null; for no type, null.
 using System;
 using System.Collections;
@@ -78,8 +79,8 @@ namespace UnityEngine
             {
                 if (!IsArtPath(path)) return null;
                 o = new GameObject(LastName(path), false);
-                // an atlas or font prefab is a GameObject carrying NGUI's UIAtlas / UIFont
-                foreach (string art in new[] { "UIAtlas", "UIFont" })
+                // blank art: a GameObject carrying what atlas, font, texture and particle prefabs carry
+                foreach (string art in new[] { "UIAtlas", "UIFont", "UITexture", "ParticleEmitter", "ParticleRenderer", "ParticleAnimator" })
                 {
                     Type t = PrefabBuilder.FindType(art);
                     if (t != null) ((GameObject)o).AddComponent(t);
@@ -256,6 +257,7 @@ namespace UnityEngine
                 {
                     FieldInfo f = FindField(comp.GetType(), fieldName);
                     if (f == null) continue;
+                    if (value == "null") s_LeftNull.Add(comp.GetHashCode() + "." + f.Name);   // "m_Field = null": no placeholder
                     try { f.SetValue(comp, Parse(root, f.FieldType, value, path)); }
                     catch (Exception e) { Debug.LogError("Prefab " + path + ": " + left + " = " + value + ": " + e.Message); }
                     return;
@@ -311,6 +313,8 @@ namespace UnityEngine
                 return o;
             }
 
+            static readonly HashSet<string> s_LeftNull = new HashSet<string>();
+
             // Blank children for the Component/GameObject fields the file left unset.
             static void AddPlaceholders(Component c, int depth, List<Type> chain)
             {
@@ -321,7 +325,7 @@ namespace UnityEngine
                 {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || (f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly || f.IsDefined(typeof(HideInInspector), false)) continue;
+                        if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || (f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly || f.IsDefined(typeof(HideInInspector), false) || s_LeftNull.Contains(c.GetHashCode() + "." + f.Name)) continue;
                         object v = f.GetValue(c);
                         if (f.FieldType.IsArray)
                         {

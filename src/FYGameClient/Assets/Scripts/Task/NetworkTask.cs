@@ -964,6 +964,10 @@ namespace TELRELIN.NetworkTasks
 			case ProtocolID.A2C_ResponseContinueCode:
 			case ProtocolID.A2C_ServerList:
 			case ProtocolID.A2C_Maintenance:
+			case ProtocolID.A2C_NameRepeat:
+			case ProtocolID.A2C_CreateCharacter:
+			case ProtocolID.A2C_Note:
+			case ProtocolID.A2C_InputContinueCode:
 				GData.PostMessage(TaskType.TitleTask, 20000, protocolBase);
 				break;
 			case ProtocolID.M2C_MapLogin:
