@@ -25,12 +25,9 @@ namespace GameServer
 		uint PointEnergy(uint point)
 		{
 			Dictionary<string, string> row = m_World.m_Settings.Row("_POINTDATA_", point);
-			foreach (string f in new[] { "uAP", "nAP", "uEnergy", "nEnergy", "cEnergy" })
-			{
-				uint v = Settings.Get(row, f);
-				if (v > 0)
-					return v;
-			}
+			foreach (string f in new[] { "nAp", "uAP", "nAP", "uEnergy", "nEnergy" })
+				if (row != null && row.ContainsKey(f))
+					return Settings.Get(row, f);
 			return 5;
 		}
 
@@ -137,9 +134,11 @@ namespace GameServer
 			}
 			else
 			{
+				// the point's own money and exp (_POINTDATA_ nMoney, nExp)
+				Dictionary<string, string> row = m_World.m_Settings.Row("_POINTDATA_", b.m_uPoint);
 				uint lv = Math.Max(1u, b.m_uPoint % 100);
-				r.money = (int)(100 * lv);
-				r.exp = (int)(20 * lv);
+				r.money = row != null && row.ContainsKey("nMoney") ? (int)Settings.Get(row, "nMoney") : (int)(100 * lv);
+				r.exp = row != null && row.ContainsKey("nExp") ? (int)Settings.Get(row, "nExp") : (int)(20 * lv);
 				if (!a.m_Map.Contains(b.m_uPoint))
 					a.m_Map.Add(b.m_uPoint);
 				DB_POINT_RECORD pr;

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -92,20 +93,11 @@ namespace GameServer
 			return null;
 		}
 
-		/// <summary>The port the _CONNECTION_ row in the settings names, or 0.</summary>
+		/// <summary>The port the first _CONNECTION_ row of setting.xml names, or 0.</summary>
 		public static int ConnectionPort(string settingDir)
 		{
-			if (settingDir == null || !Directory.Exists(settingDir))
-				return 0;
-			foreach (string file in Directory.GetFiles(settingDir))
-			{
-				if (Path.GetFileName(file).IndexOf("connection", StringComparison.OrdinalIgnoreCase) < 0)
-					continue;
-				Match m = Regex.Match(File.ReadAllText(file), "wPort\\W{1,3}(\\d+)");
-				if (m.Success)
-					return int.Parse(m.Groups[1].Value);
-			}
-			return 0;
+			Settings settings = new Settings(settingDir, false);
+			return (int)Settings.Get(settings.Rows("_CONNECTION_").FirstOrDefault(), "wPort");
 		}
 
 		public void Start(int httpPort, int tcpPort, string settingDir)

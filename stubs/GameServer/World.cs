@@ -15,7 +15,11 @@ namespace GameServer
 		public byte[] m_Bytes = new byte[0];
 		public string m_MD5 = string.Empty;
 
-		public Settings(string dir)
+		public Settings(string dir) : this(dir, true)
+		{
+		}
+
+		public Settings(string dir, bool loadTables)
 		{
 			string file = dir == null ? null : Path.Combine(dir, "setting.xml");
 			if (file == null || !File.Exists(file))
@@ -45,6 +49,8 @@ namespace GameServer
 				Server.Log("setting.xml unreadable: " + e.Message);
 			}
 			// the game's own tables too, so the records' rules (prices, costs) read the same rows as the client
+			if (!loadTables)
+				return;
 			try
 			{
 				TELRELIN.GameData._GAMEDATA_.LoadData(new XmlTextReader(new MemoryStream(m_Bytes)));
@@ -392,7 +398,10 @@ namespace GameServer
 				main.m_Map.Add(points[0]);
 				main.m_PointRecords.Add(points[0], new DB_POINT_RECORD() { point = points[0], count = 1, update_time = DateTime.Now.AddDays(-1).Ticks });
 			}
-			foreach (uint ach in m_Settings.Ids("_ACHIEVEMENTDATA_").Take(5))
+			List<uint> achievements = m_Settings.Ids("_ACHIEVEMENTDATA_");
+			if (achievements.Count == 0)
+				achievements = new List<uint> { 1, 2, 3 };
+			foreach (uint ach in achievements.Take(5))
 				main.m_Achievements.Add(ach, new DB_ACHIEVEMENT_DATA() { uAchievementID = ach, nFincnt1 = 1, lUpdateTime = DateTime.Now.Ticks });
 			Main = main;
 

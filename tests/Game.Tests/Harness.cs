@@ -41,6 +41,14 @@ namespace Game.Tests
 			StartScene.Build();
 		}
 
+		// Starts the game and waits for the title screen.
+		public static void Title(bool clearAccount = true)
+		{
+			Start(clearAccount);
+			Assert.True(Until(() => GameObject.Find("TitleWnd(Clone)") != null));
+			StartScene.Frames(2);
+		}
+
 		// Plays frames until the condition holds (the network answers on its own threads).
 		public static bool Until(Func<bool> condition, int frames = 600)
 		{
@@ -51,6 +59,25 @@ namespace Game.Tests
 				StartScene.Frames(1);
 			}
 			return condition();
+		}
+
+		// The user's steps, played as the host example plays them.
+		public static void Steps(params string[] steps)
+		{
+			foreach (string step in steps)
+			{
+				Assert.Null(StartScene.Step(step));
+				StartScene.Frames(60);
+			}
+		}
+
+		// Starts the game and logs in a new account as the title and character creation windows ask.
+		public static void NewAccount(string name)
+		{
+			Title();
+			Steps("TitleWnd(Clone):AgreeOK", "TitleWnd(Clone):TitleClick", "NameInput=" + name, "CreateCharacterWnd(Clone):CheckNameRepeat",
+				"CreateCharacterWnd(Clone):OnSelectTypeOK", "CreateCharacterWnd(Clone):OnSelectServantOK", "CommonYesNoWnd(Clone):EnterClick");
+			Assert.True(Until(() => MainScreenControll.g_Instance != null && MainScreenControll.g_Instance.m_MainName.text == name));
 		}
 
 		public static bool Shows(string text)
