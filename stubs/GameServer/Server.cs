@@ -90,7 +90,9 @@ namespace GameServer
 				if (Directory.Exists(p))
 					return p;
 			}
-			return null;
+			// the copy the build puts beside the program
+			string copy = Path.Combine(AppContext.BaseDirectory, "Resources", "setting");
+			return Directory.Exists(copy) ? copy : null;
 		}
 
 		/// <summary>The port the first _CONNECTION_ row of setting.xml names, or 0.</summary>

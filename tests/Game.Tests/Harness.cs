@@ -80,6 +80,17 @@ namespace Game.Tests
 			Assert.True(Until(() => MainScreenControll.g_Instance != null && MainScreenControll.g_Instance.m_MainName.text == name));
 		}
 
+		// Starts the game with a saved account (as an earlier run of the game leaves it) and logs in to the main screen.
+		public static void LogIn(string account = "player1")
+		{
+			Start();
+			PlayerPrefs.SetString("Account", account);
+			PlayerPrefs.SetInt("Agree", 1);
+			Title(clearAccount: false);
+			Steps("TitleWnd(Clone):TitleClick");
+			Assert.True(Until(() => MainScreenControll.g_Instance != null && GameObject.Find("NewsWnd(Clone)") != null));
+		}
+
 		public static bool Shows(string text)
 		{
 			return StartScene.Screen().Contains(text);
