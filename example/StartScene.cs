@@ -21,7 +21,11 @@ public static class StartScene
 		clear.transform.parent = root.transform;
 		main.m_CameraClear = clear.GetComponent<Camera>();
 		main.m_CameraBackground = AddCamera(root, "CameraBackground");
-		main.m_CameraMain = AddCamera(root, "CameraMain");
+		// the main camera's rig: its camera and, beside it, the panel it draws (so hiding the camera, as the battle and
+		// the tutorial do, stops drawing the panel but does not deactivate it)
+		GameObject mainRig = new GameObject("CameraMain");
+		mainRig.transform.parent = root.transform;
+		main.m_CameraMain = AddCamera(mainRig, "Camera");
 		main.m_CameraList = AddCamera(root, "CameraList");
 		main.m_CameraBattle = AddCamera(root, "CameraBattle");
 		main.m_CameraForeground = AddCamera(root, "CameraForeground");
@@ -29,7 +33,7 @@ public static class StartScene
 		main.m_CameraPopup = AddCamera(root, "CameraPopup");
 
 		GameObject panel = new GameObject("MainPanel", typeof(UIPanel));
-		panel.transform.parent = main.m_CameraMain.transform;
+		panel.transform.parent = mainRig.transform;
 		main.m_MainPanel = panel.GetComponent<UIPanel>();
 
 		main.m_MyCardSDK = new GameObject("MyCard_SDK_Plugin", typeof(MyCard_SDK_Plugin)).GetComponent<MyCard_SDK_Plugin>();
@@ -56,7 +60,8 @@ public static class StartScene
 	}
 
 	// The user's part: "Name" clicks an object (its OnClick, as NGUI does), "Name:Handler" sends the handler
-	// to the object as UIButtonMessage does, "Name=text" types into its UIInput, "wait:N" plays N more frames.
+	// to the object as UIButtonMessage does, "Name=text" types into its UIInput, "wait:N" plays N more frames;
+	// "Name#N" (in each of them) picks the N-th active object of that name, as one card of a list.
 	public static string Step(string step)
 	{
 		if (step.StartsWith("wait:"))
@@ -64,10 +69,13 @@ public static class StartScene
 			Frames(int.Parse(step.Substring(5)));
 			return null;
 		}
+		if (step.StartsWith("press:"))
+			return Press(step.Substring(6));
 		int eq = step.IndexOf('=');
 		int colon = step.LastIndexOf(':');
 		string name = eq >= 0 ? step.Substring(0, eq) : (colon >= 0 ? step.Substring(0, colon) : step);
-		GameObject go = GameObject.Find(name);
+		int hash = name.LastIndexOf('#');
+		GameObject go = hash > 0 ? Nth(name.Substring(0, hash), int.Parse(name.Substring(hash + 1))) : GameObject.Find(name);
 		if (go == null)
 			return "no active object named " + name;
 		if (eq >= 0)
@@ -86,6 +94,42 @@ public static class StartScene
 			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 		}
 		return null;
+	}
+
+	// A tap as NGUI's UICamera gives it: the touch at the object's point on the nearest UICamera (none while that
+	// camera is disabled: the input is locked), OnPress(true), OnPress(false), OnClick.
+	static string Press(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		if (go == null)
+			return "no active object named " + name;
+		UICamera cam = null;
+		for (Transform t = go.transform; t != null && cam == null; t = t.parent)
+			cam = t.GetComponentInChildren<UICamera>();
+		if (cam == null || !cam.enabled)
+			return "no camera takes the touch on " + name;
+		Vector3 p = cam.camera.WorldToScreenPoint(go.transform.position);
+		UICamera.currentTouch = new MouseOrTouch() { pos = new Vector2(p.x, p.y) };
+		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		return null;
+	}
+
+	// "Name#N": the N-th (from 1) active object of that name in hierarchy order, as the user touches one card of a list.
+	static GameObject Nth(string name, int n)
+	{
+		List<GameObject> found = new List<GameObject>();
+		foreach (GameObject go in PlayerLoop.AllGameObjects())
+			if (go.activeInHierarchy && go.name == name)
+				found.Add(go);
+		found.Sort((a, b) => string.CompareOrdinal(Order(a.transform), Order(b.transform)));
+		return n >= 1 && n <= found.Count ? found[n - 1] : null;
+	}
+
+	static string Order(Transform t)
+	{
+		return (t.parent == null ? "" : Order(t.parent)) + "/" + t.GetSiblingIndex().ToString("D5");
 	}
 
 	// The screen as text: the active labels and sprite names, in hierarchy order.

@@ -9,7 +9,9 @@ namespace GameServer
 {
 	public partial class Handlers
 	{
-		const int RANK_PVP = 1, RANK_LEVEL = 2, RANK_WORLDBOSS = 3;
+		// DB_RANK_DATA.RankType: 1 player level, 2 leader's level, 3 achievements; 101/102/103 PvP activity (wins) of the day/week/month
+		const uint RANK_PLAYER_LV = 1, RANK_LEADER = 2, RANK_ACHIEVE = 3, RANK_ACTIVITY_DAY = 101;
+		const uint ACTIVITY_VESTIGES = 5000, ACTIVITY_ITEM = 12;		// the PvP activity: the arena, its medal
 
 		/// <summary>The battle in progress of each account: point, mate, PVP rival.</summary>
 		class Battle
@@ -87,7 +89,7 @@ namespace GameServer
 			{
 				point = req.uPoint,
 				FriendID = b.m_Mate != null ? b.m_Mate.InviteId : string.Empty,
-				param = b.m_Rival != null ? b.m_Rival.InviteId : string.Empty,
+				param = b.m_Rival != null ? PVPParam(b.m_Rival) : string.Empty,
 				heros = heroes.ToArray(),
 				seed = b.m_nSeed,
 				reborn_ticket = new short[0],
@@ -236,7 +238,18 @@ namespace GameServer
 		{
 			DB_HERO_DATA[] def = x.m_PVPDefTeam.Where(i => x.m_Heros.ContainsKey(i)).Select(i => x.m_Heros[i]).ToArray();
 			DB_HERO_DATA[] atk = Team(x, 0);
-			return new DB_PVP_DATA() { Name = x.m_pName, Level = x.m_cLevel, Score = x.m_nPVPScore, DefTeams = def, DefTeamIDs = def.Select(h => h.uniqID).ToArray(), AtkTeams = atk, AtkTeamIDs = atk.Select(h => h.uniqID).ToArray() };
+			List<DB_PVP_RECORD> today = x.m_PVPRecords.Where(r => r.AtkerID == x.InviteId && new DateTime(r.RecordTime).Date == DateTime.Today).ToList();
+			return new DB_PVP_DATA() { Name = x.m_pName, Level = x.m_cLevel, Score = x.m_nPVPScore, DefTeams = def, DefTeamIDs = def.Select(h => h.uniqID).ToArray(), AtkTeams = atk, AtkTeamIDs = atk.Select(h => h.uniqID).ToArray(),
+				InviteID = x.InviteId, Rank = (uint)m_World.m_Accounts.Values.Count(o => o.m_nPVPScore > x.m_nPVPScore) + 1, Times = (uint)today.Count, UpdateTime = today.Count > 0 ? today[0].RecordTime : DateTime.Now.Ticks };
+		}
+
+		/// <summary>The rival of a PVP battle as M2C_CreateBattle.param (read by DB_PVP_DATA.Parse): "InviteID#Name#Level#Score#n#hero..#m#hero..",
+		/// each hero "uniqID/heroID/type/element/rank/level".</summary>
+		string PVPParam(Account x)
+		{
+			DB_PVP_DATA d = PVPData(x);
+			Func<DB_HERO_DATA[], string> team = t => string.Concat(t.Select(h => "#" + h.uniqID + "/" + h.heroID + "/" + h.type + "/" + h.element + "/" + h.rank + "/" + h.level));
+			return d.InviteID + "#" + d.Name.Replace("#", " ") + "#" + d.Level + "#" + d.Score + "#" + d.DefTeams.Length + team(d.DefTeams) + "#" + d.AtkTeams.Length + team(d.AtkTeams);
 		}
 
 		void On(Session s, C2M_GetSelfPVP req)
@@ -304,38 +317,62 @@ namespace GameServer
 
 		// ---- ranks
 
+		/// <summary>What a ranking counts: level, leader's level, achievements, or PvP wins in the day/week/month (activity ranks).</summary>
 		int Count(Account x, uint type)
 		{
-			return type == RANK_PVP ? x.m_nPVPScore : type == RANK_WORLDBOSS ? (int)x.m_uWorldBossScore : x.m_cLevel;
+			if (type >= RANK_ACTIVITY_DAY && type <= RANK_ACTIVITY_DAY + 2)
+			{
+				DateTime from = type == RANK_ACTIVITY_DAY ? DateTime.Today : DateTime.Today.AddDays(type == RANK_ACTIVITY_DAY + 1 ? -6 : -29);
+				return x.m_PVPRecords.Count(r => r.AtkerID == x.InviteId && !r.IsAtkFail && r.RecordTime >= from.Ticks);
+			}
+			DB_HERO_DATA leader = Leader(x);
+			return type == RANK_LEADER ? (leader != null ? leader.level : 0) : type == RANK_ACHIEVE ? x.m_Achievements.Count : x.m_cLevel;
+		}
+
+		/// <summary>The ranking of a type, best first; equal counts share a place. Activity ranks list only those who count.</summary>
+		List<DB_RANK_DATA> Ranking(uint type)
+		{
+			List<Account> all = m_World.m_Accounts.Values.Where(x => type < RANK_ACTIVITY_DAY || Count(x, type) > 0).OrderByDescending(x => Count(x, type)).ThenBy(x => x.m_uInviteID).ToList();
+			return all.Select(x => RankData(x, all.Count(o => Count(o, type) > Count(x, type)) + 1, (int)type, Count(x, type))).ToList();
 		}
 
 		void On(Session s, C2M_GetRank req)
 		{
-			List<Account> all = m_World.m_Accounts.Values.OrderByDescending(x => Count(x, req.RankType)).ThenBy(x => x.m_uInviteID).ToList();
-			s.Send(new M2C_GetRank() { Ranks = all.Select((x, i) => RankData(x, i + 1, (int)req.RankType, Count(x, req.RankType))).ToArray(), RankType = req.RankType });
+			s.Send(new M2C_GetRank() { Ranks = Ranking(req.RankType).ToArray(), RankType = req.RankType });
 		}
 
 		void On(Session s, C2M_GetActivityRankData req)
 		{
-			s.Send(new M2C_GetActivityRankData() { VestigesID = m_World.m_Settings.Ids("_VESTIGESDATA_").FirstOrDefault(), ItemID = m_World.ItemIds().FirstOrDefault() });
+			s.Send(new M2C_GetActivityRankData() { VestigesID = ACTIVITY_VESTIGES, ItemID = ACTIVITY_ITEM });
 		}
 
-		/// <summary>The activity rank award by the account's place in the level ranking: once.</summary>
+		/// <summary>The activity rank award: the _WORLDBOSSDATA_ row (ids from 10001, as RankAwardControl lists them) whose places hold
+		/// the account's place in today's PvP activity ranking; once a day.</summary>
 		void On(Session s, C2M_GetActivityRankAward req)
 		{
 			Account a = Me(s);
 			if (a == null)
 				return;
-			if (a.m_TakenRankAwards.Contains(1))
+			uint key = (uint)(DateTime.Today.Ticks / TimeSpan.TicksPerDay);
+			DB_RANK_DATA mine = Ranking(RANK_ACTIVITY_DAY).FirstOrDefault(r => r.InviteID == a.InviteId);
+			Dictionary<string, string> row = mine == null ? null : m_World.m_Settings.Rows("_WORLDBOSSDATA_").FirstOrDefault(r => Settings.Get(r, "id") >= 10001
+				&& Settings.Get(r, "RankUp") <= mine.Rank && mine.Rank <= Settings.Get(r, "RankDown"));
+			if (row == null)
+			{
+				Note(s, NOTE_NOT_FOUND, "No rank award: win in the arena today to get a place.");
+				return;
+			}
+			if (!a.m_TakenRankAwards.Add(key))
 			{
 				Note(s, NOTE_ALREADY, "The award was taken already.");
 				return;
 			}
-			a.m_TakenRankAwards.Add(1);
-			int place = m_World.m_Accounts.Values.Count(x => x.m_cLevel > a.m_cLevel) + 1;
-			int money = Math.Max(1000, 10000 / place);
-			a.m_lMoney += money;
-			s.Send(new M2C_GetActivityRankAward() { Money = money, Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0] });
+			M2C_GetActivityRankAward r = new M2C_GetActivityRankAward() { Money = (int)Settings.Get(row, "Money"), Reputation = Settings.Get(row, "Reputation"), FreePoint = Settings.Get(row, "Point"), Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0] };
+			a.m_lMoney += r.Money;
+			a.m_lReputation += r.Reputation;
+			a.m_lFreePoints += r.FreePoint;
+			a.m_lTotalFreePoints += r.FreePoint;
+			s.Send(r);
 		}
 
 		// ---- world boss
@@ -363,10 +400,10 @@ namespace GameServer
 			s.Send(new M2C_GetWorldBossAward() { WorldBoss = wb, Money = money, Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0] });
 		}
 
-		/// <summary>(The client asks the world boss ranking by M2C_GetWorldBossRank's ID through C2M_GetRank's world boss type.)</summary>
-		public M2C_GetWorldBossRank WorldBossRank()
+		/// <summary>The world boss ranking: those who hit it, best score first.</summary>
+		void On(Session s, C2M_GetWorldBossRank req)
 		{
-			return new M2C_GetWorldBossRank() { WorldBosses = m_World.m_Accounts.Values.Where(x => x.m_uWorldBossScore > 0).OrderByDescending(x => x.m_uWorldBossScore).Select(WorldBossData).ToArray() };
+			s.Send(new M2C_GetWorldBossRank() { WorldBosses = m_World.m_Accounts.Values.Where(x => x.m_uWorldBossScore > 0).OrderByDescending(x => x.m_uWorldBossScore).Select(WorldBossData).ToArray() });
 		}
 
 		// ---- achievements bonus and adventurer book

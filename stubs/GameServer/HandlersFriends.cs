@@ -40,8 +40,8 @@ namespace GameServer
 				return;
 			if (f == null)
 			{
-				// an empty name tells the window that nobody has this ID
-				s.Send(new M2C_FriendIDSearch() { name = string.Empty, invite_id = req.pInviteId ?? string.Empty, Leader = new DB_HERO_DATA() });
+				// an empty ID tells the window that nobody has this ID
+				s.Send(new M2C_FriendIDSearch() { name = string.Empty, invite_id = string.Empty, Leader = new DB_HERO_DATA() });
 				return;
 			}
 			s.Send(new M2C_FriendIDSearch() { name = f.m_pName, invite_id = f.InviteId, Leader = Leader(f), login_time = f.m_LastLogin == DateTime.MinValue ? f.m_Created.Ticks : f.m_LastLogin.Ticks, level = f.m_cLevel });
@@ -93,20 +93,21 @@ namespace GameServer
 			Account f = m_World.ByInvite(req.FriendID);
 			if (a == null || f == null || !a.m_Applicants.Contains(f.m_uInviteID))
 				return;
-			bool add = false;
-			if (req.IsAgree)
-			{
-				if (a.m_Friends.Count >= 20 + a.m_cLevel + a.m_nFriendLimitEx)
-				{
-					Note(s, NOTE_FULL, "The friend list is full.");
-					return;
-				}
-				MakeFriends(a, f);
-				add = true;
-			}
-			else
+			// IsAdd: the request was settled (made friends, or refused); false when a friend list is full
+			bool add = true;
+			if (!req.IsAgree)
 				a.m_Applicants.Remove(f.m_uInviteID);
+			else if (a.m_Friends.Count >= FriendLimit(a) || f.m_Friends.Count >= FriendLimit(f))
+				add = false;
+			else
+				MakeFriends(a, f);
 			s.Send(new M2C_CheckAdd() { Friend = FriendData(a, f), IsAgree = req.IsAgree, IsAdd = add });
+		}
+
+		/// <summary>Friends the account may have: the level's row of the friend limit curve, as the client counts.</summary>
+		public static long FriendLimit(Account a)
+		{
+			return TELRELIN.GameData._EXPDATA_.g_FriendLimit.GetExp(a.m_cLevel) + a.m_nFriendLimitEx;
 		}
 
 		void On(Session s, C2M_DelFriend req)

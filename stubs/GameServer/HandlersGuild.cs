@@ -9,8 +9,24 @@ namespace GameServer
 {
 	public partial class Handlers
 	{
-		const byte GUILD_MASTER = 1, GUILD_VICE = 2, GUILD_MEMBER = 3;
-		readonly Dictionary<uint, int> m_ContributionsToday = new Dictionary<uint, int>();
+		// DB_GUILDMEMBER_DATA.cType as the client reads it (EnumGuildUserRole): 4 leader, 3 advisor, 2 manager, 1 member; 0 applied, 5 in no guild.
+		const byte GUILD_MASTER = 4, GUILD_VICE = 3, GUILD_MANAGER = 2, GUILD_MEMBER = 1, GUILD_APPLIED = 0, GUILD_NONE = 5;
+		const int MAX_MANAGERS = 3;
+		// Per account: the last money contribution (ticks), its count that day, the last point contribution, its count.
+		readonly Dictionary<uint, long[]> m_Contributions = new Dictionary<uint, long[]>();
+
+		/// <summary>The member with the day's contribution counts (DB_GUILD_SHOP_DATA.GetLeftTime reads them).</summary>
+		DB_GUILDMEMBER_DATA Self(Account a, long guildID)
+		{
+			DB_GUILDMEMBER_DATA m = MemberData(a, guildID);
+			long[] c;
+			if (m_Contributions.TryGetValue(a.m_uInviteID, out c))
+			{
+				m.lContributionDateTime = c[0]; m.cContributionTimes = (byte)c[1];
+				m.lContributionPointTime = c[2]; m.cPointContributionTimes = (byte)c[3];
+			}
+			return m;
+		}
 
 		Guild MyGuild(Account a)
 		{
@@ -57,7 +73,10 @@ namespace GameServer
 				return;
 			Guild g = MyGuild(a);
 			DB_GUILD_DATA[] list = g != null ? new DB_GUILD_DATA[] { GuildData(g) } : m_World.m_Guilds.Values.Select(GuildData).ToArray();
-			s.Send(new M2C_IsGuildMember() { Member = MemberData(a, g != null ? g.m_lID : 0), guildList = list });
+			DB_GUILDMEMBER_DATA me = Self(a, g != null ? g.m_lID : a.m_GuildApplies.FirstOrDefault());
+			if (g == null)
+				me.cType = a.m_GuildApplies.Count > 0 ? GUILD_APPLIED : GUILD_NONE;
+			s.Send(new M2C_IsGuildMember() { Member = me, guildList = list });
 		}
 
 		void On(Session s, C2M_FindGuild req)
@@ -110,9 +129,10 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>Managers and up adopt and reject applications (ApplySet).</summary>
 		bool Leads(Account a)
 		{
-			return a.m_cGuildType == GUILD_MASTER || a.m_cGuildType == GUILD_VICE;
+			return a.m_lGuildID != 0 && a.m_cGuildType >= GUILD_MANAGER && a.m_cGuildType <= GUILD_MASTER;
 		}
 
 		void On(Session s, C2M_AdoptGuildApply req)
@@ -165,7 +185,7 @@ namespace GameServer
 		{
 			Account a = Me(s);
 			Guild g = MyGuild(a);
-			if (g == null || a.m_cGuildType != GUILD_MASTER || req.Guild == null || string.IsNullOrEmpty(req.Guild.pName))
+			if (g == null || a.m_cGuildType < GUILD_VICE || req.Guild == null || string.IsNullOrEmpty(req.Guild.pName))
 			{
 				s.Send(new M2C_EditGuild() { cResult = 1 });
 				return;
@@ -195,21 +215,29 @@ namespace GameServer
 			s.Send(new M2C_EditGuildMember() { cResult = 0, member = MemberData(x, g.m_lID) });
 		}
 
-		/// <summary>cType is the competence asked for the target: 1 hands the master over, 2 makes a vice, 3 a plain member.</summary>
+		/// <summary>Only the leader sets competence: cType 4 hands the leadership over (the old leader becomes advisor), 3 advisor, 2 manager (at most 3),
+		/// 1 member; asking for the rank the member already has takes it back (member).</summary>
 		void On(Session s, C2M_EditGuildCompetence req)
 		{
 			Account a = Me(s);
 			Guild g = MyGuild(a);
 			Account x = m_World.ByInvite((uint)req.lTargetID);
-			if (g == null || x == null || x == a || x.m_lGuildID != g.m_lID || a.m_cGuildType != GUILD_MASTER || req.cType < GUILD_MASTER || req.cType > GUILD_MEMBER)
+			byte result = 0;
+			if (g == null || a.m_cGuildType != GUILD_MASTER)
+				result = (byte)EnumGuildResult.grNoAccess;
+			else if (x == null || x == a || x.m_lGuildID != g.m_lID)
+				result = (byte)EnumGuildResult.grNotExist;
+			else if (req.cType < GUILD_MEMBER || req.cType > GUILD_MASTER)
+				result = (byte)EnumGuildResult.grNotExistRole;
+			else if (req.cType == GUILD_MANAGER && x.m_cGuildType != GUILD_MANAGER && g.m_Members.Count(i => m_World.ByInvite(i) != null && m_World.ByInvite(i).m_cGuildType == GUILD_MANAGER) >= MAX_MANAGERS)
+				result = (byte)EnumGuildResult.grInvalidTitle;
+			if (result == 0)
 			{
-				s.Send(new M2C_EditGuildCometence() { cResult = 1, guild = GuildData(g), memberList = Members(g) });
-				return;
+				if (req.cType == GUILD_MASTER)
+					a.m_cGuildType = GUILD_VICE;
+				x.m_cGuildType = x.m_cGuildType == req.cType && req.cType != GUILD_MASTER ? GUILD_MEMBER : req.cType;
 			}
-			if (req.cType == GUILD_MASTER)
-				a.m_cGuildType = GUILD_VICE;
-			x.m_cGuildType = req.cType;
-			s.Send(new M2C_EditGuildCometence() { cResult = 0, guild = GuildData(g), memberList = Members(g) });
+			s.Send(new M2C_EditGuildCometence() { cResult = result, guild = GuildData(g), memberList = Members(g) });
 		}
 
 		void On(Session s, C2M_KickMember req)
@@ -217,9 +245,11 @@ namespace GameServer
 			Account a = Me(s);
 			Guild g = MyGuild(a);
 			Account x = m_World.ByInvite((uint)req.lMemberID);
-			if (g == null || x == null || x == a || x.m_lGuildID != g.m_lID || !Leads(a) || x.m_cGuildType <= a.m_cGuildType)
+			byte result = g == null ? (byte)EnumOptResult_Guild_KICKMEMBER.grkNotExistGuild : x == null || x == a || x.m_lGuildID != g.m_lID ? (byte)EnumOptResult_Guild_KICKMEMBER.grkNotExist
+				: a.m_cGuildType < GUILD_VICE || x.m_cGuildType >= a.m_cGuildType ? (byte)EnumOptResult_Guild_KICKMEMBER.grkNoAccess : (byte)0;
+			if (result != 0)
 			{
-				s.Send(new M2C_KickMember() { cResult = 1, guild = GuildData(g), memberList = Members(g) });
+				s.Send(new M2C_KickMember() { cResult = result, guild = GuildData(g), memberList = Members(g) });
 				return;
 			}
 			Leave(g, x);
@@ -324,7 +354,7 @@ namespace GameServer
 		bool DeleteMessage(Account a, Guild g, long uniq)
 		{
 			M2C_DB_GUILDMSG_DATA m = g.m_Messages.FirstOrDefault(x => x.lUniqueID == uniq);
-			if (m == null || (m.pPostName != a.m_pName && !Leads(a)))
+			if (m == null || (m.pPostName != a.m_pName && a.m_cGuildType < GUILD_VICE))
 				return false;
 			g.m_Messages.RemoveAll(x => x == m || x.lPostID == m.lUniqueID);
 			return true;
@@ -364,13 +394,22 @@ namespace GameServer
 				s.Send(new M2C_GuildContribution() { cResult = 1 });
 				return;
 			}
-			int times;
-			m_ContributionsToday.TryGetValue(a.m_uInviteID, out times);
-			long money = 0, point = 0, add;
+			long[] c;
+			if (!m_Contributions.TryGetValue(a.m_uInviteID, out c))
+				m_Contributions[a.m_uInviteID] = c = new long[4];
+			int k = req.cType == 0 ? 0 : 2;
+			long n = new DateTime(c[k]).Date == DateTime.Today ? c[k + 1] + 1 : 1;	// the day's n-th contribution of this kind
+			if (n > DB_GUILD_SHOP_DATA.MAX_CONTRIBUTIONS)
+			{
+				s.Send(new M2C_GuildContribution() { cResult = 4 });
+				return;
+			}
+			long money = 0, point = 0, add, contribution;
 			if (req.cType == 0)
 			{
-				money = DB_GUILD_SHOP_DATA.GetSpendMoney(times);
-				add = DB_GUILD_SHOP_DATA.GetReturnGuildPointByMoney(times);
+				money = DB_GUILD_SHOP_DATA.GetSpendMoney(n);
+				add = DB_GUILD_SHOP_DATA.GetReturnGuildPointByMoney(n);
+				contribution = DB_GUILD_SHOP_DATA.GetReturnContributionByMoney(n);
 				if (a.m_lMoney < money)
 				{
 					s.Send(new M2C_GuildContribution() { cResult = 2 });
@@ -380,20 +419,22 @@ namespace GameServer
 			}
 			else
 			{
-				point = DB_GUILD_SHOP_DATA.GetSpendPoint(times);
-				add = DB_GUILD_SHOP_DATA.GetReturnGuildPointByPoint(times);
+				point = DB_GUILD_SHOP_DATA.GetSpendPoint(n);
+				add = DB_GUILD_SHOP_DATA.GetReturnGuildPointByPoint(n);
+				contribution = DB_GUILD_SHOP_DATA.GetReturnContributionByPoint(n);
 				if (!SpendPoints(a, point))
 				{
 					s.Send(new M2C_GuildContribution() { cResult = 3 });
 					return;
 				}
 			}
-			m_ContributionsToday[a.m_uInviteID] = times + 1;
+			c[k] = DateTime.Now.Ticks;
+			c[k + 1] = n;
 			a.m_lGuildPoint += add;
-			a.m_lContribution += add;
-			g.m_uContribution += (uint)add;
-			g.m_lExp += add;
-			s.Send(new M2C_GuildContribution() { cResult = 0, Guild = GuildData(g), Member = MemberData(a, g.m_lID), lDecPoint = point, lDecMoney = money, lAddGuildPoint = add });
+			a.m_lContribution += contribution;
+			g.m_uContribution += (uint)contribution;
+			g.m_lExp += contribution;
+			s.Send(new M2C_GuildContribution() { cResult = 0, Guild = GuildData(g), Member = Self(a, g.m_lID), lDecPoint = point, lDecMoney = money, lAddGuildPoint = add });
 			s.Send(Resources(a));
 			s.Send(Points(a));
 		}
@@ -416,8 +457,8 @@ namespace GameServer
 			}
 			a.m_lGuildPoint -= shop.uNeedGuildPoint;
 			DB_ITEM_DATA it = m_World.AddItem(a, shop.uItemID, 1);
-			s.Send(Resources(a));
 			s.Send(new M2C_BuyGuildShop() { guildShopData = shop, itemList = new DB_ITEM_DATA[] { it }, heroList = new DB_HERO_DATA[0] });
+			s.Send(Resources(a));	// after the reply, from which the client takes the cost off itself
 		}
 
 		void On(Session s, C2M_RequestGuildBossList req)

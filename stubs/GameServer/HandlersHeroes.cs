@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using TELRELIN.Network;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
+using ITEMTYPE = TELRELIN.GameData._ITEMDATA_.ITEMTYPE;
 
 namespace GameServer
 {
@@ -305,22 +306,32 @@ namespace GameServer
 				Note(s, NOTE_NOT_FOUND, "No such item.");
 				return;
 			}
-			// what an item does is in its _ITEMDATA_ row: energy (uAP), money, crystals, bag or fence room
+			// what an item does is in its _ITEMDATA_ row: cType (ITEMTYPE) and the amounts or ids of uParam1
 			Dictionary<string, string> row = m_World.m_Settings.Row("_ITEMDATA_", it.ItemID);
-			uint ap = Settings.Get(row, "uAP"), money = Settings.Get(row, "uMoney"), point = Settings.Get(row, "uPoint");
-			uint heroRoom = Settings.Get(row, "uHeroLimit"), itemRoom = Settings.Get(row, "uItemLimit"), friendRoom = Settings.Get(row, "uFriendLimit");
-			if (ap + money + point + heroRoom + itemRoom + friendRoom == 0)
-				ap = 10;
+			uint type = Settings.Get(row, "cType");
+			int[] param = Settings.GetArray(row, "uParam1");
+			int amount = param.Length > 0 ? param[0] : 5;
+			List<DB_ITEM_DATA> got = new List<DB_ITEM_DATA>() { it };
+			List<DB_HERO_DATA> heroes = new List<DB_HERO_DATA>();
+			switch ((ITEMTYPE)type)
+			{
+				case ITEMTYPE.ITEM_POINT: a.m_lFreePoints += amount; a.m_lTotalFreePoints += amount; break;
+				case ITEMTYPE.ITEM_ENERGY: a.SetEnergy(Math.Min(a.Energy(), EnergyLimit(a) * 600f) + amount * 600f); break;
+				case ITEMTYPE.ITEM_CREDIT: a.m_lReputation += amount; break;
+				case ITEMTYPE.ITEM_CRYSTAL: a.m_lMoney += amount; break;
+				case ITEMTYPE.ITEM_HEROPLACE: a.m_nHeroLimit += amount; break;
+				case ITEMTYPE.ITEM_ITEMPLACE: a.m_nItemLimit += amount; break;
+				case ITEMTYPE.ITEM_FRIENDPLACE: a.m_nFriendLimitEx += amount; break;
+				case ITEMTYPE.ITEM_TRESURE: a.m_lMoney += 1000; break;
+				case ITEMTYPE.ITEM_GETTASKID: got.AddRange(param.Select(id => m_World.AddItem(a, (uint)id, 1))); break;
+				case ITEMTYPE.ITEM_FORHERO: heroes.AddRange(param.Select(id => m_World.AddHero(a, (uint)id, 1))); break;
+				default:
+					Note(s, NOTE_REFUSED, "This item cannot be used.");
+					return;
+			}
 			it.Num--;
 			if (it.Num <= 0)
 				a.m_Items.Remove(it.UniqID);
-			a.SetEnergy(Math.Min(a.Energy(), EnergyLimit(a) * 600f) + ap * 600f);
-			a.m_lMoney += money;
-			a.m_lFreePoints += point;
-			a.m_lTotalFreePoints += point;
-			a.m_nHeroLimit += (int)heroRoom;
-			a.m_nItemLimit += (int)itemRoom;
-			a.m_nFriendLimitEx += (int)friendRoom;
 			s.Send(new M2C_UseItem()
 			{
 				ItemUID = req.ItemUID,
@@ -329,8 +340,8 @@ namespace GameServer
 				HeroLimit = a.m_nHeroLimit,
 				ItemLimit = a.m_nItemLimit,
 				FriendLimitEx = a.m_nFriendLimitEx,
-				GetItems = new DB_ITEM_DATA[] { it },
-				GetHeros = new DB_HERO_DATA[0],
+				GetItems = got.ToArray(),
+				GetHeros = heroes.ToArray(),
 				nResult = 0,
 			});
 		}
@@ -347,8 +358,8 @@ namespace GameServer
 				Note(s, NOTE_NOT_FOUND, "Not that many of the item.");
 				return;
 			}
-			uint price = Settings.Get(m_World.m_Settings.Row("_ITEMDATA_", it.ItemID), "uSellPrice");
-			a.m_lMoney += (price == 0 ? 100 : price) * count;
+			// an item sells for nPriceRate * 100 money each (as ItemListControl shows)
+			a.m_lMoney += Settings.Get(m_World.m_Settings.Row("_ITEMDATA_", it.ItemID), "nPriceRate") * 100L * count;
 			it.Num -= count;
 			if (it.Num <= 0)
 				a.m_Items.Remove(it.UniqID);
@@ -356,40 +367,74 @@ namespace GameServer
 			s.Send(Resources(a));
 		}
 
+		/// <summary>Exchanges done, "invite id:market id": what C2M_UpdateItemChange reports and the *_ONCE rows refuse twice.</summary>
+		readonly HashSet<string> m_Exchanged = new HashSet<string>();
+
 		void On(Session s, C2M_ItemChange req)
 		{
 			Account a = Me(s);
 			if (a == null)
 				return;
-			// a _MARKETDATA_ row: give nNeed of uNeedItem, get uMoney / uItem
+			// a _MARKETDATA_ row: give Price of NeedItem, get the _REWARDDATA_ rows of Rewards
 			Dictionary<string, string> row = m_World.m_Settings.Row("_MARKETDATA_", req.MarketID);
-			uint needItem = Settings.Get(row, "uNeedItem");
-			int need = (int)Math.Max(1u, Settings.Get(row, "nNeed"));
-			DB_ITEM_DATA it = a.m_Items.Values.FirstOrDefault(x => (needItem == 0 || x.ItemID == needItem) && x.Num >= need);
-			if (row == null || it == null)
+			uint needItem = Settings.Get(row, "NeedItem");
+			int price = (int)Settings.Get(row, "Price");
+			string type;
+			bool once = row != null && row.TryGetValue("Type", out type) && type.EndsWith("ONCE");
+			string key = a.InviteId + ":" + req.MarketID;
+			DB_ITEM_DATA it = a.m_Items.Values.FirstOrDefault(x => x.ItemID == needItem && x.Num >= price);
+			if (row == null || it == null || once && m_Exchanged.Contains(key))
 			{
 				Note(s, NOTE_NOT_FOUND, "Nothing to exchange.");
 				return;
 			}
-			it.Num -= need;
+			it.Num -= price;
 			if (it.Num <= 0)
 				a.m_Items.Remove(it.UniqID);
-			int money = (int)Settings.Get(row, "uMoney");
-			uint getItem = Settings.Get(row, "uItem");
-			a.m_lMoney += money;
-			List<DB_ITEM_DATA> got = new List<DB_ITEM_DATA>();
-			if (getItem != 0)
+			m_Exchanged.Add(key);
+			M2C_ItemChange reply = new M2C_ItemChange() { MarketID = req.MarketID, DelItem = it };
+			List<DB_ITEM_DATA> items = new List<DB_ITEM_DATA>();
+			List<DB_HERO_DATA> heroes = new List<DB_HERO_DATA>();
+			foreach (int id in Settings.GetArray(row, "Rewards"))
 			{
-				DB_ITEM_DATA n = new DB_ITEM_DATA() { ItemID = getItem, Num = 1, UniqID = m_World.NewUniq() };
-				a.m_Items.Add(n.UniqID, n);
-				got.Add(n);
+				Dictionary<string, string> r = m_World.m_Settings.Row("_REWARDDATA_", (uint)id);
+				reply.Money += (int)Settings.Get(r, "Money");
+				reply.Reputation += Settings.Get(r, "Reputation");
+				reply.FreePoint += Settings.Get(r, "Point");
+				reply.AP += Settings.Get(r, "AP");
+				reply.Exp += Settings.Get(r, "Exp");
+				if (Settings.Get(r, "Item") != 0)
+				{
+					// a new stack: the client adds the items it does not hold yet
+					DB_ITEM_DATA n = new DB_ITEM_DATA() { ItemID = Settings.Get(r, "Item"), Num = 1, UniqID = m_World.NewUniq() };
+					a.m_Items.Add(n.UniqID, n);
+					items.Add(n);
+				}
+				if (Settings.Get(r, "Hero") != 0)
+				{
+					DB_HERO_DATA h = m_World.AddHero(a, Settings.Get(r, "Hero"), (byte)Math.Max(1u, Settings.Get(r, "HeroLevel")));
+					h.rank = (int)Math.Max((uint)h.rank, Settings.Get(r, "HeroRank"));
+					heroes.Add(h);
+				}
 			}
-			s.Send(new M2C_ItemChange() { MarketID = req.MarketID, DelItem = it, Money = money, Item = got.ToArray(), Hero = new DB_HERO_DATA[0] });
+			a.m_lMoney += reply.Money;
+			a.m_lReputation += reply.Reputation;
+			a.m_lFreePoints += reply.FreePoint;
+			a.m_lTotalFreePoints += reply.FreePoint;
+			AddExp(a, reply.Exp);
+			a.SetEnergy(Math.Min(a.Energy(), EnergyLimit(a) * 600f) + reply.AP * 600f);
+			reply.Item = items.ToArray();
+			reply.Hero = heroes.ToArray();
+			s.Send(reply);
 		}
 
 		void On(Session s, C2M_UpdateItemChange req)
 		{
-			s.Send(new M2C_UpdateItemChange() { ItemChanges = new uint[0] });
+			Account a = Me(s);
+			if (a == null)
+				return;
+			string prefix = a.InviteId + ":";
+			s.Send(new M2C_UpdateItemChange() { ItemChanges = m_Exchanged.Where(k => k.StartsWith(prefix)).Select(k => uint.Parse(k.Substring(prefix.Length))).ToArray() });
 		}
 
 		void On(Session s, C2M_RefreshItemList req)
@@ -410,28 +455,41 @@ namespace GameServer
 			Expand(s, 1);
 		}
 
-		/// <summary>Bag (0) or friend list (1) room bought with crystals (price rows 302 / 303).</summary>
+		/// <summary>nParam[index] of a _PRICEDATA_ row (the last one repeats), or the fallback.</summary>
+		int PriceParam(uint id, int index, int fallback)
+		{
+			int[] p = Settings.GetArray(m_World.m_Settings.Row("_PRICEDATA_", id), "nParam");
+			return p.Length == 0 ? fallback : p[Math.Min(index, p.Length - 1)];
+		}
+
+		/// <summary>Bag (0) or friend list (1) room bought with crystals: price rows 8 / 9, up to the limits of rows 302 / 303.</summary>
 		void Expand(Session s, int what)
 		{
 			Account a = Me(s);
 			if (a == null)
 				return;
-			long cost = Price(what == 0 ? 302u : 303u, "Point", 10);
+			long cost = PriceParam(what == 0 ? 8u : 9u, 0, 5);
 			int add = 5;
+			if ((what == 0 ? a.m_nItemLimit : a.m_nFriendLimitEx) >= PriceParam(what == 0 ? 302u : 303u, 0, int.MaxValue))
+			{
+				Note(s, NOTE_REFUSED, "The room is at its limit.");
+				return;
+			}
 			if (!SpendPoints(a, cost))
 			{
 				Note(s, NOTE_NOT_ENOUGH_POINT, "Not enough crystals.");
 				return;
 			}
+			// lPoint: the crystals spent (the client takes them off its own count)
 			if (what == 0)
 			{
 				a.m_nItemLimit += add;
-				s.Send(new M2C_ItemExpand() { lPoint = a.m_lPoints + a.m_lFreePoints, nLimitAdd = add });
+				s.Send(new M2C_ItemExpand() { lPoint = cost, nLimitAdd = add });
 			}
 			else
 			{
 				a.m_nFriendLimitEx += add;
-				s.Send(new M2C_FriendExpand() { lPoint = a.m_lPoints + a.m_lFreePoints, nLimitAdd = add });
+				s.Send(new M2C_FriendExpand() { lPoint = cost, nLimitAdd = add });
 			}
 			s.Send(Points(a));
 		}

@@ -118,7 +118,7 @@ namespace GameServer
 		{
 			if (g == null)
 				return new DB_GUILD_DATA();
-			Account master = g.m_Members.Select(i => m_World.ByInvite(i)).FirstOrDefault(x => x != null && x.m_cGuildType == 1);
+			Account master = g.m_Members.Select(i => m_World.ByInvite(i)).FirstOrDefault(x => x != null && x.m_cGuildType == 4);
 			return new DB_GUILD_DATA()
 			{
 				pName = g.m_pName,
@@ -132,11 +132,11 @@ namespace GameServer
 			};
 		}
 
-		/// <summary>Applications to the guilds the account leads (master or vice).</summary>
+		/// <summary>Applications to the guild the account helps lead (leader, advisor or manager: cType 4, 3, 2).</summary>
 		public DB_GUILDMEMBER_DATA[] GuildApplies(Account a)
 		{
 			Guild g;
-			if (a.m_lGuildID == 0 || a.m_cGuildType == 0 || a.m_cGuildType > 2 || !m_World.m_Guilds.TryGetValue(a.m_lGuildID, out g))
+			if (a.m_lGuildID == 0 || a.m_cGuildType < 2 || a.m_cGuildType > 4 || !m_World.m_Guilds.TryGetValue(a.m_lGuildID, out g))
 				return new DB_GUILDMEMBER_DATA[0];
 			return g.m_Applicants.Select(i => m_World.ByInvite(i)).Where(x => x != null).Select(x => MemberData(x, g.m_lID)).ToArray();
 		}
@@ -246,7 +246,7 @@ namespace GameServer
 
 		void On(Session s, C2M_GetActivity req)
 		{
-			s.Send(new M2C_GetActivity() { activityData = new DB_ACTIVITY_DATA[0] });
+			s.Send(new M2C_GetActivity() { activityData = m_World.m_Activities.ToArray() });
 		}
 
 		void On(Session s, C2M_PointRecord req)

@@ -148,7 +148,7 @@ namespace GameServer
 		public Dictionary<long, MailAttachment> m_Attachments = new Dictionary<long, MailAttachment>();
 
 		public long m_lGuildID;
-		public byte m_cGuildType;				// 1 master, 2 vice, 3 member
+		public byte m_cGuildType;				// EnumGuildUserRole: 4 leader, 3 advisor, 2 manager, 1 member
 		public string m_pGuildTitle = string.Empty;
 		public long m_lContribution;
 		public long m_lGuildJoinTime;
@@ -226,6 +226,7 @@ namespace GameServer
 		public readonly Dictionary<string, Account> m_Accounts = new Dictionary<string, Account>();
 		public readonly Dictionary<long, Guild> m_Guilds = new Dictionary<long, Guild>();
 		public readonly List<M2C_DB_GOVERNMENT_DATA> m_Governments = new List<M2C_DB_GOVERNMENT_DATA>();
+		public readonly List<DB_ACTIVITY_DATA> m_Activities = new List<DB_ACTIVITY_DATA>();	// running events (type 4: the world boss, target its point)
 		public readonly List<DB_SHOP_DATA> m_ItemShop = new List<DB_SHOP_DATA>();
 		public readonly List<DB_GUILD_SHOP_DATA> m_GuildShop = new List<DB_GUILD_SHOP_DATA>();
 		public readonly Random m_Random = new Random(7);
@@ -386,9 +387,11 @@ namespace GameServer
 			main.m_pMessage = "Hello from Player1";
 			List<uint> heroes = HeroIds();
 			for (int i = 0; i < heroes.Count && main.m_Heros.Count < 8; i++)
-				AddHero(main, heroes[i], (byte)(1 + i % 5));
+				AddHero(main, heroes[i], (byte)(1 + i % 5)).rank = 1 + i % 3;
 			foreach (uint item in ItemIds().Take(4))
 				AddItem(main, item, 3);
+			foreach (uint need in m_Settings.Rows("_MARKETDATA_").Select(r => Settings.Get(r, "NeedItem")).Where(x => x != 0).Distinct())
+				AddItem(main, need, 10);	// what the item exchange takes
 			main.m_pContinueID = main.InviteId;
 			main.m_pContinuePassword = TELRELIN.Utility.MD5(System.Text.Encoding.Default.GetBytes("pass1"));
 			main.m_lContinueDeadLine = DateTime.Now.AddDays(30).Ticks;
@@ -430,8 +433,8 @@ namespace GameServer
 			g.m_Members.Add(main.m_uInviteID);
 			g.m_Members.Add(friend.m_uInviteID);
 			g.m_Applicants.Add(applicant.m_uInviteID);
-			main.m_lGuildID = g.m_lID; main.m_cGuildType = 1; main.m_lGuildJoinTime = DateTime.Now.AddDays(-3).Ticks;
-			friend.m_lGuildID = g.m_lID; friend.m_cGuildType = 3; friend.m_lGuildJoinTime = DateTime.Now.AddDays(-2).Ticks;
+			main.m_lGuildID = g.m_lID; main.m_cGuildType = 4; main.m_lGuildJoinTime = DateTime.Now.AddDays(-3).Ticks;
+			friend.m_lGuildID = g.m_lID; friend.m_cGuildType = 1; friend.m_lGuildJoinTime = DateTime.Now.AddDays(-2).Ticks;
 			applicant.m_GuildApplies.Add(g.m_lID);
 			g.m_Messages.Add(new M2C_DB_GUILDMSG_DATA() { lUniqueID = NewUniq(), lGuildID = g.m_lID, lPostID = 0, pPostName = main.m_pName, pPostTitle = "Welcome", pPostContent = "Welcome to the guild.", lPostTime = DateTime.Now.AddHours(-5).Ticks });
 			g.m_Bosses.Add(new DB_GUILDBOSS_DATA() { uXmlID = 1, lUniqeID = NewUniq() });
@@ -447,6 +450,11 @@ namespace GameServer
 			main.m_uWorldBossScore = 1500;
 			friend.m_uWorldBossScore = 2200;
 			applicant.m_uWorldBossScore = 800;
+
+			// the world boss event: its point (the world boss map's first point), running this week
+			uint boss = m_Settings.Rows("_POINTDATA_").Where(r => r.ContainsKey("uGroup") && r["uGroup"] == "4000").Select(r => uint.Parse(r["id"])).FirstOrDefault();
+			if (boss != 0)
+				m_Activities.Add(new DB_ACTIVITY_DATA() { type = 4, target = boss, StartTime = DateTime.Now.AddDays(-1).Ticks, EndTime = DateTime.Now.AddDays(6).Ticks });
 
 			// news
 			m_Governments.Add(new M2C_DB_GOVERNMENT_DATA() { id = 1, content = "Welcome to the game server stand-in.", pUrl = "NEWS", uPic = 1, lStartTime = DateTime.Now.AddDays(-1).Ticks, lEndTime = DateTime.Now.AddDays(30).Ticks });

@@ -5,7 +5,9 @@
 //   UIPanel, MainScreenControll            first line(s) with neither ':' nor '=': the root's component class names
 //   Child/Path: UILabel, BoxCollider       a child (path of names separated by '/', missing parents created blank)
 //                                          carrying these components; nothing after ':' makes a blank child
+//   !Child/Path: Component                 the same child, inactive (as a panel the code shows with SetActive(true))
 //   m_Field = 3                            a field of the root: an array/List given that length, or a number/bool/string/enum value
+//   m_Field = 1, 2, 3, 4                   a Vector2/3/4 value (as a panel's clipRange)
 //   m_Field = Child/Path                   a field referring to a child of this prefab (its GameObject, Transform or component)
 //   m_Field = Other/Path                   otherwise a reference to the prefab or asset loaded by that path (Resources.Load)
 //   m_Field = A/B, C/D                     an array or List of such references
@@ -80,7 +82,7 @@ namespace UnityEngine
                 if (!IsArtPath(path)) return null;
                 o = new GameObject(LastName(path), false);
                 // blank art: a GameObject carrying what atlas, font, texture and particle prefabs carry
-                foreach (string art in new[] { "UIAtlas", "UIFont", "UITexture", "ParticleEmitter", "ParticleRenderer", "ParticleAnimator" })
+                foreach (string art in new[] { "UIAtlas", "UIFont", "UITexture", "ParticleSystem", "ParticleEmitter", "ParticleRenderer", "ParticleAnimator" })
                 {
                     Type t = PrefabBuilder.FindType(art);
                     if (t != null) ((GameObject)o).AddComponent(t);
@@ -177,8 +179,9 @@ namespace UnityEngine
                     else if (colon >= 0)
                     {
                         header = false;
-                        GameObject child = MakePath(root, line.Substring(0, colon).Trim());
+                        GameObject child = MakePath(root, line.Substring(0, colon).Trim().TrimStart('!'));
                         AddComponents(child, line.Substring(colon + 1), path);
+                        if (line.StartsWith("!")) child.m_ActiveSelf = false;
                     }
                     else if (header) AddComponents(root, line, path);
                     else Debug.LogError("Prefab " + path + ": cannot read line '" + line + "'");
@@ -282,6 +285,13 @@ namespace UnityEngine
                 if (type.IsEnum) return Enum.Parse(type, value, true);
                 if (type == typeof(bool)) return bool.Parse(value);
                 if (type.IsPrimitive) return Convert.ChangeType(double.Parse(value, CultureInfo.InvariantCulture), type, CultureInfo.InvariantCulture);
+                if (type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Vector4))
+                {
+                    float[] v = new float[4];
+                    string[] parts = value.Split(',');
+                    for (int i = 0; i < parts.Length && i < 4; i++) v[i] = float.Parse(parts[i].Trim(), CultureInfo.InvariantCulture);
+                    return type == typeof(Vector2) ? new Vector2(v[0], v[1]) : type == typeof(Vector3) ? (object)new Vector3(v[0], v[1], v[2]) : new Vector4(v[0], v[1], v[2], v[3]);
+                }
                 Type elem = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
                 int n;
                 if (elem != null)

@@ -889,11 +889,11 @@ namespace TELRELIN.Network.Protocols.GameClient.GameServer
 	{
 		public M2C_CreateBattle() : base(ProtocolID.CreateBattle) { }
 		public uint point;
-		public string FriendID;
-		public string param;
+		public string FriendID = string.Empty;
+		public string param = string.Empty;
 		public DB_HERO_DATA[] heros;
 		public int seed;
-		public short[] reborn_ticket;
+		public short[] reborn_ticket = new short[0];
 	}
 
 	public partial class M2C_CreateGuild : ProtocolBase

@@ -160,14 +160,16 @@ namespace TELRELIN.Network.Protocols.GameClient.GameServer
 			return new DB_ITEM_DATA { ItemID = itemID, Num = num };
 		}
 
-		/// <summary>Item written as "itemID,num" (ToString gives the same).</summary>
+		/// <summary>Item written as "itemID,num[,uniqID]" (ToString gives the same: PlayerParams.GetItemList copies items this way and keeps their unique id).</summary>
 		public static DB_ITEM_DATA Load(string text)
 		{
 			string[] p = text.Split(',');
-			return CreateItem(uint.Parse(p[0]), p.Length > 1 ? int.Parse(p[1]) : 1);
+			DB_ITEM_DATA item = CreateItem(uint.Parse(p[0]), p.Length > 1 ? int.Parse(p[1]) : 1);
+			item.UniqID = p.Length > 2 ? long.Parse(p[2]) : 0;
+			return item;
 		}
 
-		public override string ToString() { return ItemID + "," + Num; }
+		public override string ToString() { return ItemID + "," + Num + "," + UniqID; }
 	}
 
 	public partial class DB_HEROBOOK_DATA
@@ -228,15 +230,16 @@ namespace TELRELIN.Network.Protocols.GameClient.GameServer
 
 	public partial class DB_GUILD_SHOP_DATA
 	{
-		/// <summary>Time until the next contribution of a member whose last was at `time` (ticks) `times` times today.</summary>
-		/// <summary>Seconds until the next contribution of a member whose last was at `time` (ticks), `times` times that day (0 = now).</summary>
+		/// <summary>Contributions a day, of each kind (money, points).</summary>
+		public const int MAX_CONTRIBUTIONS = 5;
+		/// <summary>Contributions left today to a member whose last one was at `time` (ticks), the `times`-th of that day.</summary>
 		public static int GetLeftTime(long time, long times)
 		{
-			DateTime next = new DateTime(time).Date.AddDays(1);
-			return times == 0 || next <= GData.ServerTime ? 0 : (int)(next - GData.ServerTime).TotalSeconds;
+			return new DateTime(time).Date != GData.ServerTime.Date ? MAX_CONTRIBUTIONS : (int)Math.Max(0, MAX_CONTRIBUTIONS - times);
 		}
-		public static int GetSpendMoney(long times) { return (int)(10000L * (times + 1)); }
-		public static int GetSpendPoint(long times) { return (int)(10L * (times + 1)); }
+		/// <summary>The cost of the day's `times`-th contribution (from 1): it rises with each one.</summary>
+		public static int GetSpendMoney(long times) { return (int)(10000L * times); }
+		public static int GetSpendPoint(long times) { return (int)(10L * times); }
 		public static int GetReturnGuildPointByMoney(long times) { return 10; }
 		public static int GetReturnGuildPointByPoint(long times) { return 50; }
 		public static int GetReturnContributionByMoney(long times) { return 10; }
@@ -279,23 +282,36 @@ namespace TELRELIN.Network.Protocols.GameClient.GameServer
 		public uint Times;
 		public long UpdateTime;
 
-		/// <summary>Reads "InviteID,Name,Level,Score,n,id1..idn,m,id1..idm" (defence then attack team ids).</summary>
+		/// <summary>Reads "InviteID,Name,Level,Score,n,hero1..heron,m,hero1..herom" (defence then attack team; the battle's M2C_CreateBattle.param
+		/// with '#' for ','), each hero "uniqID/heroID/type/element/rank/level" (or its uniqID alone): fills the team ids and heroes.</summary>
 		public void Parse(string text)
 		{
 			string[] p = text.Split(',');
 			int i = 0;
 			InviteID = p[i++]; Name = p[i++]; Level = byte.Parse(p[i++]); Score = int.Parse(p[i++]);
-			int n = int.Parse(p[i++]); DefTeamIDs = new long[n];
-			for (int k = 0; k < n; k++) DefTeamIDs[k] = long.Parse(p[i++]);
-			int m = i < p.Length ? int.Parse(p[i++]) : 0; AtkTeamIDs = new long[m];
-			for (int k = 0; k < m; k++) AtkTeamIDs[k] = long.Parse(p[i++]);
+			int n = int.Parse(p[i++]); DefTeamIDs = new long[n]; DefTeams = new DB_HERO_DATA[n];
+			for (int k = 0; k < n; k++) DefTeamIDs[k] = (DefTeams[k] = ParseHero(p[i++])).uniqID;
+			int m = i < p.Length ? int.Parse(p[i++]) : 0; AtkTeamIDs = new long[m]; AtkTeams = new DB_HERO_DATA[m];
+			for (int k = 0; k < m; k++) AtkTeamIDs[k] = (AtkTeams[k] = ParseHero(p[i++])).uniqID;
+		}
+
+		static DB_HERO_DATA ParseHero(string text)
+		{
+			string[] h = text.Split('/');
+			DB_HERO_DATA hero = new DB_HERO_DATA() { uniqID = long.Parse(h[0]) };
+			if (h.Length >= 6)
+			{
+				hero.UniqID = hero.uniqID; hero.heroID = uint.Parse(h[1]); hero.type = byte.Parse(h[2]); hero.element = byte.Parse(h[3]);
+				hero.rank = int.Parse(h[4]); hero.level = byte.Parse(h[5]);
+			}
+			return hero;
 		}
 	}
 
 	public partial class M2C_Team
 	{
-		/// <summary>Index in PlayerParams.m_Team of slot `pos` (0..3) of team `team`: 4 slots a team.</summary>
-		public static int IndexOf(int team, int pos) { return team * 4 + pos; }
+		/// <summary>Index in PlayerParams.m_Team of slot `pos` (1..4) of team `team`: 4 slots a team.</summary>
+		public static int IndexOf(int team, int pos) { return team * 4 + pos - 1; }
 	}
 
 	public partial class M2C_Reconnect { public long server_time; }

@@ -75,7 +75,7 @@ public class GuildEditControll : MonoBehaviour
 
         if (m_GuildPic != null && UIBase<GuildControll>.Self.Guild.uPic > 0)
         {
-            m_GuildPic.spriteName = UIBase<GuildControll>.Self.Guild.uPic.ToString("D4");
+            CurrentGuildPic = UIBase<GuildControll>.Self.Guild.uPic;
         }
         m_Introduction.defaultText = GameData._GAMEDATA_<uint, GameData._STRINGDATA_>.GetData(56).pString;
         m_Introduction.text = UIBase<GuildControll>.Self.Guild.pIntroduction;

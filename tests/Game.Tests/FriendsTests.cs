@@ -1,0 +1,171 @@
+using System.Linq;
+using TELRELIN.GameData;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
+using UnityEngine;
+
+namespace Game.Tests
+{
+	[Collection("game")]
+	public class FriendsTests
+	{
+		readonly GameServer.World m_World;
+		static int s_Next;
+
+		public FriendsTests(GameFixture fixture)
+		{
+			m_World = fixture.Server.m_World;
+		}
+
+		static string Text(uint id)
+		{
+			return _GAMEDATA_<uint, _STRINGDATA_>.GetData(id).pString;
+		}
+
+		static string Unique(string name)
+		{
+			return name + (System.Environment.TickCount / 16 + s_Next++) % 100000;	// names take 8 letters at most
+		}
+
+		// Clicks the row (a component of type T) that the condition picks, as NGUI sends the click to it.
+		static void Press<T>(System.Func<T, bool> pick, string handler) where T : Component
+		{
+			T row = null;
+			Assert.True(Game.Until(() => (row = UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(pick)) != null));
+			row.gameObject.SendMessage(handler);
+			StartScene.Frames(60);
+		}
+
+		// A new account in the world (past the tutorial), logged in as a saved account.
+		GameServer.Account LogInNew(string name, System.Action<GameServer.Account> before = null)
+		{
+			GameServer.Account a;
+			lock (m_World)
+			{
+				a = m_World.CreateAccount(Unique(name), 1, 1);
+				a.m_uFlag = GameServer.World.FLAG_TUTORIAL;
+				before?.Invoke(a);
+			}
+			Game.LogIn(a.m_pAccount);
+			return a;
+		}
+
+		static void OpenFriendWnd(string menu)
+		{
+			Game.Steps("MainScreen(Clone):FriendOnClick", "FriendWnd(Clone):" + menu);
+		}
+
+		// Job 8: a new player finds player1 by ID and applies; player1 accepts the request, then deletes the friend.
+		[Fact]
+		public void FindApplyAcceptAndDeleteFriend()
+		{
+			GameServer.Account me = LogInNew("Finn");
+			string name = me.m_pName;
+			OpenFriendWnd("IDSearch");
+			Game.Steps("m_IDInput=" + m_World.Main.InviteId, "03_IDSearch(Clone):Search", "FriendMessage:Delect");
+			Assert.True(Game.Until(() => Game.Shows("Friend request sent.")));
+			Assert.Contains(me.m_uInviteID, m_World.Main.m_Applicants);
+
+			Game.LogIn();
+			OpenFriendWnd("CheckFriend");
+			Press<InviteFriendSet>(x => x.m_CheckFriendName.text == name, "Agree");
+			Assert.True(Game.Until(() => Game.Shows(Text(31))));
+			Assert.Contains(m_World.Main.m_uInviteID, me.m_Friends);
+
+			Game.Steps("CommonAskWnd(Clone):EnterClick", "06_FriendCheck(Clone):Back", "wait:30", "FriendWnd(Clone):FriendList");
+			Press<FriendSet>(x => x.m_Friend != null && x.m_Friend.pFriendName == name, "OnClick");
+			Game.Steps("FriendMessage:Delect", "CommonYesNoWndWithNoTitle(Clone):EnterClick");
+			Assert.True(Game.Until(() => !GData.PlayerParams.m_Friends.ContainsKey(me.InviteId)));
+			Assert.DoesNotContain(me.m_uInviteID, m_World.Main.m_Friends);
+			Assert.DoesNotContain(m_World.Main.m_uInviteID, me.m_Friends);
+		}
+
+		// Job 9: a mail with an attachment is read (the news count drops), its money taken, and answered.
+		[Fact]
+		public void ReadTakeAndAnswerMail()
+		{
+			M2C_DB_MAIL_DATA mail = null;
+			GameServer.Account me = LogInNew("Mia", a =>
+			{
+				mail = m_World.NewMail(a, m_World.Main, "Gift", "Some money for you.");
+				a.m_Attachments[mail.UniqID] = new GameServer.MailAttachment() { m_lMoney = 700 };
+				mail.pGet1 = "700";
+			});
+			long money = me.m_lMoney;
+			int answers = m_World.Main.m_Mails.Count;
+
+			Game.Steps("MainScreen(Clone):FriendOnClick");
+			Assert.True(Game.Until(() => Game.Shows("ReceiveMail/New/Count: 1")));
+			Game.Steps("FriendWnd(Clone):ReceiveMail", "Mail(Clone)");
+			Assert.True(Game.Until(() => Game.Shows("Some money for you.") && me.m_ReadMails.Contains(mail.UniqID)));
+			Game.Steps("04_ReceiveMail(Clone):GetMailItem");
+			Assert.True(Game.Until(() => GData.PlayerParams.m_lMoney == money + 700));
+			Assert.Equal(money + 700, me.m_lMoney);
+
+			Game.Steps("04_ReceiveMail(Clone):ReturnMail", "m_SendContect=Thank you!", "04_ReceiveMail(Clone):SendMail", "CommonYesNoWnd(Clone):EnterClick");
+			Assert.True(Game.Until(() => Game.Shows(Text(11))));
+			M2C_DB_MAIL_DATA answer = m_World.Main.m_Mails.Values.Last();
+			Assert.Equal(answers + 1, m_World.Main.m_Mails.Count);
+			Assert.Equal(("Gift", "Thank you!", me.InviteId), (answer.Title, answer.Content, answer.SenderID));
+			Game.Steps("CommonAskWnd(Clone):EnterClick", "04_ReceiveMail(Clone):Back", "04_ReceiveMail(Clone):Back");
+			Assert.False(Game.Shows("ReceiveMail/New/Count"));
+		}
+
+		// IDSearchControll's refusals: the untouched input, one's own ID, a friend's ID, and an ID nobody has.
+		[Fact]
+		public void SearchRefusesEmptyOwnFriendAndUnknownIDs()
+		{
+			Game.LogIn();
+			OpenFriendWnd("IDSearch");
+			string friend = GData.PlayerParams.m_Friends.Keys.First();
+			foreach ((string id, uint text) in new[] { ("", 22u), (m_World.Main.InviteId, 20u), (friend, 19u), ("999999999", 39u), ("", 39u) })
+			{
+				if (id.Length > 0 || text == 39)
+					Game.Steps("m_IDInput=" + id);
+				Game.Steps("03_IDSearch(Clone):Search");
+				Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Text(text))), id + " -> " + Text(text));
+				Game.Steps("CommonAskWnd(Clone):EnterClick");
+			}
+			Assert.False(Game.Shows("FriendMessage/m_FriendName"));
+		}
+
+		// FriendCheckControl: refusing drops the request without a friendship; a full friend list refuses to accept.
+		[Fact]
+		public void RefuseRequestAndFullListRefusesAccept()
+		{
+			GameServer.Account me = LogInNew("Rex");
+			GameServer.Account a, b;
+			lock (m_World)
+			{
+				a = m_World.CreateAccount(Unique("Ask"), 1, 1);
+				b = m_World.CreateAccount(Unique("Ask"), 2, 1);
+			}
+			me.m_Applicants.Add(a.m_uInviteID);
+			me.m_Applicants.Add(b.m_uInviteID);
+
+			OpenFriendWnd("CheckFriend");
+			Press<InviteFriendSet>(x => x.m_CheckFriendName.text == a.m_pName, "Reject");
+			Assert.True(Game.Until(() => !me.m_Applicants.Contains(a.m_uInviteID)));
+			Assert.Empty(me.m_Friends);
+			Assert.True(Game.Until(() => !Game.Shows(a.m_pName) && Game.Shows(b.m_pName)));
+
+			GData.PlayerParams.m_nFriendLimitEx = -(int)GData.PlayerParams.GetFriendLimit();
+			Press<InviteFriendSet>(x => x.m_CheckFriendName.text == b.m_pName, "Agree");
+			Assert.True(Game.Shows(Text(23)));
+			Assert.Contains(b.m_uInviteID, me.m_Applicants);
+			Assert.Empty(me.m_Friends);
+		}
+
+		// SendMailControl refuses a mail with neither title nor text and sends nothing.
+		[Fact]
+		public void EmptyMailIsNotSent()
+		{
+			Game.LogIn();
+			int mails = m_World.Others(m_World.Main).Sum(x => x.m_Mails.Count);
+			OpenFriendWnd("SendMail");
+			Game.Steps("Friend(Clone)", "05_SendMail(Clone):SendMail");
+			Assert.True(Game.Shows(Text(12)));
+			Game.Steps("CommonAskWnd(Clone):EnterClick");
+			Assert.Equal(mails, m_World.Others(m_World.Main).Sum(x => x.m_Mails.Count));
+		}
+	}
+}

@@ -1,0 +1,68 @@
+using TELRELIN.GameData;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
+using UnityEngine;
+
+namespace Game.Tests
+{
+	[Collection("game")]
+	public class GuildTests
+	{
+		const string Guild = "GameMainObject/CameraMain/MainPanel/MainScreen(Clone)/FriendWnd(Clone)/08_Guild(Clone)";
+
+		static string Text(uint id)
+		{
+			return _GAMEDATA_<uint, _STRINGDATA_>.GetData(id).pString;
+		}
+
+		static void OpenGuild()
+		{
+			Game.Steps("MainScreen(Clone):FriendOnClick", "FriendWnd(Clone):GuildList");
+			Assert.True(Game.Until(() => GuildControll.Self != null || GuildListControll.Self != null));
+		}
+
+		// Job 10: the leader edits the guild, posts and deletes a message, contributes money and buys from the guild shop.
+		[Fact]
+		public void LeaderEditsPostsContributesAndBuys()
+		{
+			Game.LogIn();
+			OpenGuild();
+			Assert.Equal((byte)EnumGuildUserRole.gurLeader, GuildControll.Self.MemberType);
+			Game.Steps("08_Guild(Clone):EditGuildOpen", Guild + "/GuildEditWnd/m_Introduction=Edited by the leader", Guild + "/GuildEditWnd/m_ConfirmBtn", "CommonYesNoWnd(Clone):EnterClick");
+			Assert.True(Game.Until(() => Game.Shows(Text(2970))));
+			Game.Steps("CommonAskWnd(Clone):EnterClick");
+			Assert.Equal("Edited by the leader", GuildControll.Self.m_Introduction.text);
+
+			Game.Steps(Guild + "/m_GuildMessageBtn", "m_PostMessageBtn", "m_TitleInput=Meeting", "m_ContextInput=At noon", "m_PostBtn", "CommonYesNoWnd(Clone):EnterClick", "CommonAskWnd(Clone):EnterClick");
+			Assert.Equal("Meeting", GuildMessage.SelfList[0].m_MessageTitle.text);
+			int count = GuildMessage.SelfList.Count;
+			Game.Steps(Guild + "/GuildMessageWnd(Clone)/ListGrid/GuildMessage_0/m_DeleteBtn", "CommonYesNoWnd(Clone):EnterClick");
+			Assert.True(Game.Until(() => Game.Shows(Text(3017))));
+			Assert.Equal(count - 1, GuildMessage.SelfList.Count);
+
+			long money = GData.PlayerParams.m_lMoney, point = GData.PlayerParams.GetGuildPoint();
+			Game.Steps("CommonAskWnd(Clone):EnterClick", Guild + "/GuildMessageWnd(Clone)/m_BackBtn", Guild + "/m_ContributionBtn", "m_ContributionMoneyBtn", "m_ConfirmContributionBtn");
+			Assert.True(Game.Until(() => Game.Shows(Text(3049))));
+			Assert.Equal(money - DB_GUILD_SHOP_DATA.GetSpendMoney(GuildControll.Self.CurrentMember.cContributionTimes), GData.PlayerParams.m_lMoney);
+			Assert.Equal(point + DB_GUILD_SHOP_DATA.GetReturnGuildPointByMoney(0), GData.PlayerParams.GetGuildPoint());
+
+			point = GData.PlayerParams.GetGuildPoint();
+			Game.Steps("CommonAskWnd(Clone):EnterClick", "m_GuildShopBtn");
+			Game.Steps(GuildShopItem.SelfList[0].name, "CommonYesNoWnd(Clone):EnterClick");
+			Assert.True(Game.Until(() => Game.Shows(Text((uint)StringID.STRID_G_SHOP_BUY_SUCCESS))));
+			Assert.True(GData.PlayerParams.GetGuildPoint() < point);
+		}
+
+		// Contribution: five a day of each kind, counted again from a new day; each costs more than the one before.
+		[Fact]
+		public void ContributionsAreCountedByDayAndCostMore()
+		{
+			Game.LogIn();
+			long today = GData.ServerTime.Ticks, yesterday = GData.ServerTime.AddDays(-1).Ticks;
+			Assert.Equal(5, DB_GUILD_SHOP_DATA.GetLeftTime(yesterday, 5));
+			Assert.Equal(3, DB_GUILD_SHOP_DATA.GetLeftTime(today, 2));
+			Assert.Equal(0, DB_GUILD_SHOP_DATA.GetLeftTime(today, 5));
+			Assert.True(DB_GUILD_SHOP_DATA.GetSpendMoney(2) > DB_GUILD_SHOP_DATA.GetSpendMoney(1));
+			Assert.True(DB_GUILD_SHOP_DATA.GetSpendPoint(2) > DB_GUILD_SHOP_DATA.GetSpendPoint(1));
+		}
+	}
+}
