@@ -236,8 +236,9 @@ namespace GameServer
 
 		public DB_PVP_DATA PVPData(Account x)
 		{
-			DB_HERO_DATA[] def = x.m_PVPDefTeam.Where(i => x.m_Heros.ContainsKey(i)).Select(i => x.m_Heros[i]).ToArray();
-			DB_HERO_DATA[] atk = Team(x, 0);
+			// 4 slots a team (uniqID 0: an empty slot), as TeamSet shows them; the attack team is team 1
+			Func<long[], DB_HERO_DATA[]> slots = ids => Enumerable.Range(0, 4).Select(k => k < ids.Length && x.m_Heros.ContainsKey(ids[k]) ? x.m_Heros[ids[k]] : new DB_HERO_DATA()).ToArray();
+			DB_HERO_DATA[] def = slots(x.m_PVPDefTeam), atk = slots(x.m_Team.Take(4).ToArray());
 			List<DB_PVP_RECORD> today = x.m_PVPRecords.Where(r => r.AtkerID == x.InviteId && new DateTime(r.RecordTime).Date == DateTime.Today).ToList();
 			return new DB_PVP_DATA() { Name = x.m_pName, Level = x.m_cLevel, Score = x.m_nPVPScore, DefTeams = def, DefTeamIDs = def.Select(h => h.uniqID).ToArray(), AtkTeams = atk, AtkTeamIDs = atk.Select(h => h.uniqID).ToArray(),
 				InviteID = x.InviteId, Rank = (uint)m_World.m_Accounts.Values.Count(o => o.m_nPVPScore > x.m_nPVPScore) + 1, Times = (uint)today.Count, UpdateTime = today.Count > 0 ? today[0].RecordTime : DateTime.Now.Ticks };
@@ -270,16 +271,24 @@ namespace GameServer
 		void On(Session s, C2M_PVPTeam req)
 		{
 			Account a = Me(s);
-			if (a == null || !a.m_Heros.ContainsKey(req.HeroUID))
+			if (a == null || (!req.IsCancel && !a.m_Heros.ContainsKey(req.HeroUID)))
 				return;
-			List<long> team = (req.IsDef ? a.m_PVPDefTeam : Team(a, 0).Select(h => h.uniqID).ToArray()).ToList();
-			team.Remove(req.HeroUID);
-			if (!req.IsCancel)
-				team.Insert(Math.Max(0, Math.Min(team.Count, req.Pos)), req.HeroUID);
-			if (team.Count > 4)
-				team.RemoveRange(4, team.Count - 4);
+			// the hero goes to slot Pos (0..3), leaving the slot it held; IsCancel empties slot Pos; the first slot is never emptied
+			long[] team = (req.IsDef ? a.m_PVPDefTeam : a.m_Team.Take(4).ToArray()).Concat(new long[4]).Take(4).ToArray();
+			int pos = Math.Max(0, Math.Min(3, req.Pos));
+			if (req.IsCancel && pos > 0)
+				team[pos] = 0;
+			else if (!req.IsCancel)
+			{
+				int old = Array.IndexOf(team, req.HeroUID);
+				if (old >= 0)
+					team[old] = team[pos];
+				team[pos] = req.HeroUID;
+			}
 			if (req.IsDef)
-				a.m_PVPDefTeam = team.ToArray();
+				a.m_PVPDefTeam = team;
+			else
+				Array.Copy(team, a.m_Team, 4);
 			s.Send(new M2C_PVPTeam() { Self = PVPData(a) });
 		}
 

@@ -104,7 +104,8 @@ namespace GameServer
 				a.m_Heros.Remove(f.uniqID);
 			}
 			byte limit = eater.GetLevelLimit();
-			while (eater.level < limit && eater.exp >= LevelExp(eater.level + 1))
+			int[] curve = Settings.GetArray(m_World.m_Settings.Row("_EXPDATA_", 2), "lExp");   // the heroes' curve (_EXPDATA_.g_HeroExp)
+			while (eater.level < limit && eater.level < curve.Length && eater.exp >= curve[eater.level])
 				eater.level++;
 			s.Send(new M2C_CombineHero() { Eater = eater, Foods = foods.Select(f => f.uniqID).ToArray(), Money = a.m_lMoney });
 		}

@@ -417,6 +417,19 @@ namespace GameServer
 			applicant.m_pAccount = Rename(applicant, "player3");
 			applicant.m_uFlag = FLAG_TUTORIAL;
 			applicant.m_cLevel = 5;
+			// one in no guild with the money to found one (_PRICEDATA_ 1013); continue codes: the invite id with "pass3", "pass4"
+			Account founder = CreateAccount("Founder4", 2, 1);
+			founder.m_pAccount = Rename(founder, "player4");
+			founder.m_uFlag = FLAG_TUTORIAL;
+			founder.m_cLevel = 6;
+			founder.m_lMoney = 30000;
+			founder.m_nPVPScore = 700;
+			foreach (Account x in new[] { applicant, founder })
+			{
+				x.m_pContinueID = x.InviteId;
+				x.m_pContinuePassword = TELRELIN.Utility.MD5(System.Text.Encoding.Default.GetBytes(x == applicant ? "pass3" : "pass4"));
+				x.m_lContinueDeadLine = DateTime.Now.AddDays(30).Ticks;
+			}
 			main.m_Friends.Add(friend.m_uInviteID);
 			friend.m_Friends.Add(main.m_uInviteID);
 			main.m_Applicants.Add(applicant.m_uInviteID);

@@ -7,8 +7,9 @@
 //                                          carrying these components; nothing after ':' makes a blank child
 //   !Child/Path: Component                 the same child, inactive (as a panel the code shows with SetActive(true))
 //   m_Field = 3                            a field of the root: an array/List given that length, or a number/bool/string/enum value
-//   m_Field = 1, 2, 3, 4                   a Vector2/3/4 value (as a panel's clipRange)
-//   m_Field = Child/Path                   a field referring to a child of this prefab (its GameObject, Transform or component)
+//   m_Field = 1, 2, 3, 4                   a Vector2/3/4 value (as a panel's clipRange); a settable property works too
+//                                          (Child/Path.localPosition = 0, 10, 0)
+//   m_Field = Child/Path                   a field referring to a child of this prefab (its GameObject, Transform or component); "." the root
 //   m_Field = Other/Path                   otherwise a reference to the prefab or asset loaded by that path (Resources.Load)
 //   m_Field = A/B, C/D                     an array or List of such references
 //   m_Field = null                         left null: no placeholder
@@ -87,6 +88,9 @@ namespace UnityEngine
                     Type t = PrefabBuilder.FindType(art);
                     if (t != null) ((GameObject)o).AddComponent(t);
                 }
+                // a texture prefab shows its texture
+                Component tex = ((GameObject)o).GetComponent(PrefabBuilder.FindType("UITexture"));
+                if (tex != null) tex.GetType().GetProperty("mainTexture").SetValue(tex, new Texture2D(1, 1) { name = LastName(path) });
             }
             else if (typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(TextAsset)) return null;
             else
@@ -259,6 +263,13 @@ namespace UnityEngine
                 foreach (Component comp in target.m_Components)
                 {
                     FieldInfo f = FindField(comp.GetType(), fieldName);
+                    PropertyInfo prop = f == null ? comp.GetType().GetProperty(fieldName) : null;
+                    if (prop != null && prop.CanWrite)
+                    {
+                        try { prop.SetValue(comp, Parse(root, prop.PropertyType, value, path)); }
+                        catch (Exception e) { Debug.LogError("Prefab " + path + ": " + left + " = " + value + ": " + e.Message); }
+                        return;
+                    }
                     if (f == null) continue;
                     if (value == "null") s_LeftNull.Add(comp.GetHashCode() + "." + f.Name);   // "m_Field = null": no placeholder
                     try { f.SetValue(comp, Parse(root, f.FieldType, value, path)); }
@@ -315,7 +326,7 @@ namespace UnityEngine
             static object Reference(GameObject root, Type type, string value)
             {
                 if (value == "null" || value.Length == 0) return null;
-                Transform child = root.transform.Find(value);
+                Transform child = value == "." ? root.transform : root.transform.Find(value);   // "." is the root itself
                 Object o = child != null ? child.gameObject : Load(value, typeof(Component).IsAssignableFrom(type) ? typeof(GameObject) : type);
                 if (o is GameObject && type != typeof(GameObject) && typeof(Component).IsAssignableFrom(type))
                     o = ((GameObject)o).GetComponent(type);

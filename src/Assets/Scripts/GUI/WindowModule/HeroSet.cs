@@ -549,7 +549,6 @@ public class HeroSet : MonoBehaviour
 
     private void OnClick() 
     {
-System.Console.WriteLine("DBG OnClick " + (m_Panel==null?"nopanel":m_Panel.name+m_Panel.clipRange) + " grid " + transform.parent.localPosition + " " + enabled + " " + Center + " " + m_IsDetail + " " + m_Mark + " " + (m_HeroData==null?"null":m_HeroData.heroID.ToString()) + " " + transform.GetSiblingIndex());
         if(!enabled)
         {
             return;
