@@ -638,11 +638,13 @@ namespace GameServer
 			Account a = Me(s);
 			if (a == null)
 				return;
-			a.m_uFlag |= World.FLAG_TUTORIAL;
+			// the first tutorial and the new home's end (its invite code step waits for eFLAG_TUTORIAL_2)
+			a.m_uFlag |= World.FLAG_TUTORIAL | (uint)M2G_Login.EnumFlag.eFLAG_TUTORIAL_2;
 			List<uint> points = m_World.PointIds();
 			if (points.Count > 0 && !a.m_Map.Contains(points[0]))
 				a.m_Map.Add(points[0]);
 			s.Send(new M2C_FinishTutorial() { heros = a.m_Heros.Values.ToArray(), resources = Resources(a), map = a.m_Map.ToArray(), point_record = a.m_PointRecords.Values.ToArray(), herobooks = a.m_HeroBook.Values.ToArray() });
+			s.Send(new M2C_ModifyFlag() { flag = a.m_uFlag });
 		}
 	}
 }

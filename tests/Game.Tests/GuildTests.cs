@@ -20,6 +20,25 @@ namespace Game.Tests
 			Assert.True(Game.Until(() => GuildControll.Self != null || GuildListControll.Self != null));
 		}
 
+		// Job 10: an account in no guild founds one with a name, an introduction and an icon, and leads it.
+		[Fact]
+		public void FounderCreatesGuild()
+		{
+			Game.LogIn("player4");
+			OpenGuild();
+			long money = GData.PlayerParams.m_lMoney;
+			Game.Steps("07_GuildList(Clone):NewGuildOpen", "m_GuildName=Lunaria", "m_GuildContect=Founded today", "m_EditBtn", "GuildIconUnit(Clone)(Clone)#3", "m_ConfirmBtn",
+				"NewGuild:CreateGuild", "CommonYesNoWnd(Clone):EnterClick");
+			Assert.True(Game.Until(() => Game.Shows(Text((uint)StringID.STRID_GUILD_CREATESUCCESS))));
+			Game.Steps("CommonAskWnd(Clone):EnterClick");
+			System.Console.WriteLine(StartScene.Screen());
+			foreach (GameObject go in PlayerLoop.AllGameObjects()) if (go.name.Contains("Guild") || go.name.Contains("Friend")) System.Console.WriteLine(StartScene.PathOf(go.transform) + " " + go.activeInHierarchy);
+			Assert.True(Game.Until(() => GuildControll.Self != null && GuildControll.Self.m_GuildName.text == "Lunaria"));
+			Assert.Equal((byte)EnumGuildUserRole.gurLeader, GuildControll.Self.MemberType);
+			Assert.Equal("0032", GuildControll.Self.m_Icon.spriteName);
+			Assert.Equal(money - _GAMEDATA_<uint, _PRICEDATA_>.GetData((uint)PriceEnum.FreeCoin).Money, GData.PlayerParams.m_lMoney);
+		}
+
 		// Job 10: the leader edits the guild, posts and deletes a message, contributes money and buys from the guild shop.
 		[Fact]
 		public void LeaderEditsPostsContributesAndBuys()

@@ -26,7 +26,7 @@ namespace Game.Tests
 				for (Transform t = wnd.m_Warning != null ? wnd.m_Warning.transform : null; t != null; t = t.parent) System.Console.WriteLine("CHAIN " + t.name + " self=" + t.gameObject.activeSelf);
 			}
 			StartScene.Frames(400);
-			Game.Steps("Finish");
+			Game.Steps("Finish", "CalculationWnd(Clone):End");
 			StartScene.Frames(300);
 			System.Console.WriteLine("SCREEN " + StartScene.Screen());
 		}

@@ -1,0 +1,112 @@
+using System;
+using System.Linq;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
+using UnityEngine;
+
+namespace Game.Tests
+{
+	[Collection("game")]
+	public class PVPTests
+	{
+		readonly GameServer.World m_World;
+
+		public PVPTests(GameFixture fixture)
+		{
+			m_World = fixture.Server.m_World;
+		}
+
+		// Logs player1 in and opens the vestiges window's event map (PVP arena, world boss).
+		static void EventMap()
+		{
+			Game.LogIn();
+			Game.Steps("MainScreen(Clone):VestigesOnClick", "VestigesWnd(Clone):Activity");
+			Assert.True(Game.Until(() => Game.Shows("m_MapName: Arena")));
+		}
+
+		// Clicks the map of the event map list whose vestige is `id` (MapSet's OnClick).
+		static void Map(uint id)
+		{
+			UnityEngine.Object.FindObjectsOfType<MapSet>().First(m => m.m_VesData != null && m.m_VesData.id == id).gameObject.SendMessage("OnClick");
+			StartScene.Frames(60);
+		}
+
+		// Job 13: the arena lists the rivals, a hero put in the defence team's 4th slot is stored, and a rival's fight opens the battle.
+		[Fact]
+		public void ArenaListsRivalsSetsDefenceAndFights()
+		{
+			EventMap();
+			Map(5000);
+			Assert.True(Game.Until(() => Game.Shows("VES_PVP(Clone)/m_NameLabel: Player1")));
+			Game.Steps("VES_PVP(Clone):DefTeam", "PVPDefTeam:Hero4Click", "Hero(Clone)#4");
+			Assert.True(Game.Until(() => m_World.Main.m_PVPDefTeam.Length > 3 && m_World.Main.m_PVPDefTeam[3] != 0 && GData.PlayerParams.m_PVP.DefTeamIDs[3] == m_World.Main.m_PVPDefTeam[3]));
+
+			GameObject.Find("VES_PVP_DEF(Clone)").SendMessage("Back");
+			StartScene.Frames(60);
+			Game.Steps("VES_PVP(Clone):Battle");
+			Assert.True(Game.Until(() => Game.Shows("m_PVPName: Friend2") && Game.Shows("m_PVPName: Asker3")));
+			Game.Steps("PVP_Rival(Clone):Select", "PVP_SELECT_RIVAL(Clone):Battle");
+			Assert.True(Game.Until(() => GameObject.Find("BattleWnd(Clone)") != null));
+		}
+
+		// Job 14: the world boss map shows the boss panel (score, place) and its ranking, best score first.
+		[Fact]
+		public void WorldBossShowsItsRanking()
+		{
+			EventMap();
+			Map(4000);
+			Assert.True(Game.Until(() => Game.Shows("WorldBoss(Clone)/m_Score: " + m_World.Main.m_uWorldBossScore)));
+			Game.Steps("WorldBoss(Clone):GoRank");
+			Assert.True(Game.Until(() => Game.Shows("m_WBName: Friend2")));
+			string screen = StartScene.Screen();
+			Assert.True(screen.IndexOf("m_WBName: Friend2") < screen.IndexOf("m_WBName: Player1"));
+		}
+
+		// Job 13 (rankings): with no arena win today the award is refused with the server's note; after a win the award
+		// of the place's row (rank 1: 1000 reputation) is shown and added, once.
+		[Fact]
+		public void RankAwardNeedsAPlaceAndIsTakenOnce()
+		{
+			GameServer.Account me = m_World.Main;
+			me.m_PVPRecords.RemoveAll(r => r.AtkerID == me.InviteId && new DateTime(r.RecordTime).Date == DateTime.Today);
+			me.m_TakenRankAwards.Clear();
+			Game.LogIn();
+			Game.Steps("MainScreen(Clone):VestigesOnClick", "VestigesWnd(Clone):Rank", "VES_RANK(Clone):ActivityRank", "VES_SUB_RANK(Clone):GoAward");
+			Assert.True(Game.Until(() => Game.Shows("m_AwardName: Rank 1")));
+			Game.Steps("VES_RANK_AWARD(Clone):AwardGet");
+			Assert.True(Game.Until(() => Game.Shows("No rank award")));
+			Game.Steps("CommonAskWnd(Clone):EnterClick");
+
+			me.m_PVPRecords.Insert(0, new DB_PVP_RECORD() { AtkerID = me.InviteId, RecordTime = DateTime.Now.Ticks, Rival = new DB_PVP_DATA() { Name = "Friend2" } });
+			long before = GData.PlayerParams.GetReputation();
+			Game.Steps("VES_RANK_AWARD(Clone):AwardGet");
+			Assert.True(Game.Until(() => GData.PlayerParams.GetReputation() == before + 1000));
+			Game.Steps("VES_RANK_AWARD(Clone):AwardGet");
+			Assert.True(Game.Until(() => Game.Shows("taken already")));
+			Assert.Equal(before + 1000, GData.PlayerParams.GetReputation());
+		}
+
+		// PVPWndControl's own rules: a star for each 500 points from 1000, fights left = the day's limit less today's fights
+		// (yesterday's do not count), and "--" for no place yet.
+		[Fact]
+		public void ArenaStarsAndFightsLeft()
+		{
+			EventMap();
+			Map(5000);
+			PVPWndControl wnd = null;
+			Assert.True(Game.Until(() => (wnd = UnityEngine.Object.FindObjectOfType<PVPWndControl>()) != null));
+			int limit = TELRELIN.GameData._PRICEDATA_.GetPVPTimes();
+			GData.PlayerParams.m_PVP = new DB_PVP_DATA() { Name = "X", Score = 1600, Rank = 3, Times = 2, UpdateTime = GData.ServerTime.Ticks };
+			wnd.SetPVPData();
+			Assert.Equal(new[] { "0039", "0039", "0530", "0530", "0530" }, wnd.m_Stars.Select(s => s.spriteName).ToArray());
+			Assert.Equal((limit - 2) + "/" + limit, wnd.m_BattleTimes.text);
+			Assert.Equal("3", wnd.m_Rank.text);
+			GData.PlayerParams.m_PVP = new DB_PVP_DATA() { Name = "X", Score = 999, Rank = 3, Times = 2, UpdateTime = GData.ServerTime.AddDays(-1).Ticks };
+			wnd.SetPVPData();
+			Assert.Equal("0530", wnd.m_Stars[0].spriteName);
+			Assert.Equal(limit + "/" + limit, wnd.m_BattleTimes.text);
+			GData.PlayerParams.m_PVP.UpdateTime = 0;
+			wnd.SetPVPData();
+			Assert.Equal("--", wnd.m_Rank.text);
+		}
+	}
+}
