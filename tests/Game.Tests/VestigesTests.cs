@@ -1,4 +1,3 @@
-using System.Linq;
 using TELRELIN.GameData;
 using UnityEngine;
 
@@ -7,28 +6,67 @@ namespace Game.Tests
 	[Collection("game")]
 	public class VestigesTests
 	{
-		// Job 11: from the main screen, an island, a map, its first point, a mate and a team start a battle.
-		[Fact]
-		public void DebugBattle()
+		const uint POINT = 10004; // Green Island, Old Ruins, Broken Gate: the first point of the first map
+
+		// From the main screen: vestiges, the first island, its first map and point, the first mate, the team's sally
+		// (and the yes to the power warning); waits for the battle window.
+		static BattleWnd EnterBattle()
 		{
 			Game.LogIn();
 			Game.Steps("MainScreen(Clone):VestigesOnClick", "VestigesWnd(Clone):Island", "Island(Clone)", "VestigesMap(Clone)", "Point00", "Mate(Clone)",
 				"VES_SELECT_TEAM(Clone):Sally", "CommonYesNoWnd(Clone):EnterClick");
-			BattleWnd wnd = MainScreenControll.g_Instance.m_BattleWnd;
-			Assert.NotNull(wnd);
-			for (int i = 0; i < 40 && wnd != null && wnd.m_BattleAI.GetWinnder() == BattleAI.Winner.None; i++)
+			Assert.True(Game.Until(() => MainScreenControll.g_Instance.m_BattleWnd != null));
+			return MainScreenControll.g_Instance.m_BattleWnd;
+		}
+
+		// Job 11: island, map, point, mate and team start the point's battle; the server takes the point's energy.
+		[Fact]
+		public void IslandMapPointMateAndTeamStartABattle()
+		{
+			Game.LogIn();
+			long energy = GData.PlayerParams.GetEnergy();
+			BattleWnd wnd = EnterBattle();
+			Assert.Equal(POINT, wnd.m_BattleAI == null ? 0 : GData.PlayerParams.m_CreateBattle.point);
+			Assert.True(Game.Shows("BattleWnd(Clone)/Goblin"));
+			Assert.True(Game.Until(() => GData.PlayerParams.GetEnergy() <= energy - _GAMEDATA_<uint, _POINTDATA_>.GetData(POINT).nAp));
+		}
+
+		// Job 12: taps on the rune board (the rune on the centre cell) play the battle to a win; the result screen
+		// shows the point's money, and back on the map the point is cleared.
+		[Fact]
+		public void BattlePlaysToTheResultAndClearsThePoint()
+		{
+			BattleWnd wnd = EnterBattle();
+			for (int i = 0; i < 60 && wnd.m_BattleAI.GetWinnder() == BattleAI.Winner.None; i++)
 			{
-				Game.Until(() => wnd.m_RuneCamera.enabled);
+				Assert.True(Game.Until(() => wnd.m_RuneCamera.enabled || wnd.m_BattleAI.GetWinnder() != BattleAI.Winner.None));
 				Assert.Null(StartScene.Step("press:" + SkillOrderSet.g_Runes[4].name));
 				StartScene.Frames(200);
-				var effects = (System.Collections.IList)typeof(BattleWnd).GetField("m_Effects", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public).GetValue(wnd);
-				System.Console.WriteLine("STATE orders=" + string.Join(",", wnd.m_BattleAI.Orders) + " hp=" + wnd.m_BattleAI.m_HerosHP + " win=" + wnd.m_BattleAI.GetWinnder() + " elim=" + SkillOrderSet.Eliminating + " chg=" + SkillOrderSet.Changing + " fly=" + SkillOrderSet.RuneFlying + " cam=" + wnd.m_RuneCamera.enabled + " bcam=" + GData.m_CameraBattle.enabled + " casting=" + AdventurerControll.Casting + " warn=" + (wnd.m_Warning != null) + " wact=" + (wnd.m_Warning != null && wnd.m_Warning.gameObject.activeInHierarchy) + " wen=" + (wnd.m_Warning != null && wnd.m_Warning.enabled) + " t=" + Time.time);
-				for (Transform t = wnd.m_Warning != null ? wnd.m_Warning.transform : null; t != null; t = t.parent) System.Console.WriteLine("CHAIN " + t.name + " self=" + t.gameObject.activeSelf);
 			}
+			Assert.Equal(BattleAI.Winner.Hero, wnd.m_BattleAI.GetWinnder());
 			StartScene.Frames(400);
-			Game.Steps("Finish", "CalculationWnd(Clone):End");
-			StartScene.Frames(300);
-			System.Console.WriteLine("SCREEN " + StartScene.Screen());
+			Game.Steps("Finish");
+			Assert.True(Game.Until(() => Game.Shows("CalculationWnd(Clone)/m_PointName: Broken Gate")));
+			Game.Steps("CalculationWnd(Clone):End");
+			Assert.True(Game.Until(() => Game.Shows("Point00/Clear: clear")));
+			Assert.True(GData.PlayerParams.m_Map[_GAMEDATA_<uint, _POINTDATA_>.GetData(POINT).uGroup] >= POINT);
+		}
+
+		// TeamSelectControl refuses a sally with a team that has no heroes, with its own message.
+		[Fact]
+		public void EmptyTeamIsRefused()
+		{
+			Game.LogIn();
+			int empty = 1;
+			while (empty < 6 && GData.PlayerParams.m_Team[empty * 4] != 0)
+				empty++;
+			Assert.True(empty < 6);
+			Game.Steps("MainScreen(Clone):VestigesOnClick", "VestigesWnd(Clone):Island", "Island(Clone)", "VestigesMap(Clone)", "Point00", "Mate(Clone)");
+			for (int i = 0; i < empty; i++)
+				Game.Steps("m_TeamMenu:RightPageClick");
+			Game.Steps("VES_SELECT_TEAM(Clone):Sally");
+			Assert.True(Game.Shows(_GAMEDATA_<uint, _STRINGDATA_>.GetData(423).pString));
+			Assert.Null(MainScreenControll.g_Instance.m_BattleWnd);
 		}
 	}
 }

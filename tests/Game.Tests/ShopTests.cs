@@ -1,0 +1,128 @@
+using System.Linq;
+using TELRELIN;
+using TELRELIN.GameData;
+using TELRELIN.Network.Protocols.GameClient.GameServer;
+using UnityEngine;
+
+namespace Game.Tests
+{
+	// Jobs 5, 6 and 7: items (use, sell, exchange), the shop (expansion with points, paid points) and the draw.
+	[Collection("game")]
+	public class ShopTests
+	{
+		static string Text(uint id)
+		{
+			return _GAMEDATA_<uint, _STRINGDATA_>.GetData(id).pString;
+		}
+
+		static DB_ITEM_DATA FirstItem()
+		{
+			return GData.PlayerParams.GetItemList()[0];
+		}
+
+		// Job 5: the hero window's item list uses the first item, then sells one, at nPriceRate * 100 money.
+		[Fact]
+		public void ItemIsUsedAndSold()
+		{
+			Game.LogIn();
+			Game.Steps("MainScreen(Clone):HeroOnClick", "HeroWnd(Clone):ItemList");
+			DB_ITEM_DATA item = FirstItem();
+			int count = GData.PlayerParams.GetItemCount(item.ItemID);
+			Game.Steps("Item(Clone)", "m_ItemMsgControl:UseItem");
+			Assert.True(Game.Until(() => Game.Shows(Text(723))));
+			Assert.Equal(count - 1, GData.PlayerParams.GetItemCount(item.ItemID));
+
+			long money = GData.PlayerParams.m_lMoney;
+			uint id = FirstItem().ItemID;
+			int left = GData.PlayerParams.GetItemCount(id);
+			Game.Steps("CommonAskWnd(Clone):EnterClick", "Item(Clone)", "m_ItemMsgControl:ItemSell");
+			Game.Steps("CommonCountAsk(Clone):AddNumber", "CommonCountAsk(Clone):OKFunc");
+			Assert.True(Game.Shows(string.Format(Text(2505), FirstItem().ItemData.pName, FirstItem().ItemData.nPriceRate * 100)));
+			Game.Steps("CommonYesNoWndWithNoTitle(Clone):EnterClick");
+			Assert.True(Game.Until(() => GData.PlayerParams.m_lMoney == money + FirstItem().ItemData.nPriceRate * 100));
+			Assert.Equal(left - 1, GData.PlayerParams.GetItemCount(id));
+		}
+
+		// Job 5: the settings' item exchange gives the first market row's reward for its price in medals.
+		[Fact]
+		public void ItemIsExchanged()
+		{
+			Game.LogIn();
+			_MARKETDATA_ market = _MARKETDATA_.GetItemChangeList(_MARKETDATA_.GetNeedItemList()[0])[0];
+			int medals = GData.PlayerParams.GetItemCount(market.NeedItem);
+			long money = GData.PlayerParams.m_lMoney;
+			Game.Steps("MainScreen(Clone):SetOnClick", "SetWnd(Clone):ItemChange", "m_CacheItemChange(Clone)", "m_ItemChangeAward(Clone):AwardClick");
+			Game.Steps("CommonYesNoWndWithNoTitle(Clone):EnterClick");
+			Assert.True(Game.Until(() => Game.Shows(Text(723))));
+			Assert.Equal(medals - market.Price, GData.PlayerParams.GetItemCount(market.NeedItem));
+			Assert.Equal(money + _GAMEDATA_<uint, _REWARDDATA_>.GetData(market.Rewards[0]).Money, GData.PlayerParams.m_lMoney);
+		}
+
+		// Job 6: the shop adds 5 bag places for the points of price row 8, taken from what the main screen shows.
+		[Fact]
+		public void BagIsExpandedWithPoints()
+		{
+			Game.LogIn();
+			long points = GData.PlayerParams.GetPoint() + GData.PlayerParams.GetFreePoint();
+			int limit = GData.PlayerParams.m_nItemLimit;
+			Game.Steps("MainScreen(Clone):ShopOnClick", "ShopWnd(Clone):OpenItemExpand", "CommonYesNoWnd(Clone):EnterClick");
+			Assert.True(Game.Until(() => GData.PlayerParams.m_nItemLimit == limit + 5));
+			long left = points - _PRICEDATA_.GetItemExpand();
+			Assert.True(Game.Until(() => MainScreenControll.g_Instance.m_MainPoint.text == left.ToString()));
+			Assert.True(Game.Shows(string.Format(Text(364), 5, GData.PlayerParams.GetALLItemLimit())));
+		}
+
+		// Job 6: buying points through the store stand-in: unpaid, so nothing is sent and the button still shows its price.
+		[Fact]
+		public void PaidPointsAreNotGranted()
+		{
+			Game.LogIn();
+			long points = GData.PlayerParams.GetPoint();
+			Game.Steps("MainScreen(Clone):ShopOnClick", "ShopWnd(Clone):OpenBuyPoint");
+			Assert.True(Game.Shows(Text(3025)));
+
+			Game.Steps("CommonAskWnd(Clone):EnterClick");
+			MainScreenControll.g_Instance.CallLeave("BuyPoint");
+			Assert.True(Game.Until(() => GameObject.Find("BuyPointBtn(Clone)") != null));
+			Game.Steps("BuyPointBtn(Clone)");
+			_IABDATA_ iab = GameObject.Find("BuyPointBtn(Clone)").GetComponent<BuyPointBtn>().m_IabData;
+			Assert.True(Game.Shows(string.Format(Text(311), iab.nPrice)));
+			Assert.Equal(points, GData.PlayerParams.GetPoint());
+		}
+
+		// Job 7: a reputation draw adds the drawn hero and the draw animation shows its name.
+		[Fact]
+		public void DrawShowsTheNewHero()
+		{
+			Game.LogIn();
+			int heroes = GData.PlayerParams.m_Heros.Count;
+			long reputation = GData.PlayerParams.GetReputation();
+			Game.Steps("MainScreen(Clone):DrawOnClick", "DrawWnd(Clone):FreeDraw", "02_DrawPage(Clone):OneDraw");
+			Assert.True(Game.Until(() => GData.PlayerParams.m_Heros.Count == heroes + 1));
+			DB_HERO_DATA hero = GData.PlayerParams.m_Heros.Values.OrderBy(h => h.uniqID).Last();
+			Assert.True(Game.Until(() => Game.Shows(hero.HeroData.pName)));
+			Assert.Equal(reputation - _GAMEDATA_<uint, _PRICEDATA_>.GetData(1).Reputation, GData.PlayerParams.GetReputation());
+		}
+
+		// DrawPageControl's own check: a new account has no reputation, so the draw is refused with its message and no hero comes.
+		[Fact]
+		public void DrawWithoutReputationIsRefused()
+		{
+			Game.NewAccount("Drawless");
+			int heroes = GData.PlayerParams.m_Heros.Count;
+			Game.Steps("MainScreen(Clone):DrawOnClick", "DrawWnd(Clone):FreeDraw", "02_DrawPage(Clone):OneDraw");
+			Assert.True(Game.Shows(Text(340)));
+			Game.Steps("wait:30");
+			Assert.Equal(heroes, GData.PlayerParams.m_Heros.Count);
+		}
+
+		// ItemChangeControl's own check: a new account has too few medals, so the exchange shows its message.
+		[Fact]
+		public void ExchangeWithTooFewMedalsIsRefused()
+		{
+			Game.NewAccount("Medalless");
+			Game.Steps("MainScreen(Clone):SetOnClick", "SetWnd(Clone):ItemChange", "m_CacheItemChange(Clone)", "m_ItemChangeAward(Clone):AwardClick");
+			Assert.True(Game.Shows(Text(2530)));
+		}
+	}
+}
