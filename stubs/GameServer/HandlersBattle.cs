@@ -417,25 +417,40 @@ namespace GameServer
 
 		// ---- achievements bonus and adventurer book
 
-		/// <summary>The bonus of the nIndex-th achievement of the list (by id): once, when its count is reached.</summary>
+		/// <summary>Achievement points of today's achievements 1-10 (as AchievementWndControl adds them): the first counts
+		/// once done today, the others when their target is reached; 50 each for 1-4, 100 for 5-7, 150 for 8-9, 200 for 10.</summary>
+		public static int AchievementPoints(Account a)
+		{
+			int points = 0;
+			foreach (DB_ACHIEVEMENT_DATA d in a.m_Achievements.Values)
+			{
+				uint type = d.uAchievementID;
+				if (type < 1 || type > 10 || new DateTime(d.lUpdateTime).Date != DateTime.Today || (type > 1 && d.nFincnt1 < TELRELIN.GameData._PRICEDATA_.GetAchievementTarget(type)))
+					continue;
+				points += type <= 4 ? 50 : type <= 7 ? 100 : type <= 9 ? 150 : 200;
+			}
+			return points;
+		}
+
+		/// <summary>The bonus of level nIndex (1-4, reached at 250, 500, 750, 1000 achievement points): once a day each.</summary>
 		void On(Session s, C2M_GetAchievementBonus req)
 		{
 			Account a = Me(s);
 			if (a == null)
 				return;
-			List<DB_ACHIEVEMENT_DATA> list = a.m_Achievements.Values.ToList();
-			bool ok = req.nIndex >= 0 && req.nIndex < list.Count && !a.m_AchievementBonus.Contains(list[req.nIndex].uAchievementID) && list[req.nIndex].nFincnt1 > 0;
+			if (new DateTime(a.m_lAchievementTime).Date != DateTime.Today)
+				a.m_cAchievementGet = 0;
+			byte bit = (byte)(req.nIndex >= 1 && req.nIndex <= 4 ? 1 << req.nIndex : 0);
+			bool ok = bit != 0 && (a.m_cAchievementGet & bit) == 0 && AchievementPoints(a) >= 250 * req.nIndex;
 			List<DB_ITEM_DATA> items = new List<DB_ITEM_DATA>();
 			if (ok)
 			{
-				a.m_AchievementBonus.Add(list[req.nIndex].uAchievementID);
+				a.m_cAchievementGet |= bit;
+				a.m_lAchievementTime = m_World.Now;
 				List<uint> ids = m_World.ItemIds();
-				if (ids.Count > 0)
-				{
-					DB_ITEM_DATA it = new DB_ITEM_DATA() { ItemID = ids[0], Num = 1, UniqID = m_World.NewUniq() };
-					a.m_Items.Add(it.UniqID, it);
-					items.Add(it);
-				}
+				DB_ITEM_DATA it = new DB_ITEM_DATA() { ItemID = ids[0], Num = req.nIndex, UniqID = m_World.NewUniq() };
+				a.m_Items.Add(it.UniqID, it);
+				items.Add(it);
 			}
 			s.Send(new M2C_GetAchievementBonus() { item = items.ToArray(), bIsSuccess = ok, nIndex = req.nIndex });
 		}

@@ -126,7 +126,7 @@ namespace GameServer
 			bool ok = heroes.Count == heroIds.Length && needHeroes.All(n => haveHeroes.Remove(n));
 			List<DB_ITEM_DATA> items = itemIds.Where(i => a.m_Items.ContainsKey(i)).Select(i => a.m_Items[i]).ToList();
 			ok = ok && needItems.All(n => items.Any(it => it.ItemID == n && it.Num > 0));
-			ok = ok && !heroes.Any(h => h.IsLock() || InTeam(a, h.uniqID) || Exploring(a, h.uniqID));
+			ok = ok && !heroes.Any(h => h.IsLock() || InTeam(a, h.uniqID) || Exploring(a, h.uniqID)) && eater.HeroData != null && eater.rank < eater.HeroData.cMaxRank;
 			if (!ok)
 			{
 				Note(s, NOTE_REFUSED, "The materials are not right.");
@@ -217,13 +217,13 @@ namespace GameServer
 				return;
 			}
 			Dictionary<string, string> row = m_World.m_Settings.Row("_EXPLOREMAPDATA_", req.ExploreMapID);
-			uint minutes = Settings.Get(row, "uTime");
-			if (minutes == 0)
-				minutes = 60;
+			// ExploreTime hours, 10% off for each hero after the first (at most 50%), as the explore tip shows
+			long seconds = Math.Max(1u, Settings.Get(row, "ExploreTime")) * 3600L;
+			seconds -= seconds * (req.Heros.Length >= 5 ? 50 : (req.Heros.Length - 1) * 10) / 100;
 			DB_EXPLOREMAP_DATA map = new DB_EXPLOREMAP_DATA()
 			{
 				ExploreID = req.ExploreMapID,
-				EndTime = DateTime.Now.AddMinutes(minutes).Ticks,
+				EndTime = DateTime.Now.AddSeconds(seconds).Ticks,
 				ExploreHeros = (long[])req.Heros.Clone(),
 				Treasures = new DB_EXPLORETREASURE_DATA[0],
 			};
@@ -231,22 +231,24 @@ namespace GameServer
 			s.Send(new M2C_HeroExplore() { ExploreMap = map, Heros = req.Heros.Select(h => a.m_Heros[h]).ToArray() });
 		}
 
-		/// <summary>Speeds an exploration up to its end for crystals.</summary>
+		/// <summary>Finishes an exploration at once for points: the result comes straight away.</summary>
 		void On(Session s, C2M_AddExplore req)
 		{
 			Account a = Me(s);
 			DB_EXPLOREMAP_DATA map;
 			if (a == null || !a.m_ExploreMaps.TryGetValue(req.ExploreMapID, out map))
 				return;
-			long cost = Price(5, "Point", 5);
-			if (!SpendPoints(a, cost))
+			// uQuickPoint less 10 for each hour gone, as the explore window asks
+			Dictionary<string, string> row = m_World.m_Settings.Row("_EXPLOREMAPDATA_", req.ExploreMapID);
+			long cost = Settings.Get(row, "uQuickPoint") - (Settings.Get(row, "ExploreTime") - new TimeSpan(map.EndTime - DateTime.Now.Ticks).Hours - 1) * 10L;
+			if (!SpendPoints(a, Math.Max(0, cost)))
 			{
-				Note(s, NOTE_NOT_ENOUGH_POINT, "Not enough crystals.");
+				Note(s, NOTE_NOT_ENOUGH_POINT, "Not enough points.");
 				return;
 			}
 			map.EndTime = DateTime.Now.Ticks;
-			s.Send(new M2C_HeroExplore() { ExploreMap = map, Heros = map.ExploreHeros.Where(h => a.m_Heros.ContainsKey(h)).Select(h => a.m_Heros[h]).ToArray() });
 			s.Send(Points(a));
+			s.Send(ExploreResult(a, map));
 		}
 
 		void On(Session s, C2M_GetExploreResult req)
@@ -260,27 +262,53 @@ namespace GameServer
 				Note(s, NOTE_REFUSED, "The exploration is not over yet.");
 				return;
 			}
+			s.Send(ExploreResult(a, map));
+		}
+
+		/// <summary>Ends an exploration: one award a hour of the map (at most 5), award indices taken in turn from the map's id.</summary>
+		M2C_GetExploreResult ExploreResult(Account a, DB_EXPLOREMAP_DATA map)
+		{
 			a.m_ExploreMaps.Remove(map.ExploreID);
-			List<DB_HERO_DATA> heroes = map.ExploreHeros.Where(h => a.m_Heros.ContainsKey(h)).Select(h => a.m_Heros[h]).ToList();
-			long money = 200L * heroes.Count, reputation = 10L * heroes.Count;
-			foreach (DB_HERO_DATA h in heroes)
-				h.exp += 50;
-			a.m_lMoney += money;
-			a.m_lReputation += reputation;
-			List<DB_ITEM_DATA> newItems = new List<DB_ITEM_DATA>();
-			List<uint> items = m_World.ItemIds();
-			if (items.Count > 0)
-				newItems.Add(m_World.AddItem(a, items[(int)(map.ExploreID % items.Count)], 1));
-			s.Send(new M2C_GetExploreResult()
+			int hours = (int)Math.Min(5u, Math.Max(1u, Settings.Get(m_World.m_Settings.Row("_EXPLOREMAPDATA_", map.ExploreID), "ExploreTime")));
+			int kinds = Math.Max(1, Settings.GetArray(m_World.m_Settings.Row("_EXPLOREDATA_", 1), "nProbs").Length);
+			List<DB_ITEM_DATA> items = new List<DB_ITEM_DATA>();
+			List<DB_HERO_DATA> heroes = new List<DB_HERO_DATA>();
+			int[] awards = Enumerable.Range(0, hours).Select(k => (int)((map.ExploreID + k) % kinds)).ToArray();
+			foreach (int award in awards)
+				GiveExploreAward(a, award, items, heroes);
+			return new M2C_GetExploreResult()
 			{
 				Reputation = a.m_lReputation,
 				Money = a.m_lMoney,
-				NewHeros = new DB_HERO_DATA[0],
-				NewItems = newItems.ToArray(),
-				Heros = heroes.ToArray(),
+				NewHeros = heroes.ToArray(),
+				NewItems = items.ToArray(),
+				Heros = map.ExploreHeros.Where(h => a.m_Heros.ContainsKey(h)).Select(h => a.m_Heros[h]).ToArray(),
 				ExploreMapID = map.ExploreID,
-				Awards = new int[] { (int)money, (int)reputation },
-			});
+				Awards = awards,
+			};
+		}
+
+		/// <summary>Gives award `award` of _EXPLOREDATA_ (a row a kind: 1 reputation, 2 money, 3 item id, 4 hero id with 5 its rank;
+		/// nProbs[award] the amount or id), the first kind that has it, as the explore window shows it.</summary>
+		void GiveExploreAward(Account a, int award, List<DB_ITEM_DATA> items, List<DB_HERO_DATA> heroes)
+		{
+			Func<uint, int> col = kind =>
+			{
+				int[] p = Settings.GetArray(m_World.m_Settings.Row("_EXPLOREDATA_", kind), "nProbs");
+				return award < p.Length ? p[award] : 0;
+			};
+			if (col(1) != 0)
+				a.m_lReputation += col(1);
+			else if (col(2) != 0)
+				a.m_lMoney += col(2);
+			else if (col(3) != 0)
+				items.Add(m_World.AddItem(a, (uint)col(3), 1));
+			else if (col(4) != 0)
+			{
+				DB_HERO_DATA h = m_World.AddHero(a, (uint)col(4), 1);
+				h.rank = Math.Max(1, col(5));
+				heroes.Add(h);
+			}
 		}
 
 		void On(Session s, C2M_GetExploreTreasure req)
@@ -289,11 +317,17 @@ namespace GameServer
 			DB_EXPLOREMAP_DATA map;
 			if (a == null || !a.m_ExploreMaps.TryGetValue(req.ExploreMapID, out map))
 				return;
-			a.m_lMoney += 100;
 			List<DB_EXPLORETREASURE_DATA> t = (map.Treasures ?? new DB_EXPLORETREASURE_DATA[0]).ToList();
+			if (t.Any(x => x.GetTime == req.TreasureGetTime))
+				return;	// taken already
 			t.Add(new DB_EXPLORETREASURE_DATA() { NotifyID = m_World.NewUniq(), GetTime = req.TreasureGetTime, EndTime = map.EndTime });
 			map.Treasures = t.ToArray();
-			s.Send(new M2C_GetExploreTreasure() { Reputation = a.m_lReputation, Money = a.m_lMoney, NewHeros = new DB_HERO_DATA[0], NewItems = new DB_ITEM_DATA[0], ExploreMap = map, Award = 100 });
+			// a treasure is one award of the explore table, in turn by the treasures taken
+			int award = (int)((map.ExploreID + t.Count) % Math.Max(1, Settings.GetArray(m_World.m_Settings.Row("_EXPLOREDATA_", 1), "nProbs").Length));
+			List<DB_ITEM_DATA> items = new List<DB_ITEM_DATA>();
+			List<DB_HERO_DATA> heroes = new List<DB_HERO_DATA>();
+			GiveExploreAward(a, award, items, heroes);
+			s.Send(new M2C_GetExploreTreasure() { Reputation = a.m_lReputation, Money = a.m_lMoney, NewHeros = heroes.ToArray(), NewItems = items.ToArray(), ExploreMap = map, Award = award });
 		}
 
 		// ---- items
@@ -583,6 +617,9 @@ namespace GameServer
 
 		// ---- draw
 
+		/// <summary>The draw's own luck, so that draws do not shift what the world's random gives elsewhere.</summary>
+		readonly Random m_DrawRandom = new Random(11);
+
 		void On(Session s, C2M_DrawCard req)
 		{
 			Account a = Me(s);
@@ -618,7 +655,7 @@ namespace GameServer
 			List<uint> ids = m_World.HeroIds();
 			List<DB_HERO_DATA> drawn = new List<DB_HERO_DATA>();
 			for (int i = 0; i < count; i++)
-				drawn.Add(m_World.AddHero(a, ids[m_World.m_Random.Next(ids.Count)], 1));
+				drawn.Add(m_World.AddHero(a, ids[m_DrawRandom.Next(ids.Count)], 1));
 			s.Send(new M2C_DrawCard() { heros = drawn.ToArray(), DrawItems = new DB_ITEM_DATA[0], DrawType = req.DrawType });
 		}
 

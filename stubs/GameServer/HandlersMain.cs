@@ -171,8 +171,8 @@ namespace GameServer
 				uBuyEnergyTimes = 0,
 				lBuyEnergyTimesDate = 0,
 				WorldBoss = WorldBossData(a),
-				cAchievementGet = 0,
-				AchievementTime = 0,
+				cAchievementGet = a.m_cAchievementGet,
+				AchievementTime = a.m_lAchievementTime,
 				cGoldFinger = 0,
 				lGoldFingerTime = 0,
 				ResourcesData = Resources(a),
@@ -382,17 +382,21 @@ namespace GameServer
 			s.Send(new M2C_MONTHLOGIN() { AwardRecord = rec, Resources = Resources(a), Points = Points(a), bHaveNewAeard = newAward });
 		}
 
-		/// <summary>The day's month login award: the _MONTHDATA_ row of that day when the settings have one, else money.</summary>
+		/// <summary>The day's month login award: the `day`-th _MONTHDATA_ row of this month (as MonthLoginControl stamps it).</summary>
 		void MonthAward(Account a, int day)
 		{
-			Dictionary<string, string> row = m_World.m_Settings.Rows("_MONTHDATA_").FirstOrDefault(r => Settings.Get(r, "id") == (uint)day);
-			uint money = Settings.Get(row, "uMoney");
-			uint point = Settings.Get(row, "uPoint");
+			List<TELRELIN.GameData._MONTHDATA_> rows = TELRELIN.GameData._MONTHDATA_.GetMonthData(DateTime.Now.Month);
+			TELRELIN.GameData._MONTHDATA_ row = day >= 1 && day <= rows.Count ? rows[day - 1] : null;
 			if (row == null)
-				money = (uint)(1000 * day);
-			a.m_lMoney += money;
-			a.m_lFreePoints += point;
-			a.m_lTotalFreePoints += point;
+				return;
+			a.m_lReputation += row.Reputation;
+			a.m_lMoney += row.Money;
+			a.m_lFreePoints += row.Point;
+			a.m_lTotalFreePoints += row.Point;
+			a.m_lExtraEnergy += row.AP;
+			a.m_lExp += row.Exp;
+			foreach (uint item in row.Item)
+				m_World.AddItem(a, item, 1);
 		}
 	}
 }

@@ -158,7 +158,8 @@ namespace GameServer
 		public SortedList<uint, DB_POINT_RECORD> m_PointRecords = new SortedList<uint, DB_POINT_RECORD>();
 		public List<uint> m_Stories = new List<uint>();
 		public SortedList<uint, DB_ACHIEVEMENT_DATA> m_Achievements = new SortedList<uint, DB_ACHIEVEMENT_DATA>();
-		public HashSet<uint> m_AchievementBonus = new HashSet<uint>();
+		public byte m_cAchievementGet;			// bonus levels taken on the day of m_lAchievementTime: bit 1 << level
+		public long m_lAchievementTime;
 		public SortedList<byte, DB_AWARD_RECORD> m_AwardRecords = new SortedList<byte, DB_AWARD_RECORD>();
 		public SortedList<uint, M2C_DB_AWARD_DATA> m_Awards = new SortedList<uint, M2C_DB_AWARD_DATA>();
 		public SortedList<uint, DB_HEROBOOK_DATA> m_HeroBook = new SortedList<uint, DB_HEROBOOK_DATA>();
@@ -392,6 +393,8 @@ namespace GameServer
 				AddItem(main, item, 3);
 			foreach (uint need in m_Settings.Rows("_MARKETDATA_").Select(r => Settings.Get(r, "NeedItem")).Where(x => x != 0).Distinct())
 				AddItem(main, need, 10);	// what the item exchange takes
+			foreach (uint need in m_Settings.Rows("_HERODATA_").SelectMany(r => Settings.GetArray(r, "uRankUpItem")).Distinct())
+				AddItem(main, need, 3);	// what the heroes' rank ups take
 			main.m_pContinueID = main.InviteId;
 			main.m_pContinuePassword = TELRELIN.Utility.MD5(System.Text.Encoding.Default.GetBytes("pass1"));
 			main.m_lContinueDeadLine = DateTime.Now.AddDays(30).Ticks;
@@ -403,31 +406,32 @@ namespace GameServer
 			}
 			List<uint> achievements = m_Settings.Ids("_ACHIEVEMENTDATA_");
 			if (achievements.Count == 0)
-				achievements = new List<uint> { 1, 2, 3 };
-			foreach (uint ach in achievements.Take(5))
-				main.m_Achievements.Add(ach, new DB_ACHIEVEMENT_DATA() { uAchievementID = ach, nFincnt1 = 1, lUpdateTime = DateTime.Now.Ticks });
+				achievements = new List<uint> { 1, 2, 3, 4, 5 };
+			foreach (uint ach in achievements.Take(5))	// done today: 300 achievement points
+				main.m_Achievements.Add(ach, new DB_ACHIEVEMENT_DATA() { uAchievementID = ach, nFincnt1 = Math.Max(1, TELRELIN.GameData._PRICEDATA_.GetAchievementTarget(ach)), lUpdateTime = DateTime.Now.Ticks });
 			Main = main;
 
 			// a friend, one who asks to be a friend, and one who applies to the guild
 			Account friend = CreateAccount("Friend2", 2, 2);
 			friend.m_pAccount = Rename(friend, "player2");
-			friend.m_uFlag = FLAG_TUTORIAL;
+			friend.m_uFlag = 0x7F;	// every tutorial done (eFLAG_TUTORIAL_1..7): the month login opens for it
 			friend.m_cLevel = 8;
 			Account applicant = CreateAccount("Asker3", 3, 1);
 			applicant.m_pAccount = Rename(applicant, "player3");
 			applicant.m_uFlag = FLAG_TUTORIAL;
 			applicant.m_cLevel = 5;
-			// one in no guild with the money to found one (_PRICEDATA_ 1013); continue codes: the invite id with "pass3", "pass4"
-			Account founder = CreateAccount("Founder4", 2, 1);
+			applicant.m_lMoney = 30000;		// enough to found a guild (_PRICEDATA_ 1013)
+			applicant.m_lGuildPoint = 60;
+			// one in no guild who may apply to one; continue codes: the invite id with "pass2", "pass3", "pass4"
+			Account founder = CreateAccount("Joiner4", 2, 1);
 			founder.m_pAccount = Rename(founder, "player4");
 			founder.m_uFlag = FLAG_TUTORIAL;
 			founder.m_cLevel = 6;
-			founder.m_lMoney = 30000;
 			founder.m_nPVPScore = 700;
-			foreach (Account x in new[] { applicant, founder })
+			foreach (Account x in new[] { friend, applicant, founder })
 			{
 				x.m_pContinueID = x.InviteId;
-				x.m_pContinuePassword = TELRELIN.Utility.MD5(System.Text.Encoding.Default.GetBytes(x == applicant ? "pass3" : "pass4"));
+				x.m_pContinuePassword = TELRELIN.Utility.MD5(System.Text.Encoding.Default.GetBytes(x == friend ? "pass2" : x == applicant ? "pass3" : "pass4"));
 				x.m_lContinueDeadLine = DateTime.Now.AddDays(30).Ticks;
 			}
 			main.m_Friends.Add(friend.m_uInviteID);

@@ -5,6 +5,7 @@ using TELRELIN.Network.Protocols.GameClient.GameServer;
 
 namespace Game.Tests
 {
+	[Collection("game")]
 	public class BattleTests
 	{
 		static BattleAI NewBattle(uint point, int seed)

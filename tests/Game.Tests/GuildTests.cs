@@ -14,6 +14,11 @@ namespace Game.Tests
 			return _GAMEDATA_<uint, _STRINGDATA_>.GetData(id).pString;
 		}
 
+		static string PathOf(Component c)
+		{
+			return StartScene.PathOf(c.transform);
+		}
+
 		static void OpenGuild()
 		{
 			Game.Steps("MainScreen(Clone):FriendOnClick", "FriendWnd(Clone):GuildList");
@@ -24,15 +29,13 @@ namespace Game.Tests
 		[Fact]
 		public void FounderCreatesGuild()
 		{
-			Game.LogIn("player4");
+			Game.LogIn("player3");
 			OpenGuild();
 			long money = GData.PlayerParams.m_lMoney;
 			Game.Steps("07_GuildList(Clone):NewGuildOpen", "m_GuildName=Lunaria", "m_GuildContect=Founded today", "m_EditBtn", "GuildIconUnit(Clone)(Clone)#3", "m_ConfirmBtn",
 				"NewGuild:CreateGuild", "CommonYesNoWnd(Clone):EnterClick");
 			Assert.True(Game.Until(() => Game.Shows(Text((uint)StringID.STRID_GUILD_CREATESUCCESS))));
 			Game.Steps("CommonAskWnd(Clone):EnterClick");
-			System.Console.WriteLine(StartScene.Screen());
-			foreach (GameObject go in PlayerLoop.AllGameObjects()) if (go.name.Contains("Guild") || go.name.Contains("Friend")) System.Console.WriteLine(StartScene.PathOf(go.transform) + " " + go.activeInHierarchy);
 			Assert.True(Game.Until(() => GuildControll.Self != null && GuildControll.Self.m_GuildName.text == "Lunaria"));
 			Assert.Equal((byte)EnumGuildUserRole.gurLeader, GuildControll.Self.MemberType);
 			Assert.Equal("0032", GuildControll.Self.m_Icon.spriteName);
@@ -69,6 +72,64 @@ namespace Game.Tests
 			Game.Steps(GuildShopItem.SelfList[0].name, "CommonYesNoWnd(Clone):EnterClick");
 			Assert.True(Game.Until(() => Game.Shows(Text((uint)StringID.STRID_G_SHOP_BUY_SUCCESS))));
 			Assert.True(GData.PlayerParams.GetGuildPoint() < point);
+		}
+
+		// Job 10: an account in no guild applies to one; its leader adopts the application and sees the new member.
+		[Fact]
+		public void ApplicantIsAdoptedByLeader()
+		{
+			Game.LogIn("player4");
+			OpenGuild();
+			Game.Steps("Guild(Clone)#1", "08_Guild(Clone):JoinGuild", "CommonYesNoWnd(Clone):EnterClick");
+			Assert.True(Game.Until(() => Game.Shows(Text(2978))));
+
+			Game.LogIn();
+			OpenGuild();
+			Game.Steps("08_Guild(Clone):ApplyListOpen");
+			Assert.True(Game.Until(() => ApplySet.SelfList.Exists(a => a.m_MemberName.text == "Joiner4")));
+			Game.Steps(PathOf(ApplySet.SelfList.Find(a => a.m_MemberName.text == "Joiner4").m_BtnApply.transform), "CommonYesNoWnd(Clone):EnterClick");
+			Assert.True(Game.Until(() => Game.Shows(Text(2982))));
+			Game.Steps("CommonAskWnd(Clone):EnterClick", "ApplyList(Clone):MemberListOpen");
+			Assert.True(Game.Until(() => MemberSet.SelfList.Exists(m => m.m_MemberName.text == "Joiner4")));
+		}
+
+		// Creating a guild: an empty name (or introduction) is refused with GuildNewControll's own message, and nothing is sent.
+		[Fact]
+		public void CreatingWithoutNameIsRefused()
+		{
+			Game.NewAccount("Nameless" + System.Environment.TickCount % 10000);
+			OpenGuild();
+			long money = GData.PlayerParams.m_lMoney;
+			Game.Steps("07_GuildList(Clone):NewGuildOpen", "m_GuildContect=No name given", "NewGuild:CreateGuild");
+			Assert.True(Game.Shows(Text((uint)StringID.STRID_GUILD_TIP)));
+			Assert.Null(GameObject.Find("CommonYesNoWnd(Clone)"));
+			Assert.Null(GuildControll.Self);
+			Assert.Equal(money, GData.PlayerParams.m_lMoney);
+		}
+
+		// Competence: the leader makes a member manager, and the same again takes it back; a plain member may not set it.
+		[Fact]
+		public void LeaderSetsAndTakesBackManager()
+		{
+			Game.LogIn();
+			OpenGuild();
+			foreach (string rank in new[] { Text(2973), Text(2974) })
+			{
+				Game.Steps("08_Guild(Clone):MemberListOpen");
+				Assert.True(Game.Until(() => MemberSet.SelfList.Exists(m => m.m_MemberName.text == "Friend2")));
+				Game.Steps(PathOf(MemberSet.SelfList.Find(m => m.m_MemberName.text == "Friend2").m_MemberBtn.transform));
+				Game.Steps(PathOf(MemberWnd.Self.m_EditBtn.transform), PathOf(MemberEditWnd.Self.m_ManagerBtn.transform), "CommonYesNoWnd(Clone):EnterClick");
+				Assert.True(Game.Until(() => MemberSet.SelfList.Exists(m => m.m_MemberName.text == "Friend2" && m.m_MemberRank.text == rank)));
+				Game.Steps("CommonAskWnd(Clone):EnterClick", "MemberList(Clone):Back");
+				Assert.True(Game.Until(() => GuildControll.Self.m_GuildMenu.activeSelf));
+			}
+
+			Game.LogIn("player2");
+			OpenGuild();
+			Game.Steps("08_Guild(Clone):MemberListOpen");
+			Assert.True(Game.Until(() => MemberSet.SelfList.Exists(m => m.m_MemberName.text == "Player1")));
+			Game.Steps(PathOf(MemberSet.SelfList.Find(m => m.m_MemberName.text == "Player1").m_MemberBtn.transform));
+			Assert.False(MemberWnd.Self.m_EditBtn.activeSelf);
 		}
 
 		// Contribution: five a day of each kind, counted again from a new day; each costs more than the one before.

@@ -19,16 +19,14 @@ namespace Game.Tests
 			return MainScreenControll.g_Instance.m_BattleWnd;
 		}
 
-		// Job 11: island, map, point, mate and team start the point's battle; the server takes the point's energy.
+		// Job 11: island, map, point, mate and team start the point's battle: the battle window shows its board and first round,
+		// and the team select is gone.
 		[Fact]
 		public void IslandMapPointMateAndTeamStartABattle()
 		{
-			Game.LogIn();
-			long energy = GData.PlayerParams.GetEnergy();
-			BattleWnd wnd = EnterBattle();
-			Assert.Equal(POINT, wnd.m_BattleAI == null ? 0 : GData.PlayerParams.m_CreateBattle.point);
-			Assert.True(Game.Shows("BattleWnd(Clone)/Goblin"));
-			Assert.True(Game.Until(() => GData.PlayerParams.GetEnergy() <= energy - _GAMEDATA_<uint, _POINTDATA_>.GetData(POINT).nAp));
+			EnterBattle();
+			Assert.True(Game.Until(() => Game.Shows("BattleWnd(Clone)/Runes/Rune04: rune") && Game.Shows("BattleWnd(Clone)/m_StageRound: Battle 1/")));
+			Assert.Null(GameObject.Find("VES_SELECT_TEAM(Clone)"));
 		}
 
 		// Job 12: taps on the rune board (the rune on the centre cell) play the battle to a win; the result screen

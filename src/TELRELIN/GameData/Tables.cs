@@ -126,6 +126,8 @@ namespace TELRELIN.GameData
 		public int[] nPuzzle = new int[0];          // puzzle pieces of the hero's skill
 		public uint uSkill;                         // _MAGICDATA_ id of the skill at level 1
 		public uint uPeculiarity;                   // _PECULIARITYDATA_ id, 0 for none
+		public uint[] uRankUpHero = new uint[0];    // heroes (hero ids) a rank up uses up
+		public uint[] uRankUpItem = new uint[0];    // items (item ids) a rank up uses up
 		public _ATTRIBDATA_ Attr = new _ATTRIBDATA_();     // level 1, rank 1
 		public _ATTRIBDATA_ AttrGrow = new _ATTRIBDATA_(); // added per level
 

@@ -96,10 +96,10 @@ namespace TELRELIN.Network.Protocols.GameClient.GameServer
 		public long GetRankUpNeedMoney() { return 5000L * Math.Max(1, rank); }
 		public int GetSellPrice() { return (int) 100L * Math.Max(1, rank) * Math.Max((byte)1, level); }
 
-		/// <summary>Heroes (hero ids) needed to rank up: the same hero once.</summary>
-		public List<uint> GetRankUpHeroMaterial() { return new List<uint> { heroID }; }
-		/// <summary>Items (item ids) needed to rank up: none by default.</summary>
-		public List<uint> GetRankUpItemMaterial() { return new List<uint>(); }
+		/// <summary>Heroes (hero ids) needed to rank up: the hero's uRankUpHero.</summary>
+		public List<uint> GetRankUpHeroMaterial() { return new List<uint>(HeroData == null ? new uint[0] : HeroData.uRankUpHero); }
+		/// <summary>Items (item ids) needed to rank up: the hero's uRankUpItem.</summary>
+		public List<uint> GetRankUpItemMaterial() { return new List<uint>(HeroData == null ? new uint[0] : HeroData.uRankUpItem); }
 
 		/// <summary>Slot (1..4) of the hero in team `team` of PlayerParams.m_Team (4 slots a team), 0 if not in it.</summary>
 		public int GetTeamPos(int team)
