@@ -2,43 +2,9 @@ using UnityEngine;
 
 // Drags a created particle to the attack's first defender (nParam[1..3] off its middle) in nParam[0] ms:
 // fast at first, slowing down as it arrives.
-public class EffectParticleDrag : EffectBase {
+public class EffectParticleDrag : EffectParticleTraceLinear {
 
-    public EffectBase m_CreateParticle;
-
-    private ParticleEmitter m_Particle;
-    private Vector3 m_From;
-    private Vector3 m_To;
-
-    protected override void OnStart() {
-        m_Particle = m_CreateParticle == null ? null : m_CreateParticle.GetParticleEmitter();
-        BattleAI.AttackResult ar = m_Ar as BattleAI.AttackResult;
-        if (m_Particle == null || ar == null || ar.defenders.Count <= 0) {
-            Destroy(this);
-            return;
-        }
-        AdventurerControll target = m_BattleWnd.GetControllByIndex(ar.defenders[0]);
-        if (target == null) {
-            Destroy(this);
-            return;
-        }
-        m_From = m_Particle.transform.position;
-        m_To = target.transform.position + Vector3.Scale(new Vector3(
-                m_EffectData.nParam[1],
-                m_EffectData.nParam[2],
-                m_EffectData.nParam[3]),
-            target.ScaleBase);
-    }
-
-    protected override void OnUpdate(float time) {
-        if (m_Particle == null) {
-            Destroy(this);
-        } else if (time * 1000 >= m_EffectData.nParam[0]) {
-            m_Particle.transform.position = m_To;
-            Destroy(this);
-        } else {
-            float rate = time * 1000 / m_EffectData.nParam[0];
-            m_Particle.transform.position = Vector3.Lerp(m_From, m_To, 1.0f - (1.0f - rate) * (1.0f - rate));
-        }
+    protected override Vector3 PathAt(float rate) {
+        return Vector3.Lerp(m_From, m_To, 1.0f - (1.0f - rate) * (1.0f - rate));
     }
 }

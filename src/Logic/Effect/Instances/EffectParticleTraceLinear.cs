@@ -8,8 +8,8 @@ public class EffectParticleTraceLinear : EffectBase {
     public int m_Index = 0;
 
     private ParticleEmitter m_Particle;
-    private Vector3 m_From;
-    private Vector3 m_To;
+    protected Vector3 m_From;
+    protected Vector3 m_To;
 
     protected override void OnStart() {
         m_Particle = m_CreateParticle == null ? null : m_CreateParticle.GetParticleEmitter();
@@ -38,7 +38,12 @@ public class EffectParticleTraceLinear : EffectBase {
             m_Particle.transform.position = m_To;
             Destroy(this);
         } else {
-            m_Particle.transform.position = Vector3.Lerp(m_From, m_To, time * 1000 / m_EffectData.nParam[0]);
+            m_Particle.transform.position = PathAt(time * 1000 / m_EffectData.nParam[0]);
         }
+    }
+
+    // Where the particle is at `rate` (0..1) of the way.
+    protected virtual Vector3 PathAt(float rate) {
+        return Vector3.Lerp(m_From, m_To, rate);
     }
 }
