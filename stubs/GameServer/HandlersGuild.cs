@@ -90,7 +90,7 @@ namespace GameServer
 			Account a = Me(s);
 			if (a == null)
 				return;
-			const long cost = 10000;
+			long cost = Price((uint)TELRELIN.GameData.PriceEnum.FreeCoin, "Money", 10000);	// what GuildNewControll takes off
 			if (string.IsNullOrEmpty(req.pGuildName) || MyGuild(a) != null || m_World.m_Guilds.Values.Any(x => x.m_pName == req.pGuildName))
 			{
 				s.Send(new M2C_CreateGuild() { cResult = 1, Guild = new DB_GUILD_DATA() });

@@ -103,7 +103,7 @@ namespace Game.Tests
 			Game.Steps("07_GuildList(Clone):NewGuildOpen", "m_GuildContect=No name given", "NewGuild:CreateGuild");
 			Assert.True(Game.Shows(Text((uint)StringID.STRID_GUILD_TIP)));
 			Assert.Null(GameObject.Find("CommonYesNoWnd(Clone)"));
-			Assert.Null(GuildControll.Self);
+			Assert.Null(GameObject.Find("08_Guild(Clone)"));
 			Assert.Equal(money, GData.PlayerParams.m_lMoney);
 		}
 
@@ -118,7 +118,8 @@ namespace Game.Tests
 				Game.Steps("08_Guild(Clone):MemberListOpen");
 				Assert.True(Game.Until(() => MemberSet.SelfList.Exists(m => m.m_MemberName.text == "Friend2")));
 				Game.Steps(PathOf(MemberSet.SelfList.Find(m => m.m_MemberName.text == "Friend2").m_MemberBtn.transform));
-				Game.Steps(PathOf(MemberWnd.Self.m_EditBtn.transform), PathOf(MemberEditWnd.Self.m_ManagerBtn.transform), "CommonYesNoWnd(Clone):EnterClick");
+				Game.Steps(PathOf(MemberWnd.Self.m_EditBtn.transform));
+				Game.Steps(PathOf(MemberEditWnd.Self.m_ManagerBtn.transform), "CommonYesNoWnd(Clone):EnterClick");
 				Assert.True(Game.Until(() => MemberSet.SelfList.Exists(m => m.m_MemberName.text == "Friend2" && m.m_MemberRank.text == rank)));
 				Game.Steps("CommonAskWnd(Clone):EnterClick", "MemberList(Clone):Back");
 				Assert.True(Game.Until(() => GuildControll.Self.m_GuildMenu.activeSelf));
