@@ -172,6 +172,8 @@ namespace GameServer
 			r.point = b.m_uPoint;
 			r.SerialNumber = req.SerialNum ?? string.Empty;
 			s.Send(r);
+			if (b.m_Rival != null)
+				s.Send(new M2C_GetSelfPVP() { PVPData = PVPData(a) });	// the arena window shows the new score and fights left
 		}
 
 		void On(Session s, C2M_QuickBattle req)
@@ -312,7 +314,7 @@ namespace GameServer
 			Account a = Me(s);
 			if (a == null)
 				return;
-			uint key = (uint)(DateTime.Today.Ticks / TimeSpan.TicksPerDay);
+			uint key = (uint)(DateTime.Today.Ticks / TimeSpan.TicksPerDay) | 0x80000000u;	// apart from the activity rank award's day
 			if (a.m_TakenRankAwards.Contains(key))
 			{
 				Note(s, NOTE_ALREADY, "The award was taken already.");

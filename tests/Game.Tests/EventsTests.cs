@@ -72,13 +72,13 @@ namespace Game.Tests
 			Assert.Equal(0, m_World.Main.m_cAchievementGet);
 
 			DoneToday(7);
-			m_World.Main.m_Achievements[5].lUpdateTime = DateTime.Now.AddDays(-1).Ticks;
+			m_World.Main.m_Achievements[6].lUpdateTime = DateTime.Now.AddDays(-1).Ticks;
 			Achievements();
 			Assert.True(Game.Shows("Achievement 6: 0 / " + _PRICEDATA_.GetAchievementTarget(6)));
 			Game.Steps("VES_ACHIEVEMENT(Clone):CheckCanGetAchievementBonus2");
 			Assert.Null(GameObject.Find("CommonAskWnd(Clone)"));
 
-			m_World.Main.m_Achievements[5].lUpdateTime = DateTime.Now.Ticks;
+			m_World.Main.m_Achievements[6].lUpdateTime = DateTime.Now.Ticks;
 			Achievements();
 			Game.Steps("VES_ACHIEVEMENT(Clone):CheckCanGetAchievementBonus2");
 			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Text(723))));
@@ -150,8 +150,11 @@ namespace Game.Tests
 			Game.NewAccount(name);
 			Assert.True(Game.Until(() => GameObject.Find("TutorialWnd(Clone)") != null));
 			Game.Steps("TutorialWnd(Clone)", "DialogWnd(Clone):NextDialog", "DialogWnd(Clone):NextDialog");
-			for (int i = 0; i < 8; i++)
-				Game.Steps("press:Rune0" + i);
+			for (int i = 0; i < 8; i++)	// the battle's runes, each when the battle takes touches again
+			{
+				Assert.True(Game.Until(() => StartScene.Step("press:Rune0" + i) == null));
+				StartScene.Frames(20);
+			}
 			for (int i = 0; i < 10 && GameObject.Find("InputInviteCode") == null; i++)
 				Game.Steps("TutorialWnd(Clone)");
 			Assert.True(Game.Until(() => GameObject.Find("InputInviteCode") != null));

@@ -104,24 +104,19 @@ namespace Game.Tests
 			Assert.Equal(reputation - _GAMEDATA_<uint, _PRICEDATA_>.GetData(1).Reputation, GData.PlayerParams.GetReputation());
 		}
 
-		// DrawPageControl's own check: a new account has no reputation, so the draw is refused with its message and no hero comes.
+		// The screens' own checks on a new account (no reputation, no medals): the draw shows its message and no hero comes,
+		// the exchange shows its message.
 		[Fact]
-		public void DrawWithoutReputationIsRefused()
+		public void DrawAndExchangeWithoutEnoughAreRefused()
 		{
-			Game.NewAccount("Drawless");
+			Game.NewAccount("Shopless");
 			int heroes = GData.PlayerParams.m_Heros.Count;
 			Game.Steps("MainScreen(Clone):DrawOnClick", "DrawWnd(Clone):FreeDraw", "02_DrawPage(Clone):OneDraw");
 			Assert.True(Game.Shows(Text(340)));
 			Game.Steps("wait:30");
 			Assert.Equal(heroes, GData.PlayerParams.m_Heros.Count);
-		}
 
-		// ItemChangeControl's own check: a new account has too few medals, so the exchange shows its message.
-		[Fact]
-		public void ExchangeWithTooFewMedalsIsRefused()
-		{
-			Game.NewAccount("Medalless");
-			Game.Steps("MainScreen(Clone):SetOnClick", "SetWnd(Clone):ItemChange", "m_CacheItemChange(Clone)", "m_ItemChangeAward(Clone):AwardClick");
+			Game.Steps("CommonAskWnd(Clone):EnterClick", "MainScreen(Clone):SetOnClick", "SetWnd(Clone):ItemChange", "m_CacheItemChange(Clone)", "m_ItemChangeAward(Clone):AwardClick");
 			Assert.True(Game.Shows(Text(2530)));
 		}
 	}
