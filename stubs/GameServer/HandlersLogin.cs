@@ -18,7 +18,7 @@ namespace GameServer
 		public const uint NOTE_NOT_FOUND = 223;
 		public const uint NOTE_FULL = 224;
 		public const uint NOTE_ALREADY = 225;
-		public const uint NOTE_REFUSED = 226;
+		public const uint NOTE_REFUSED = 227;
 
 		void AccountNote(Session s, uint id, string text)
 		{
