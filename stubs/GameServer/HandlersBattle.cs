@@ -391,7 +391,9 @@ namespace GameServer
 		public DB_WORLDBOSS_DATA WorldBossData(Account a)
 		{
 			int rank = m_World.m_Accounts.Values.Count(x => x.m_uWorldBossScore > a.m_uWorldBossScore) + 1;
-			return new DB_WORLDBOSS_DATA() { Score = a.m_uWorldBossScore, Rank = a.m_uWorldBossScore == 0 ? 0u : (uint)rank, LastScore = a.m_uWorldBossScore, LastRank = (uint)rank, Leader = Leader(a), Level = a.m_cLevel, Name = a.m_pName };
+			uint percent = (uint)(rank * 100 / Math.Max(rank, m_World.m_Accounts.Values.Count(x => x.m_uWorldBossScore > 0)));	// the place's top percent among those who hit it
+			return new DB_WORLDBOSS_DATA() { Score = a.m_uWorldBossScore, Rank = a.m_uWorldBossScore == 0 ? 0u : (uint)rank, LastScore = a.m_uWorldBossScore, LastRank = (uint)rank, Leader = Leader(a), Level = a.m_cLevel, Name = a.m_pName,
+				Percent = percent, LastPercent = percent };
 		}
 
 		void On(Session s, C2M_GetWorldBossAward req)
@@ -406,9 +408,24 @@ namespace GameServer
 			}
 			a.m_bWorldBossAwardTaken = true;
 			DB_WORLDBOSS_DATA wb = WorldBossData(a);
-			int money = Math.Max(1000, 10000 / (int)Math.Max(1u, wb.Rank));
-			a.m_lMoney += money;
-			s.Send(new M2C_GetWorldBossAward() { WorldBoss = wb, Money = money, Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0] });
+			// the award list's row (_WORLDBOSSDATA_ ids below 10001, as WorldBossAwardControl lists them) that holds the place, by rank or by percent (x1000)
+			long percent = wb.Percent * 1000L;
+			Dictionary<string, string> row = m_World.m_Settings.Rows("_WORLDBOSSDATA_").Where(r => Settings.Get(r, "id") < 10001).FirstOrDefault(r => Settings.Get(r, "RankUp") != 0
+				? Settings.Get(r, "RankUp") <= wb.Rank && wb.Rank <= Settings.Get(r, "RankDown") : Settings.Get(r, "PercentUP") <= percent && percent <= Settings.Get(r, "PercentDown"));
+			M2C_GetWorldBossAward m = new M2C_GetWorldBossAward() { WorldBoss = wb, Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0] };
+			if (row != null)
+			{
+				m.Money = (int)Settings.Get(row, "Money");
+				m.Reputation = Settings.Get(row, "Reputation");
+				m.FreePoint = Settings.Get(row, "Point");
+				if (Settings.Get(row, "Item") != 0)
+					m.Item = new DB_ITEM_DATA[] { m_World.AddItem(a, Settings.Get(row, "Item"), 1) };
+			}
+			a.m_lMoney += m.Money;
+			a.m_lReputation += m.Reputation;
+			a.m_lFreePoints += m.FreePoint;
+			a.m_lTotalFreePoints += m.FreePoint;
+			s.Send(m);
 		}
 
 		/// <summary>The world boss ranking: those who hit it, best score first.</summary>

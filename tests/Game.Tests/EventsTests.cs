@@ -150,16 +150,12 @@ namespace Game.Tests
 			Game.NewAccount(name);
 			Assert.True(Game.Until(() => GameObject.Find("TutorialWnd(Clone)") != null));
 			Game.Steps("TutorialWnd(Clone)", "DialogWnd(Clone):NextDialog", "DialogWnd(Clone):NextDialog");
-			for (int i = 0; i < 8; i++)	// the battle's runes, each when the battle takes touches again
-			{
-				Assert.True(Game.Until(() => StartScene.Step("press:Rune0" + i) == null));
-				StartScene.Frames(20);
-			}
-			for (int i = 0; i < 10 && GameObject.Find("InputInviteCode") == null; i++)
-				Game.Steps("TutorialWnd(Clone)");
+			// the battle's runes while it takes touches, then the tutorial's pages, until the invite code is asked
+			for (int i = 0; i < 100 && GameObject.Find("InputInviteCode") == null; i++)
+				StartScene.Frames(StartScene.Step("press:Rune0" + i % 8) == null || StartScene.Step("TutorialWnd(Clone)") == null ? 40 : 10);
 			Assert.True(Game.Until(() => GameObject.Find("InputInviteCode") != null));
 			Game.Steps("InputInviteCode:EnterClick");
-			Assert.True(Game.Shows("m_ContentLabel: Enter an invite code"));
+			Assert.True(Game.Shows("m_ContentLabel: " + Text(1039)));
 			Game.Steps("CommonAskWnd(Clone):EnterClick", "InputInviteCode:BlackMarkClick", "CommonYesNoWndWithNoTitle(Clone):EnterClick");
 			GameServer.Account me = m_World.m_Accounts.Values.First(a => a.m_pName == name);
 			Assert.True(Game.Until(() => (GData.PlayerParams.m_uFlag & (uint)TutorialWnd.FlagID.TUT_NEWHOME) != 0));

@@ -23,6 +23,8 @@ namespace Game.Tests
 			Assert.True(Game.Until(() => Game.Shows("m_MapName: Arena")));
 		}
 
+		static string Note(uint id) => TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(id).pString;
+
 		// Clicks the map of the event map list whose vestige is `id` (MapSet's OnClick).
 		static void Map(uint id)
 		{
@@ -30,22 +32,57 @@ namespace Game.Tests
 			StartScene.Frames(60);
 		}
 
-		// Job 13: the arena lists the rivals, a hero put in the defence team's 4th slot is stored, and a rival's fight opens the battle.
+		// Job 13: the arena lists the rivals, a hero put in the defence team's 4th slot is stored, a rival's fight played
+		// to a win settles the score, and the records show the won challenge.
 		[Fact]
 		public void ArenaListsRivalsSetsDefenceAndFights()
 		{
 			EventMap();
 			Map(5000);
-			Assert.True(Game.Until(() => Game.Shows("VES_PVP(Clone)/m_NameLabel: Player1")));
+			Assert.True(Game.Until(() => Game.Shows("m_NameLabel: Player1")));
+			int score = m_World.Main.m_nPVPScore;
 			Game.Steps("VES_PVP(Clone):DefTeam", "PVPDefTeam:Hero4Click", "Hero(Clone)#4");
 			Assert.True(Game.Until(() => m_World.Main.m_PVPDefTeam.Length > 3 && m_World.Main.m_PVPDefTeam[3] != 0 && GData.PlayerParams.m_PVP.DefTeamIDs[3] == m_World.Main.m_PVPDefTeam[3]));
 
-			GameObject.Find("VES_PVP_DEF(Clone)").SendMessage("Back");
-			StartScene.Frames(60);
-			Game.Steps("VES_PVP(Clone):Battle");
+			Game.Steps("VES_PVP_DEF(Clone):Back", "wait:60", "VES_PVP(Clone):Battle");
 			Assert.True(Game.Until(() => Game.Shows("m_PVPName: Friend2") && Game.Shows("m_PVPName: Asker3")));
 			Game.Steps("PVP_Rival(Clone):Select", "PVP_SELECT_RIVAL(Clone):Battle");
-			Assert.True(Game.Until(() => GameObject.Find("BattleWnd(Clone)") != null));
+			Assert.True(Game.Until(() => MainScreenControll.g_Instance.m_BattleWnd != null));
+			BattleWnd wnd = MainScreenControll.g_Instance.m_BattleWnd;
+			for (int i = 0; i < 60 && wnd.m_BattleAI.GetWinnder() == BattleAI.Winner.None; i++)
+			{
+				Assert.True(Game.Until(() => wnd.m_RuneCamera.enabled || wnd.m_BattleAI.GetWinnder() != BattleAI.Winner.None));
+				Assert.Null(StartScene.Step("press:" + SkillOrderSet.g_Runes[4].name));
+				StartScene.Frames(200);
+			}
+			Assert.Equal(BattleAI.Winner.Hero, wnd.m_BattleAI.GetWinnder());
+			StartScene.Frames(400);
+			Game.Steps("Finish");
+			Assert.True(Game.Until(() => Game.Shows("CalculationWnd(Clone)/m_PVPAddScore: Score +20")));
+			Game.Steps("CalculationWnd(Clone):End");
+			Assert.True(Game.Until(() => Game.Shows("VES_PVP(Clone)/m_SelfPVPData/m_Score: " + (score + 20))));
+			Game.Steps("VES_PVP(Clone):Record");
+			Assert.True(Game.Until(() => Game.Shows("PVPRecord(Clone)/m_PVPType: Won a challenge")));
+			Assert.False(Game.Shows("m_SelfPVPData/m_Score"));
+		}
+
+		// The defence team's hero picker marks a hero already in the team with PVPDefControl's own note, and a tap on it
+		// changes nothing.
+		[Fact]
+		public void HeroAlreadyInTheDefenceTeamIsMarkedAndNotTaken()
+		{
+			EventMap();
+			Map(5000);
+			Game.Steps("VES_PVP(Clone):DefTeam", "PVPDefTeam:Hero4Click");
+			string mark = Note(498);
+			HeroSet inTeam = null;
+			Assert.True(Game.Until(() => (inTeam = UnityEngine.Object.FindObjectsOfType<HeroSet>().FirstOrDefault(h => h.m_MarkMsg != null && h.m_MarkMsg.text == mark)) != null));
+			Assert.Contains(inTeam.m_HeroData.uniqID, m_World.Main.m_PVPDefTeam);
+			long[] before = m_World.Main.m_PVPDefTeam.ToArray();
+			inTeam.gameObject.SendMessage("OnClick");
+			StartScene.Frames(60);
+			Assert.Equal(before, m_World.Main.m_PVPDefTeam);
+			Assert.True(Game.Shows("m_MarkMsg: " + mark));
 		}
 
 		// Job 14: the world boss map shows the boss panel (score, place) and its ranking, best score first.
@@ -61,7 +98,26 @@ namespace Game.Tests
 			Assert.True(screen.IndexOf("m_WBName: Friend2") < screen.IndexOf("m_WBName: Player1"));
 		}
 
-		// Job 13 (rankings): with no arena win today the award is refused with the server's note; after a win the award
+		// The world boss award is the award list's row for the place (rank 1: 50 points, ranks 2-10: 20 points), taken once.
+		[Fact]
+		public void WorldBossAwardOfThePlaceIsTakenOnce()
+		{
+			GameServer.Account me = m_World.Main;
+			me.m_bWorldBossAwardTaken = false;
+			int rank = m_World.m_Accounts.Values.Count(x => x.m_uWorldBossScore > me.m_uWorldBossScore) + 1;
+			EventMap();
+			Map(4000);
+			Game.Steps("VES_POINT(Clone):WorldBossAwardOpen");
+			Assert.True(Game.Until(() => Game.Shows("m_AwardName: Rank 2 - 10")));
+			long before = GData.PlayerParams.GetFreePoint();
+			Game.Steps("VES_WORLDBOSS_AWARD(Clone):AwardGet");
+			Assert.True(Game.Until(() => GData.PlayerParams.GetFreePoint() == before + (rank == 1 ? 50 : 20)));
+			Game.Steps("VES_WORLDBOSS_AWARD(Clone):AwardTipClose", "VES_WORLDBOSS_AWARD(Clone):AwardGet");
+			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Note(GameServer.Handlers.NOTE_ALREADY))));
+			Assert.Equal(before + (rank == 1 ? 50 : 20), GData.PlayerParams.GetFreePoint());
+		}
+
+		// Job 13 (rankings): with no arena win today the award is refused ("not found" note); after a win the award
 		// of the place's row (rank 1: 1000 reputation) is shown and added, once.
 		[Fact]
 		public void RankAwardNeedsAPlaceAndIsTakenOnce()
@@ -73,7 +129,7 @@ namespace Game.Tests
 			Game.Steps("MainScreen(Clone):VestigesOnClick", "VestigesWnd(Clone):Rank", "VES_RANK(Clone):ActivityRank", "VES_SUB_RANK(Clone):GoAward");
 			Assert.True(Game.Until(() => Game.Shows("m_AwardName: Rank 1")));
 			Game.Steps("VES_RANK_AWARD(Clone):AwardGet");
-			Assert.True(Game.Until(() => Game.Shows("No rank award")));
+			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Note(GameServer.Handlers.NOTE_NOT_FOUND))));
 			Game.Steps("CommonAskWnd(Clone):EnterClick");
 
 			me.m_PVPRecords.Insert(0, new DB_PVP_RECORD() { AtkerID = me.InviteId, RecordTime = DateTime.Now.Ticks, Rival = new DB_PVP_DATA() { Name = "Friend2" } });
@@ -81,7 +137,7 @@ namespace Game.Tests
 			Game.Steps("VES_RANK_AWARD(Clone):AwardGet");
 			Assert.True(Game.Until(() => GData.PlayerParams.GetReputation() == before + 1000));
 			Game.Steps("VES_RANK_AWARD(Clone):AwardGet");
-			Assert.True(Game.Until(() => Game.Shows("taken already")));
+			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Note(GameServer.Handlers.NOTE_ALREADY))));
 			Assert.Equal(before + 1000, GData.PlayerParams.GetReputation());
 		}
 

@@ -104,12 +104,12 @@ namespace Game.Tests
 			Assert.Equal(reputation - _GAMEDATA_<uint, _PRICEDATA_>.GetData(1).Reputation, GData.PlayerParams.GetReputation());
 		}
 
-		// The screens' own checks on a new account (no reputation, no medals): the draw shows its message and no hero comes,
+		// The screens' own checks on an account with no reputation and no medals (player3): the draw shows its message and no hero comes,
 		// the exchange shows its message.
 		[Fact]
 		public void DrawAndExchangeWithoutEnoughAreRefused()
 		{
-			Game.NewAccount("Shopless");
+			Game.LogIn("player3");
 			int heroes = GData.PlayerParams.m_Heros.Count;
 			Game.Steps("MainScreen(Clone):DrawOnClick", "DrawWnd(Clone):FreeDraw", "02_DrawPage(Clone):OneDraw");
 			Assert.True(Game.Shows(Text(340)));
