@@ -21,6 +21,7 @@ namespace GameServer
 			public Account m_Rival;
 			public int m_nSeed;
 			public short m_nReborn;
+			public M2C_CreateBattle m_Create;	// a copy of what the client got, to replay its orders on
 		}
 		readonly Dictionary<Account, Battle> m_Battles = new Dictionary<Account, Battle>();
 
@@ -85,7 +86,7 @@ namespace GameServer
 					heroes.Add(Leader(b.m_Mate));
 			}
 			m_Battles[a] = b;
-			s.Send(new M2C_CreateBattle()
+			M2C_CreateBattle cb = new M2C_CreateBattle()
 			{
 				point = req.uPoint,
 				FriendID = b.m_Mate != null ? b.m_Mate.InviteId : string.Empty,
@@ -93,7 +94,10 @@ namespace GameServer
 				heros = heroes.ToArray(),
 				seed = b.m_nSeed,
 				reborn_ticket = new short[0],
-			});
+			};
+			s.Send(cb);
+			b.m_Create = new M2C_CreateBattle();
+			b.m_Create.Unpack(cb.Data);
 			s.Send(Resources(a));
 		}
 
@@ -110,10 +114,12 @@ namespace GameServer
 				return;
 			}
 			b.m_nReborn++;
+			b.m_Create.reborn_ticket = b.m_Create.reborn_ticket.Concat(new short[] { req.order_count, req.order_count }).ToArray();	// as BattleWnd adds the ticket
 			s.Send(new M2C_BattleReborn() { points = Points(a), ticket = req.order_count });
 		}
 
-		/// <summary>The client played the battle (BattleAI) to a win: rewards, point cleared, record counted.</summary>
+		/// <summary>The client's orders replayed on the battle it was given (BattleAI, as BattleWnd plays it): a win gives what the battle
+		/// computed (money, exp, drops), clears the point and counts the record; a loss or a quit gives nothing (a lost PVP record; world boss damage).</summary>
 		void On(Session s, C2M_BattleResult req)
 		{
 			Account a = Me(s);
@@ -121,7 +127,31 @@ namespace GameServer
 			if (a == null || !m_Battles.TryGetValue(a, out b))
 				return;
 			m_Battles.Remove(a);
-			M2C_BattleResult r = new M2C_BattleResult();
+			TELRELIN.GameData._POINTDATA_ pd = TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._POINTDATA_>.GetData(b.m_uPoint);
+			BattleAI ai = BattleAI.CreateBattle(pd == null ? null : TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._VESTIGESDATA_>.GetData(pd.uGroup), pd, b.m_Create);
+			long damage = 0;
+			foreach (short order in req.orders ?? new short[0])
+			{
+				ai.LoadOrder(order);
+				while (ai.ExecuteMain())
+					damage -= ai.m_ActionResules.OfType<BattleAI.HPResult>().Where(h => h.owner >= b.m_Create.heros.Length && h.delta < 0).Sum(h => h.delta);
+			}
+			if (pd != null && pd.uGroup == 4000)
+				a.m_uWorldBossScore += (uint)damage;
+			if (ai.GetWinnder() != BattleAI.Winner.Hero)
+			{
+				if (b.m_Rival != null)
+				{
+					DB_PVP_RECORD lost = new DB_PVP_RECORD() { Rival = PVPData(b.m_Rival), AtkerID = a.InviteId, IsAtkFail = true, RecordTime = DateTime.Now.Ticks };
+					a.m_PVPRecords.Insert(0, lost);
+					b.m_Rival.m_PVPRecords.Insert(0, new DB_PVP_RECORD() { Rival = PVPData(a), AtkerID = a.InviteId, IsAtkFail = true, RecordTime = lost.RecordTime });
+				}
+				s.Send(new ProtocolBase(ProtocolID.BattleFinish));
+				if (b.m_Rival != null)
+					s.Send(new M2C_GetSelfPVP() { PVPData = PVPData(a) });
+				return;
+			}
+			M2C_BattleResult r = new M2C_BattleResult() { money = (int)ai.m_GainMoney, exp = (int)ai.m_GainExp };
 			if (b.m_Rival != null)
 			{
 				int add = 20;
@@ -131,16 +161,11 @@ namespace GameServer
 				a.m_PVPRecords.Insert(0, rec);
 				b.m_Rival.m_PVPRecords.Insert(0, new DB_PVP_RECORD() { Rival = PVPData(a), AtkerID = a.InviteId, IsAtkFail = false, RecordTime = rec.RecordTime });
 				r.PVPAddScore = add;
-				r.money = 300;
-				r.exp = 30;
+				r.money = pd != null ? pd.nMoney : 300;	// BattleAI gains nothing in PVP: the arena point's money and exp
+				r.exp = pd != null ? pd.nExp : 30;
 			}
 			else
 			{
-				// the point's own money and exp (_POINTDATA_ nMoney, nExp)
-				Dictionary<string, string> row = m_World.m_Settings.Row("_POINTDATA_", b.m_uPoint);
-				uint lv = Math.Max(1u, b.m_uPoint % 100);
-				r.money = row != null && row.ContainsKey("nMoney") ? (int)Settings.Get(row, "nMoney") : (int)(100 * lv);
-				r.exp = row != null && row.ContainsKey("nExp") ? (int)Settings.Get(row, "nExp") : (int)(20 * lv);
 				if (!a.m_Map.Contains(b.m_uPoint))
 					a.m_Map.Add(b.m_uPoint);
 				DB_POINT_RECORD pr;
@@ -152,14 +177,11 @@ namespace GameServer
 				pr.count++;
 				pr.update_time = DateTime.Now.Ticks;
 				r.point_record = pr;
-				// a drop: one of the point's monsters' items when the table names one, else the first item
-				List<uint> items = m_World.ItemIds();
-				if (items.Count > 0)
-				{
-					DB_ITEM_DATA it = m_World.AddItem(a, items[(int)(b.m_uPoint % items.Count)], 1);
-					r.drop_items = new long[] { it.UniqID };
-					s.Send(new M2C_Items() { items = new DB_ITEM_DATA[] { it } });
-				}
+				// the battle's drops: the hero cards its monsters left
+				List<DB_HERO_DATA> drops = ai.m_Drops.Select(d => { DB_HERO_DATA h = m_World.AddHero(a, d.herodata.id, 1); h.rank = Math.Max(h.rank, d.rank); return h; }).ToList();
+				r.drop_heros = drops.Select(h => h.uniqID).ToArray();
+				if (drops.Count > 0)
+					s.Send(new M2C_Heros() { heros = drops.ToArray() });
 				if (b.m_Mate != null && !a.m_Friends.Contains(b.m_Mate.m_uInviteID))
 					r.Friend = FriendData(a, b.m_Mate);
 			}
@@ -479,18 +501,21 @@ namespace GameServer
 			Account a = Me(s);
 			if (a == null)
 				return;
+			// the book: every hero met; its bonus: 10 free crystals for each hero it registers for the first time, once
+			List<DB_HEROBOOK_DATA> added = new List<DB_HEROBOOK_DATA>();
 			foreach (DB_HERO_DATA h in a.m_Heros.Values)
 				if (!a.m_HeroBook.ContainsKey(h.heroID))
+				{
 					a.m_HeroBook.Add(h.heroID, new DB_HEROBOOK_DATA() { hero = h.heroID });
+					if (a.m_HeroBookBonus.Add(h.heroID))
+						added.Add(a.m_HeroBook[h.heroID]);
+				}
 			s.Send(new M2C_UpdateAdventurerBook() { dbBookData = a.m_HeroBook.Values.ToArray() });
-			// the book's bonus: 10 free crystals for each hero whose feeling reached 100, once
-			foreach (DB_HEROBOOK_DATA book in a.m_HeroBook.Values.Where(b => b.feeling >= 100 && !a.m_HeroBookBonus.Contains(b.hero)).ToList())
-			{
-				a.m_HeroBookBonus.Add(book.hero);
-				a.m_lFreePoints += 10;
-				a.m_lTotalFreePoints += 10;
-				s.Send(new M2C_GettAdventurerBookBonus() { dbBookData = book, bonusData = new DB_ACTIVITYAWARD_DATA() { Point = 10, Name = "Adventurer book" } });
-			}
+			if (added.Count == 0)
+				return;
+			a.m_lFreePoints += 10 * added.Count;
+			a.m_lTotalFreePoints += 10 * added.Count;
+			s.Send(new M2C_GettAdventurerBookBonus() { dbBookData = added[0], bonusData = new DB_ACTIVITYAWARD_DATA() { Point = (uint)(10 * added.Count), Name = "Adventurer book" } });
 		}
 
 		void On(Session s, C2M_MKCheck req)

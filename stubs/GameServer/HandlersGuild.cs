@@ -290,7 +290,8 @@ namespace GameServer
 			s.Send(new M2C_DismissGuild() { uDismissGuildCase = 0 });
 		}
 
-		/// <summary>Worshipping a member gives the worshipper one of the first item and the member contribution.</summary>
+		/// <summary>Worshipping a member of a higher level (MemberWnd's rules): at most 3 a day; the worshipper gets the incense item (price 1012's
+		/// first parameter), the member one contribution.</summary>
 		void On(Session s, C2M_WorshipMember req)
 		{
 			Account a = Me(s);
@@ -298,12 +299,17 @@ namespace GameServer
 			Account x = m_World.ByInvite((uint)req.lMemberID);
 			if (g == null || x == null || x == a || x.m_lGuildID != g.m_lID)
 				return;
+			int count = new DateTime(a.m_lWorshipTime).Date == DateTime.Today ? a.m_cWorshipCount : 0;
+			if (count >= 3 || x.m_cLevel <= a.m_cLevel)
+			{
+				Note(s, NOTE_REFUSED, count >= 3 ? "No more worships today." : "Only a member of a higher level can be worshipped.");
+				return;
+			}
+			a.m_cWorshipCount = (byte)(count + 1);
+			a.m_lWorshipTime = DateTime.Now.Ticks;
 			x.m_lContribution += 1;
-			List<DB_ITEM_DATA> items = new List<DB_ITEM_DATA>();
-			List<uint> ids = m_World.ItemIds();
-			if (ids.Count > 0)
-				items.Add(m_World.AddItem(a, ids[0], 1));
-			s.Send(new M2C_WorshipMember() { itemList = items.ToArray(), guild = GuildData(g), memberList = Members(g) });
+			DB_ITEM_DATA item = m_World.AddItem(a, (uint)PriceParam(1012, 0, 6), 1);
+			s.Send(new M2C_WorshipMember() { itemList = new DB_ITEM_DATA[] { item }, guild = GuildData(g), memberList = Members(g) });
 		}
 
 		M2C_DB_GUILDMSG_DATA[] GuildMessages(Guild g, long post)
@@ -434,6 +440,7 @@ namespace GameServer
 			a.m_lContribution += contribution;
 			g.m_uContribution += (uint)contribution;
 			g.m_lExp += contribution;
+			g.m_lActivity += contribution;
 			s.Send(new M2C_GuildContribution() { cResult = 0, Guild = GuildData(g), Member = Self(a, g.m_lID), lDecPoint = point, lDecMoney = money, lAddGuildPoint = add });
 			s.Send(Resources(a));
 			s.Send(Points(a));
@@ -470,17 +477,24 @@ namespace GameServer
 			s.Send(new M2C_RequestGuildBossList() { guildBossList = g.m_Bosses.ToArray() });
 		}
 
+		/// <summary>A manager or up opens a boss of the guild boss map (group 6000) that is not open yet, for its nNeedGuildActivity of the guild's activity.</summary>
 		void On(Session s, C2M_RequestOpenGuildBoss req)
 		{
 			Account a = Me(s);
 			Guild g = MyGuild(a);
-			const uint cost = 100;
-			if (g == null || !Leads(a) || g.m_uContribution < cost || g.m_Bosses.Any(b => b.uXmlID == req.uXml))
+			Dictionary<string, string> point = m_World.m_Settings.Row("_POINTDATA_", req.uXml);
+			long cost = point == null ? 0 : Settings.Get(point, "nNeedGuildActivity");
+			if (g == null || !Leads(a) || point == null || Settings.Get(point, "uGroup") != 6000 || g.m_Bosses.Any(b => b.uXmlID == req.uXml))
 			{
 				Note(s, NOTE_REFUSED, "The guild boss cannot be opened.");
 				return;
 			}
-			g.m_uContribution -= cost;
+			if (g.m_lActivity < cost)
+			{
+				Note(s, NOTE_REFUSED, "The guild has not enough activity.");
+				return;
+			}
+			g.m_lActivity -= cost;
 			g.m_Bosses.Add(new DB_GUILDBOSS_DATA() { uXmlID = req.uXml, lUniqeID = m_World.NewUniq() });
 			s.Send(new M2C_RequestOpenGuildBoss() { guild = GuildData(g), guildBossList = g.m_Bosses.ToArray() });
 		}

@@ -187,10 +187,20 @@ namespace GameServer
 				Note(s, NOTE_NOT_FOUND, "No such item or hero.");
 				return;
 			}
+			// only a feeling item is a gift: uParam2[i] feeling each for its favourite hero uParam1[i] (uParam2[0] if
+			// fewer), 1 for any other hero, as the gift question shows
+			Dictionary<string, string> row = m_World.m_Settings.Row("_ITEMDATA_", it.ItemID);
+			if (Settings.Get(row, "cType") != (uint)ITEMTYPE.ITEM_FEELING)
+			{
+				Note(s, NOTE_REFUSED, "Only a gift item can be given to a hero.");
+				return;
+			}
+			int[] fav = Settings.GetArray(row, "uParam1"), add = Settings.GetArray(row, "uParam2");
+			int i = Array.IndexOf(fav, (int)req.hero), each = i < 0 || add.Length == 0 ? 1 : add[add.Length >= fav.Length ? i : 0];
 			it.Num -= count;
 			if (it.Num <= 0)
 				a.m_Items.Remove(it.UniqID);
-			book.feeling = (short)Math.Min(short.MaxValue, book.feeling + 5 * count);
+			book.feeling = (short)Math.Min(short.MaxValue, book.feeling + each * count);
 			s.Send(new M2C_GiftToHero() { UpdateItems = new DB_ITEM_DATA[] { it }, hero = req.hero, newfeeling = book.feeling });
 		}
 
@@ -200,8 +210,20 @@ namespace GameServer
 			DB_HEROBOOK_DATA book;
 			if (a == null || !a.m_HeroBook.TryGetValue(req.hero, out book))
 				return;
-			book.feeling = (short)Math.Min(short.MaxValue, book.feeling + 1);
-			s.Send(new M2C_TalkToHero() { hero = req.hero, newfeeling = book.feeling, Dialog = 1 });
+			// a talk costs nParam[0] energy and adds nParam[1] feeling (_PRICEDATA_ row 5, as HeroDetail asks)
+			int[] p = Settings.GetArray(m_World.m_Settings.Row("_PRICEDATA_", 5), "nParam");
+			if (!SpendEnergy(a, p.Length > 0 ? p[0] : 0))
+			{
+				Note(s, NOTE_NOT_ENOUGH_ENERGY, "Not enough energy.");
+				return;
+			}
+			book.feeling = (short)Math.Min(short.MaxValue, book.feeling + (p.Length > 1 ? p[1] : 0));
+			// the hero says its talk lines (_FDIALOGDATA_ pDialog) in turn as its feeling grows
+			Dictionary<string, string> row = m_World.m_Settings.Row("_FDIALOGDATA_", req.hero);
+			string lines;
+			int count = row != null && row.TryGetValue("pDialog", out lines) ? lines.Split('|').Length : 1;
+			s.Send(Resources(a));
+			s.Send(new M2C_TalkToHero() { hero = req.hero, newfeeling = book.feeling, Dialog = book.feeling % count });
 		}
 
 		// ---- explore
@@ -563,25 +585,52 @@ namespace GameServer
 			s.Send(new M2C_BuyItemShop() { Resource = Resources(a), Points = Points(a), Items = items.ToArray(), Heros = heroes.ToArray(), ShopData = shop });
 		}
 
+		/// <summary>The crystal change's own luck (its scale), so that changes do not shift what the world's random gives elsewhere.</summary>
+		readonly Random m_ChangeLuck = new Random(5);
+
+		/// <summary>Crystal change: exchange row i (nParam[0] crystals for nParam[1] money times a scale of x1.0-x3.0) is the day's
+		/// i-th change, done in order; nConTimes does that many from the next one; nIndex 6 starts the day's changes over for price row 14.</summary>
 		void On(Session s, C2M_CrystalChange req)
 		{
 			Account a = Me(s);
 			if (a == null)
 				return;
-			int times = Math.Max(1, req.nConTimes);
-			long cost = Price(6, "Point", 5) * times;
+			int done = a.m_GoldFingerTime.Date == DateTime.Today ? a.m_cGoldFinger : 0;
+			long cost = 0, money = 0;
+			int times = req.nIndex == 6 ? 0 : Math.Max(1, req.nConTimes);
+			if (req.nIndex == 6)
+				cost = PriceParam(14, 0, 10);
+			else if ((req.nConTimes > 0 ? done + 1 : req.nIndex) != done + 1 || done + times > 5)
+			{
+				Note(s, NOTE_ALREADY, "That change was done today.");
+				return;
+			}
+			for (int i = done + 1; i <= done + times; i++)
+			{
+				int[] p = Settings.GetArray(m_World.m_Settings.Row("_EXCHANGEDATA_", (uint)i), "nParam");
+				if (p.Length < 2)
+				{
+					Note(s, NOTE_NOT_FOUND, "No such change.");
+					return;
+				}
+				cost += p[0];
+				money += p[1];
+			}
 			if (!SpendPoints(a, cost))
 			{
 				Note(s, NOTE_NOT_ENOUGH_POINT, "Not enough crystals.");
 				return;
 			}
-			long get = 1000L * a.m_cLevel * times;
+			int scale = times == 0 ? 0 : 10 + m_ChangeLuck.Next(21);
+			long get = money * scale / 10;
 			a.m_lMoney += get;
-			s.Send(new M2C_CrystalChange() { Points = Points(a), Resources = Resources(a), nNewIndex = (byte)req.nIndex, lUpdateTime = DateTime.Now.Ticks, pMessage = string.Empty, nScale = 1, lGetMoney = get });
+			a.m_cGoldFinger = (byte)(done + times);
+			a.m_GoldFingerTime = DateTime.Now;
+			s.Send(new M2C_CrystalChange() { Points = Points(a), Resources = Resources(a), nNewIndex = a.m_cGoldFinger, lUpdateTime = a.m_GoldFingerTime.Ticks, pMessage = string.Empty, nScale = scale, lGetMoney = get });
 		}
 
-		/// <summary>Card numbers the stand-in knows: each gives its award once.</summary>
-		static readonly Dictionary<string, int> s_CardNumbers = new Dictionary<string, int>() { { "CARD-0001", 10000 }, { "CARD-0002", 20000 } };
+		/// <summary>Card numbers the stand-in knows: each gives its money and item once to an account.</summary>
+		static readonly Dictionary<string, (int money, uint item)> s_CardNumbers = new Dictionary<string, (int, uint)>() { { "CARD-0001", (10000, 1u) }, { "CARD-0002", (20000, 11u) } };
 		readonly HashSet<string> m_UsedCards = new HashSet<string>();
 
 		void On(Session s, C2M_GetVItemForCardNo req)
@@ -590,15 +639,22 @@ namespace GameServer
 			if (a == null)
 				return;
 			string no = (req.pCardno ?? string.Empty).Trim().ToUpperInvariant();
-			int money;
-			if (!s_CardNumbers.TryGetValue(no, out money) || m_UsedCards.Contains(a.InviteId + no))
+			(int money, uint item) card;
+			if (!s_CardNumbers.TryGetValue(no, out card))
 			{
 				Note(s, NOTE_NOT_FOUND, "Unknown card number.");
 				return;
 			}
-			m_UsedCards.Add(a.InviteId + no);
-			a.m_lMoney += money;
-			s.Send(new M2C_GetVItemForCardNo() { Money = money, Hero = new DB_HERO_DATA(), Items = new DB_ITEM_DATA[0] });
+			if (!m_UsedCards.Add(a.InviteId + no))
+			{
+				Note(s, NOTE_ALREADY, "This card number was used.");
+				return;
+			}
+			a.m_lMoney += card.money;
+			DB_ITEM_DATA got = m_World.AddItem(a, card.item, 1);
+			s.Send(new M2C_GetVItemForCardNo() { Money = card.money, Hero = new DB_HERO_DATA(), Items = new DB_ITEM_DATA[] { got } });
+			// the reply's handler does not add items: the bag is refreshed with the new one
+			s.Send(new M2C_RefreshItemList() { itemList = new DB_ITEM_DATA[] { got } });
 		}
 
 		/// <summary>Real-money purchases are not handled here: nothing is paid, nothing granted.</summary>

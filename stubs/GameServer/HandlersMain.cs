@@ -111,6 +111,8 @@ namespace GameServer
 				lJoinTime = a.m_lGuildJoinTime,
 				lLoginTime = a.m_LastLogin == DateTime.MinValue ? a.m_Created.Ticks : a.m_LastLogin.Ticks,
 				lGuildID = guildID,
+				cWorshipCount = a.m_cWorshipCount,
+				lWorshipTime = a.m_lWorshipTime,
 			};
 		}
 
@@ -129,6 +131,7 @@ namespace GameServer
 				uPic = g.m_uPic,
 				uContribution = g.m_uContribution,
 				pIntroduction = g.m_pIntroduction,
+				lGuildActivity = g.m_lActivity,
 			};
 		}
 
@@ -173,8 +176,8 @@ namespace GameServer
 				WorldBoss = WorldBossData(a),
 				cAchievementGet = a.m_cAchievementGet,
 				AchievementTime = a.m_lAchievementTime,
-				cGoldFinger = 0,
-				lGoldFingerTime = 0,
+				cGoldFinger = a.m_cGoldFinger,
+				lGoldFingerTime = a.m_GoldFingerTime.Ticks,
 				ResourcesData = Resources(a),
 				Map = a.m_Map.ToArray(),
 				FriendList = Friends(a),
@@ -346,14 +349,21 @@ namespace GameServer
 			Account a = Me(s);
 			if (a == null)
 				return;
-			const int cost = 10, add = 5;
+			// price row 7, up to the limit of row 301, as the shop shows; lPoint: the crystals spent (the client takes them off)
+			long cost = PriceParam(7, 0, 5);
+			const int add = 5;
+			if (a.m_nHeroLimit >= PriceParam(301, 0, int.MaxValue))
+			{
+				Note(s, NOTE_REFUSED, "The room is at its limit.");
+				return;
+			}
 			if (!SpendPoints(a, cost))
 			{
 				Note(s, NOTE_NOT_ENOUGH_POINT, "Not enough crystals.");
 				return;
 			}
 			a.m_nHeroLimit += add;
-			s.Send(new M2C_FenceExpand() { lPoint = a.m_lPoints + a.m_lFreePoints, nLimitAdd = add });
+			s.Send(new M2C_FenceExpand() { lPoint = cost, nLimitAdd = add });
 			s.Send(Points(a));
 		}
 

@@ -123,6 +123,8 @@ namespace GameServer
 		public int m_nHeroLimit = 60;
 		public int m_nItemLimit = 60;
 		public int m_nFriendLimitEx;
+		public byte m_cGoldFinger;				// crystal changes done on the day of m_GoldFingerTime
+		public DateTime m_GoldFingerTime = DateTime.MinValue;
 		public string m_pMessage = string.Empty;
 		public long m_lFriendNumber;
 		public DateTime m_LastLogin = DateTime.MinValue;
@@ -153,6 +155,8 @@ namespace GameServer
 		public long m_lContribution;
 		public long m_lGuildJoinTime;
 		public List<long> m_GuildApplies = new List<long>();	// guilds applied to
+		public byte m_cWorshipCount;			// worships given on the day of m_lWorshipTime
+		public long m_lWorshipTime;
 
 		public List<uint> m_Map = new List<uint>();				// cleared points
 		public SortedList<uint, DB_POINT_RECORD> m_PointRecords = new SortedList<uint, DB_POINT_RECORD>();
@@ -210,6 +214,7 @@ namespace GameServer
 		public string m_pIntroduction = string.Empty;
 		public long m_lExp;
 		public uint m_uContribution;
+		public long m_lActivity;								// guild activity: contributions raise it, opening a guild boss spends it
 		public List<uint> m_Members = new List<uint>();			// invite ids, master first
 		public List<uint> m_Applicants = new List<uint>();
 		public List<M2C_DB_GUILDMSG_DATA> m_Messages = new List<M2C_DB_GUILDMSG_DATA>();
@@ -395,6 +400,8 @@ namespace GameServer
 				AddItem(main, need, 10);	// what the item exchange takes
 			foreach (uint need in m_Settings.Rows("_HERODATA_").SelectMany(r => Settings.GetArray(r, "uRankUpItem")).Distinct())
 				AddItem(main, need, 3);	// what the heroes' rank ups take
+			foreach (uint gift in ItemIds().Where(i => Settings.Get(m_Settings.Row("_ITEMDATA_", i), "cType") == 12))
+				AddItem(main, gift, 3);	// gifts for the heroes (ITEM_FEELING)
 			main.m_pContinueID = main.InviteId;
 			main.m_pContinuePassword = TELRELIN.Utility.MD5(System.Text.Encoding.Default.GetBytes("pass1"));
 			main.m_lContinueDeadLine = DateTime.Now.AddDays(30).Ticks;
@@ -428,6 +435,7 @@ namespace GameServer
 			founder.m_uFlag = FLAG_TUTORIAL;
 			founder.m_cLevel = 6;
 			founder.m_nPVPScore = 700;
+			founder.m_HeroBook.Clear();	// its adventurer book is not made yet: the set window asks for it (C2M_RequestInitAdventurerBook)
 			foreach (Account x in new[] { friend, applicant, founder })
 			{
 				x.m_pContinueID = x.InviteId;
@@ -454,7 +462,8 @@ namespace GameServer
 			friend.m_lGuildID = g.m_lID; friend.m_cGuildType = 1; friend.m_lGuildJoinTime = DateTime.Now.AddDays(-2).Ticks;
 			applicant.m_GuildApplies.Add(g.m_lID);
 			g.m_Messages.Add(new M2C_DB_GUILDMSG_DATA() { lUniqueID = NewUniq(), lGuildID = g.m_lID, lPostID = 0, pPostName = main.m_pName, pPostTitle = "Welcome", pPostContent = "Welcome to the guild.", lPostTime = DateTime.Now.AddHours(-5).Ticks });
-			g.m_Bosses.Add(new DB_GUILDBOSS_DATA() { uXmlID = 1, lUniqeID = NewUniq() });
+			g.m_Bosses.Add(new DB_GUILDBOSS_DATA() { uXmlID = 6001, lUniqeID = NewUniq() });	// the guild boss map's first point, open
+			g.m_lActivity = 40;
 			m_Guilds.Add(g.m_lID, g);
 			Guild g2 = new Guild() { m_lID = NewUniq(), m_pName = "Selmevia", m_uPic = 2, m_pIntroduction = "Open to all.", m_lExp = 20 };
 			m_Guilds.Add(g2.m_lID, g2);
@@ -481,8 +490,9 @@ namespace GameServer
 			List<uint> items = ItemIds();
 			for (int i = 0; i < 3 && i < items.Count; i++)
 				m_ItemShop.Add(new DB_SHOP_DATA() { UID = NewUniq(), Name = "Shop item " + (i + 1), NeedMoney = (uint)(500 * (i + 1)), NeedPoint = 0, NeedReputation = 0, SellCount = 10, GetItem = new DB_ITEM_DATA() { ItemID = items[i], Num = 1 } });
-			if (heroes.Count > 0)
-				m_ItemShop.Add(new DB_SHOP_DATA() { UID = NewUniq(), Name = "Shop hero", NeedMoney = 0, NeedPoint = 30, NeedReputation = 0, SellCount = 1, GetHero = NewHero(heroes[heroes.Count - 1], 1) });
+			// a row for points (not a hero: replies give every null record an empty one, and ItemShopSet shows GetItem when it is there)
+			if (items.Count > 3)
+				m_ItemShop.Add(new DB_SHOP_DATA() { UID = NewUniq(), Name = "Shop item 4", NeedMoney = 0, NeedPoint = 30, NeedReputation = 0, SellCount = 1, GetItem = new DB_ITEM_DATA() { ItemID = items[3], Num = 1 } });
 			for (int i = 0; i < 2 && i < items.Count; i++)
 				m_GuildShop.Add(new DB_GUILD_SHOP_DATA() { lUID = NewUniq(), uItemID = items[i], pName = "Guild item " + (i + 1), uNeedGuildPoint = (uint)(50 * (i + 1)) });
 		}

@@ -162,5 +162,33 @@ namespace Game.Tests
 			Assert.Equal((uint)(TutorialWnd.FlagID.TUT_CREATEHERO | TutorialWnd.FlagID.TUT_NEWHOME), me.m_uFlag & 3u);
 			Assert.True(Game.Until(() => GameObject.Find("TutorialWnd(Clone)") == null));
 		}
+
+		// Job 16: player4's adventurer book is not made yet, so the set window asks for it: the heroes met are registered with
+		// the book's bonus (10 points a hero) and show their cards, the others a question mark; made again, no bonus is given.
+		[Fact]
+		public void AdventurerBookShowsTheHeroesMetAndGivesItsBonusOnce()
+		{
+			GameServer.Account p4 = m_World.m_Accounts.Values.First(a => a.m_pAccount == "player4");
+			p4.m_HeroBook.Clear();
+			p4.m_HeroBookBonus.Clear();
+			long points = p4.m_lFreePoints;
+			List<uint> met = p4.m_Heros.Values.Select(h => h.heroID).Distinct().ToList();
+			Game.LogIn("player4");
+			Game.Steps("MainScreen(Clone):SetOnClick");
+			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Text(519) + "\\n\\n" + string.Format(Text(522), 10 * met.Count))));
+			Assert.Equal(points + 10 * met.Count, p4.m_lFreePoints);
+			Game.Steps("CommonAskWnd(Clone):EnterClick", "SetWnd(Clone):OpenHeroBook");
+			List<AdventurerBookToken> cards = UnityEngine.Object.FindObjectsOfType<AdventurerBookToken>().Where(t => t.gameObject.activeInHierarchy).ToList();
+			Assert.Equal(_GAMEDATA_<uint, _HERODATA_>.GetMaxCount(), cards.Count);
+			Assert.All(cards, c => Assert.Equal(!met.Any(h => _GAMEDATA_<uint, _HERODATA_>.GetData(h).pSprite == c.m_ADSetHeadPhoto.spriteName), c.m_Question.gameObject.activeSelf));
+
+			p4.m_HeroBook.Clear();
+			Game.LogIn("player4");
+			Game.Steps("MainScreen(Clone):SetOnClick");
+			Assert.True(Game.Until(() => GData.PlayerParams.m_HeroBookList.Count == met.Count));
+			StartScene.Frames(30);
+			Assert.Null(GameObject.Find("CommonAskWnd(Clone)"));
+			Assert.Equal(points + 10 * met.Count, p4.m_lFreePoints);
+		}
 	}
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using TELRELIN.GameData;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
 using UnityEngine;
@@ -8,6 +9,24 @@ namespace Game.Tests
 	public class GuildTests
 	{
 		const string Guild = "GameMainObject/CameraMain/MainPanel/MainScreen(Clone)/FriendWnd(Clone)/08_Guild(Clone)";
+		readonly GameServer.World m_World;
+
+		public GuildTests(GameFixture fixture)
+		{
+			m_World = fixture.Server.m_World;
+		}
+
+		/// <summary>A new account (tutorial done, level 1) that the server puts in player1's guild as a plain member.</summary>
+		GameServer.Account NewMember(string name)
+		{
+			GameServer.Account a = m_World.CreateAccount(name + System.Environment.TickCount % 100000, 1, 1);
+			GameServer.Guild g = m_World.m_Guilds[m_World.Main.m_lGuildID];
+			a.m_uFlag |= GameServer.World.FLAG_TUTORIAL;
+			a.m_lGuildID = g.m_lID;
+			a.m_cGuildType = 1;				// a plain member
+			g.m_Members.Add(a.m_uInviteID);
+			return a;
+		}
 
 		static string Text(uint id)
 		{
@@ -91,6 +110,72 @@ namespace Game.Tests
 			Assert.True(Game.Until(() => Game.Shows(Text(2982))));
 			Game.Steps("CommonAskWnd(Clone):EnterClick", "ApplyList(Clone):MemberListOpen");
 			Assert.True(Game.Until(() => MemberSet.SelfList.Exists(m => m.m_MemberName.text == "Joiner4")));
+		}
+
+		// Job 10: the leader lists the guild bosses from the guild battle window, opens one for the guild's activity,
+		// and enters its battle from the battle window's guild boss map.
+		[Fact]
+		public void LeaderOpensGuildBossAndEntersItsBattle()
+		{
+			Game.LogIn();
+			OpenGuild();
+			Game.Steps("08_Guild(Clone):RequestGuildBossList", "m_AddBossBtn");
+			Assert.True(Game.Until(() => GuildBossListUnit.SelfList.Count == 2));
+			long activity = GuildControll.Self.Guild.lGuildActivity;
+			Assert.False(GuildControll.Self.CurrentDBBossList.ContainsKey(6002));
+			Game.Steps("GuildBoss_6", "CommonYesNoWnd(Clone):EnterClick");
+			Assert.True(Game.Until(() => Game.Shows(Text(3057))));
+			Assert.True(GuildControll.Self.CurrentDBBossList.ContainsKey(6002));
+			Assert.Equal(activity - _GAMEDATA_<uint, _POINTDATA_>.GetData(6002).nNeedGuildActivity, GuildControll.Self.Guild.lGuildActivity);
+
+			Game.Steps("CommonAskWnd(Clone):EnterClick", Guild + "/GuildBossListWnd(Clone)/m_BackBtn", "Battle_Guild");
+			Assert.True(Game.Until(() => Game.Shows("VES_POINT(Clone)/PointMenu/Grid/Point01/m_PointName: Dragon Raid")));
+			Game.Steps("Point01", "Mate(Clone)", "VES_SELECT_TEAM(Clone):Sally", "CommonYesNoWnd(Clone):EnterClick");
+			Assert.True(Game.Until(() => MainScreenControll.g_Instance.m_BattleWnd != null));
+			Assert.Equal(GuildControll.Self.CurrentDBBossList[6002].lUniqeID, VestigesPointControll.Self.CurrentGuildBoss.lUniqeID);
+		}
+
+		// Job 10: a member leaves the guild; the leader's member list no longer has them, and the leader kicks another member out.
+		[Fact]
+		public void MemberLeavesAndLeaderKicksAnother()
+		{
+			GameServer.Account leaver = NewMember("Leaver"), kicked = NewMember("Kicked");
+			Game.LogIn(leaver.m_pAccount);
+			OpenGuild();
+			Game.Steps(Guild + "/m_LeaveBtn", "CommonYesNoWnd(Clone):EnterClick");
+			Assert.True(Game.Until(() => Game.Shows(Text(2996))));
+
+			Game.LogIn();
+			OpenGuild();
+			Game.Steps("08_Guild(Clone):MemberListOpen");
+			Assert.True(Game.Until(() => MemberSet.SelfList.Exists(m => m.m_MemberName.text == kicked.m_pName)));
+			Assert.DoesNotContain(MemberSet.SelfList, m => m.m_MemberName.text == leaver.m_pName);
+			Game.Steps(PathOf(MemberSet.SelfList.Find(m => m.m_MemberName.text == kicked.m_pName).m_MemberBtn.transform));
+			Game.Steps(PathOf(MemberWnd.Self.m_EditBtn.transform));
+			Game.Steps(PathOf(MemberEditWnd.Self.m_KickBtn.transform), "CommonYesNoWnd(Clone):EnterClick");
+			Assert.True(Game.Until(() => Game.Shows(Text(2995))));
+			Assert.DoesNotContain(MemberSet.SelfList, m => m.m_MemberName.text == kicked.m_pName);
+		}
+
+		// Worship: a member worships a higher-level one and gets the incense item each time, three times a day; the fourth is refused.
+		[Fact]
+		public void WorshipGivesTheItemThreeTimesADay()
+		{
+			GameServer.Account me = NewMember("Pious");
+			uint item = (uint)_GAMEDATA_<uint, _PRICEDATA_>.GetData(1012).nParam[0];
+			Game.LogIn(me.m_pAccount);
+			OpenGuild();
+			Game.Steps("08_Guild(Clone):MemberListOpen");
+			Assert.True(Game.Until(() => MemberSet.SelfList.Exists(m => m.m_MemberName.text == "Player1")));
+			Game.Steps(PathOf(MemberSet.SelfList.Find(m => m.m_MemberName.text == "Player1").m_MemberBtn.transform));
+			for (int i = 1; i <= 4; i++)
+			{
+				Game.Steps(PathOf(MemberWnd.Self.m_WorshipBtn.transform), "CommonYesNoWnd(Clone):EnterClick");
+				Assert.True(Game.Until(() => GameObject.Find("CommonAskWnd(Clone)") != null));
+				Assert.Equal(i <= 3, Game.Shows(string.Format(Text(3069), _GAMEDATA_<uint, _ITEMDATA_>.GetData(item).pName, "1")));
+				Game.Steps("CommonAskWnd(Clone):EnterClick");
+			}
+			Assert.Equal(3, GData.PlayerParams.m_Items.Values.Where(x => x.ItemID == item).Sum(x => x.Num));
 		}
 
 		// Creating a guild: an empty name (or introduction) is refused with GuildNewControll's own message, and nothing is sent.

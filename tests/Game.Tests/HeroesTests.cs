@@ -24,14 +24,15 @@ namespace Game.Tests
 			return _GAMEDATA_<uint, _STRINGDATA_>.GetData(id).pString;
 		}
 
-		// A new account (past the tutorial: team 1001, 1002, 1003) with these heroes and items more, logged in.
-		GameServer.Account LogInNew(uint[] heroes, uint[] items)
+		// A new account (past the tutorial: team 1001, 1002, 1003) with these heroes and items more and this energy, logged in.
+		GameServer.Account LogInNew(uint[] heroes, uint[] items, int energy = 20)
 		{
 			GameServer.Account a;
 			lock (m_World)
 			{
 				a = m_World.CreateAccount("Hero" + (System.Environment.TickCount / 16 + s_Next++) % 10000, 1, 1);
 				a.m_uFlag = GameServer.World.FLAG_TUTORIAL;
+				a.SetEnergy(energy * 600f);
 				foreach (uint h in heroes)
 					m_World.AddHero(a, h, 1);
 				foreach (uint i in items)
@@ -72,6 +73,48 @@ namespace Game.Tests
 			Assert.Equal(money + 1000, a.m_lMoney);	// award 1 of map 1: 1000 money (_EXPLOREDATA_ row 2)
 			Assert.Equal(points - 10, a.m_lFreePoints);	// uQuickPoint of map 1
 			Assert.True(Game.Until(() => Game.Shows("m_Number: 1000")));
+		}
+
+		// Job 3: a hero's detail from the list: a gift of its favourite item (Alice likes the bouquet: +20, as the question
+		// says) raises its feeling on screen and on the server, which takes the item; the lock button locks it.
+		[Fact]
+		public void DetailGiftRaisesFeelingAndLocks()
+		{
+			GameServer.Account a = LogInNew(new uint[0], new uint[] { 6 });
+			DB_HERO_DATA alice = a.m_Heros.Values.First(h => h.heroID == 1001);
+			int hero = GData.PlayerParams.GetHeroList().FindIndex(h => h.uniqID == alice.uniqID) + 1;
+			int item = GData.PlayerParams.GetItemList().FindIndex(i => i.ItemID == 6) + 1;
+			Game.Steps("MainScreen(Clone):HeroOnClick", "HeroWnd(Clone):HeroList", "Hero(Clone)#" + hero, "m_HeroDetail:OnGift",
+				"Item(Clone)#" + item, "m_ItemMsgControl:ItemSell", "CommonCountAsk(Clone):OKFunc");
+			Assert.True(Game.Shows("Give Flower Bouquet to Alice? (feeling +20)"));
+			Game.Steps("CommonYesNoWndWithNoTitle(Clone):EnterClick");
+			Assert.True(Game.Until(() => Game.Shows("Oh, a present? Thank you!")));
+			Assert.True(Game.Shows("m_DetailFeeling: 20"));
+			Assert.Equal(20, a.m_HeroBook[1001].feeling);
+			Assert.DoesNotContain(a.m_Items.Values, i => i.ItemID == 6);
+			Game.Steps("m_HeroDetail:Lock");
+			Assert.True(Game.Until(() => alice.IsLock() && Game.Shows("m_Lock: 0160")));
+		}
+
+		// A talk costs the energy of price row 5 (1) for its feeling (+1): with none left the detail says so and sends
+		// nothing, and the server refuses a talk all the same.
+		[Fact]
+		public void TalkCostsEnergy()
+		{
+			GameServer.Account a = LogInNew(new uint[0], new uint[0], 1);
+			Game.Steps("MainScreen(Clone):HeroOnClick", "HeroWnd(Clone):HeroList", "Hero(Clone)#1", "m_HeroDetail:TalkCheck");
+			uint hero = UnityEngine.Object.FindObjectOfType<HeroDetail>().m_HeroData.heroID;
+			Assert.True(Game.Shows("Talk for 1 energy? (feeling +1)"));
+			Game.Steps("CommonYesNoWndWithNoTitle(Clone):EnterClick");
+			Assert.True(Game.Until(() => GameObject.Find("DialogWnd(Clone)") != null && GData.PlayerParams.GetEnergy() == 0));
+			Assert.Equal(1, a.m_HeroBook[hero].feeling);
+			Assert.True(a.Energy() < 600f);
+			Game.Steps("m_HeroDetail:TalkCheck", "CommonYesNoWndWithNoTitle(Clone):EnterClick");
+			Assert.True(Game.Shows(Text(141)));	// not enough energy
+			Game.Steps("CommonAskWnd(Clone):EnterClick");
+			NetworkTask.PostPacket(new C2M_TalkToHero() { hero = hero }, UnityEngine.Object.FindObjectOfType<HeroDetail>());
+			Assert.True(Game.Until(() => GameObject.Find("CommonAskWnd(Clone)") != null));	// the server's refusal note
+			Assert.Equal(1, a.m_HeroBook[hero].feeling);
 		}
 
 		// The hero list's order: by getting (unique id, first up), rank and level (first down), as Order's buttons pick

@@ -104,6 +104,41 @@ namespace Game.Tests
 			Assert.Equal(reputation - _GAMEDATA_<uint, _PRICEDATA_>.GetData(1).Reputation, GData.PlayerParams.GetReputation());
 		}
 
+		// Job 6: the day's first crystal change takes exchange row 1's points and gives its money times the server's scale (x1.0-x3.0).
+		[Fact]
+		public void CrystalChangeGivesMoneyForPoints()
+		{
+			Game.LogIn();
+			int[] row = _GAMEDATA_<uint, _EXCHANGEDATA_>.GetData(1).nParam;
+			long points = GData.PlayerParams.GetPoint() + GData.PlayerParams.GetFreePoint();
+			long money = GData.PlayerParams.m_lMoney;
+			Game.Steps("MainScreen(Clone):ShopOnClick", "ShopWnd(Clone):OpenCrystalChange", "CrystalChange(Clone):ClickGoldFinger1", "CommonYesNoWnd(Clone):EnterClick");
+			Assert.True(Game.Until(() => GData.PlayerParams.m_cGoldFinger == 1));
+			long got = GData.PlayerParams.m_lMoney - money;
+			Assert.InRange(got, row[1], row[1] * 3);
+			Assert.Equal(points - row[0], GData.PlayerParams.GetPoint() + GData.PlayerParams.GetFreePoint());
+			Assert.True(Game.Shows(string.Format(Text(653), got)));
+		}
+
+		// Job 6: a known card number gives its money and item once, a second time it is refused, an unknown one is refused.
+		[Fact]
+		public void CardNumberGivesOnce()
+		{
+			Game.LogIn();
+			long money = GData.PlayerParams.m_lMoney;
+			int tickets = GData.PlayerParams.GetItemCount(11);
+			Game.Steps("MainScreen(Clone):SetOnClick", "SetWnd(Clone):InputVItemNo", "m_Input=CARD-0002", "04_VItem(Clone):OnInputVItemNo");
+			Assert.True(Game.Until(() => Game.Shows(string.Format(Text(192), 20000))));
+			Assert.Equal(money + 20000, GData.PlayerParams.m_lMoney);
+			Assert.Equal(tickets + 1, GData.PlayerParams.GetItemCount(11));
+
+			Game.Steps("04_VItem(Clone):GetItemClose", "04_VItem(Clone):OnInputVItemNo");
+			Assert.True(Game.Until(() => Game.Shows(Text(225))));
+			Game.Steps("m_Input=CARD-9999", "04_VItem(Clone):OnInputVItemNo");
+			Assert.True(Game.Until(() => Game.Shows(Text(223))));
+			Assert.Equal(money + 20000, GData.PlayerParams.m_lMoney);
+		}
+
 		// The screens' own checks on an account with no reputation and no medals (player3): the draw shows its message and no hero comes,
 		// the exchange shows its message.
 		[Fact]

@@ -50,6 +50,25 @@ namespace Game.Tests
 			Assert.True(GData.PlayerParams.m_Map[_GAMEDATA_<uint, _POINTDATA_>.GetData(POINT).uGroup] >= POINT);
 		}
 
+		// The server replays the result's orders on the battle it created: a battle quit with no orders (not won) closes the
+		// battle without a result screen, and logging in again shows no money and no clear were stored.
+		[Fact]
+		public void AbandonedBattleGivesNoMoneyAndNoClear()
+		{
+			BattleWnd wnd = EnterBattle();
+			uint group = _GAMEDATA_<uint, _POINTDATA_>.GetData(POINT).uGroup, cleared;
+			GData.PlayerParams.m_Map.TryGetValue(group, out cleared);
+			long money = GData.PlayerParams.m_lMoney;
+			TELRELIN.NetworkTasks.NetworkTask.PostPacket(new TELRELIN.Network.Protocols.GameClient.GameServer.C2M_BattleResult() { orders = new short[0], SerialNum = "", SerialPW = "" }, wnd);
+			Assert.True(Game.Until(() => MainScreenControll.g_Instance.m_BattleWnd == null));
+			Assert.Null(GameObject.Find("CalculationWnd(Clone)"));
+			Game.LogIn();
+			uint after;
+			GData.PlayerParams.m_Map.TryGetValue(group, out after);
+			Assert.Equal(cleared, after);
+			Assert.Equal(money, GData.PlayerParams.m_lMoney);
+		}
+
 		// TeamSelectControl refuses a sally with a team that has no heroes, with its own message.
 		[Fact]
 		public void EmptyTeamIsRefused()

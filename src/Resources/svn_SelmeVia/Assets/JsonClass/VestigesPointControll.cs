@@ -38,6 +38,7 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
 
     // ギルドボス戦のとき選択中のボス
     public DB_GUILDBOSS_DATA CurrentGuildBoss = null;
+    const uint GUILDBOSS_MAP = 6000;
 
     private uint m_Type;
     private uint m_MapID;
@@ -52,6 +53,8 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
             return null;
         m_Self = pObj.GetComponent<VestigesPointControll>();
         pObj.SetActive(true);
+        if (UIBase<GuildControll>.Self != null && parentTransform == UIBase<GuildControll>.Self.transform)
+            m_Self.m_MapID = GUILDBOSS_MAP;                     // GuildBattleWnd: the guild's open bosses
         m_Self.Open();
         return m_Self;
     }
@@ -101,6 +104,8 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
             _POINTDATA_ point = _GAMEDATA_<uint, _POINTDATA_>.GetByIndex(i);
             if (point.uGroup != m_MapID || (progress != 0 && point.id > progress))
                 continue;
+            if (m_MapID == GUILDBOSS_MAP && (UIBase<GuildControll>.Self == null || !UIBase<GuildControll>.Self.CurrentDBBossList.ContainsKey(point.id)))
+                continue;
             PointSet set = NGUITools.AddChild(m_PointGrid.gameObject, Resources.Load("THSGUIEx/VestigesWnd/VestigesPoint") as GameObject).GetComponent<PointSet>();
             set.name = string.Format("Point{0:D2}", m_Points.Count);
             set.SetData(point.id);
@@ -148,6 +153,9 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
             return;
         }
         m_PointID = PointID;
+        CurrentGuildBoss = null;
+        if (m_MapID == GUILDBOSS_MAP && UIBase<GuildControll>.Self != null)
+            UIBase<GuildControll>.Self.CurrentDBBossList.TryGetValue(PointID, out CurrentGuildBoss);
         TELRELIN.NetworkTasks.NetworkTask.PostPacket(new C2M_RequestMate(), this);
     }
 
@@ -225,6 +233,8 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
                     m_VestigesMapControll.m_NowScene = VestigesMapControll.Scene.MAIN;
                     m_VestigesMapControll.Open();
                 }
+                else if (m_MapID == GUILDBOSS_MAP && UIBase<GuildControll>.Self != null)
+                    UIBase<GuildControll>.Self.RequestGuildBossList();  // back to GuildBattleWnd
                 Destroy(gameObject);
                 break;
             default:
