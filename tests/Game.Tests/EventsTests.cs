@@ -16,11 +16,6 @@ namespace Game.Tests
 			m_World = fixture.Server.m_World;
 		}
 
-		static string Text(uint id)
-		{
-			return _GAMEDATA_<uint, _STRINGDATA_>.GetData(id).pString;
-		}
-
 		// Logs player1 in and opens the achievements (the events map's "The Region of Boundless", vestige 99999).
 		static void Achievements()
 		{
@@ -51,12 +46,12 @@ namespace Game.Tests
 			Achievements();
 			Assert.True(Game.Shows("m_PointInfo 4: Achievement 5: 500 / 500"));
 			Game.Steps("VES_ACHIEVEMENT(Clone):CheckCanGetAchievementBonus1");
-			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Text(723))));
+			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Game.Text(723))));
 			Assert.Equal(items + 1, m_World.Main.m_Items.Count);
 			Assert.True(GData.PlayerParams.m_Items.ContainsKey(m_World.Main.m_Items.Keys.Max()));
 
 			Game.Steps("CommonAskWnd(Clone):EnterClick", "VES_ACHIEVEMENT(Clone):CheckCanGetAchievementBonus1");
-			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Text(529))));
+			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Game.Text(529))));
 			Assert.Equal(items + 1, m_World.Main.m_Items.Count);
 		}
 
@@ -81,7 +76,7 @@ namespace Game.Tests
 			m_World.Main.m_Achievements[6].lUpdateTime = DateTime.Now.Ticks;
 			Achievements();
 			Game.Steps("VES_ACHIEVEMENT(Clone):CheckCanGetAchievementBonus2");
-			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Text(723))));
+			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Game.Text(723))));
 			Assert.Equal(1 << 2, m_World.Main.m_cAchievementGet);
 		}
 
@@ -94,7 +89,7 @@ namespace Game.Tests
 			m_World.Main.m_lAchievementTime = DateTime.Now.AddDays(-1).Ticks;
 			Achievements();
 			Game.Steps("VES_ACHIEVEMENT(Clone):CheckCanGetAchievementBonus1");
-			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Text(723))));
+			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Game.Text(723))));
 			Assert.Equal(DateTime.Today, new DateTime(m_World.Main.m_lAchievementTime).Date);
 		}
 
@@ -113,7 +108,7 @@ namespace Game.Tests
 			long money = p2.m_lMoney;
 			uint award = _MONTHDATA_.GetMonthData(DateTime.Now.Month)[0].Money;
 			Game.LogIn("player2");
-			Assert.True(Game.Until(() => Game.Shows("m_TodayAwardLabel: " + string.Format(Text(653), award))));
+			Assert.True(Game.Until(() => Game.Shows("m_TodayAwardLabel: " + string.Format(Game.Text(653), award))));
 			Assert.Equal(money + award, p2.m_lMoney);
 			Assert.Equal(money + award, GData.PlayerParams.m_lMoney);
 
@@ -136,7 +131,7 @@ namespace Game.Tests
 			long points = p2.m_lFreePoints;
 			uint award = _MONTHDATA_.GetMonthData(DateTime.Now.Month)[1].Point;
 			Game.LogIn("player2");
-			Assert.True(Game.Until(() => Game.Shows("m_TodayAwardLabel: " + string.Format(Text(654), award))));
+			Assert.True(Game.Until(() => Game.Shows("m_TodayAwardLabel: " + string.Format(Game.Text(654), award))));
 			Assert.Equal(points + award, p2.m_lFreePoints);
 			Assert.Equal(2, p2.m_AwardRecords[(byte)AWARDRECORD_TYPE.MONTHLOGIN].Count);
 		}
@@ -155,7 +150,7 @@ namespace Game.Tests
 				StartScene.Frames(StartScene.Step("press:Rune0" + i % 8) == null || StartScene.Step("TutorialWnd(Clone)") == null ? 40 : 10);
 			Assert.True(Game.Until(() => GameObject.Find("InputInviteCode") != null));
 			Game.Steps("InputInviteCode:EnterClick");
-			Assert.True(Game.Shows("m_ContentLabel: " + Text(1039)));
+			Assert.True(Game.Shows("m_ContentLabel: " + Game.Text(1039)));
 			Game.Steps("CommonAskWnd(Clone):EnterClick", "InputInviteCode:BlackMarkClick", "CommonYesNoWndWithNoTitle(Clone):EnterClick");
 			GameServer.Account me = m_World.m_Accounts.Values.First(a => a.m_pName == name);
 			Assert.True(Game.Until(() => (GData.PlayerParams.m_uFlag & (uint)TutorialWnd.FlagID.TUT_NEWHOME) != 0));
@@ -175,7 +170,7 @@ namespace Game.Tests
 			List<uint> met = p4.m_Heros.Values.Select(h => h.heroID).Distinct().ToList();
 			Game.LogIn("player4");
 			Game.Steps("MainScreen(Clone):SetOnClick");
-			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Text(519) + "\\n\\n" + string.Format(Text(522), 10 * met.Count))));
+			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Game.Text(519) + "\\n\\n" + string.Format(Game.Text(522), 10 * met.Count))));
 			Assert.Equal(points + 10 * met.Count, p4.m_lFreePoints);
 			Game.Steps("CommonAskWnd(Clone):EnterClick", "SetWnd(Clone):OpenHeroBook");
 			List<AdventurerBookToken> cards = UnityEngine.Object.FindObjectsOfType<AdventurerBookToken>().Where(t => t.gameObject.activeInHierarchy).ToList();

@@ -16,11 +16,6 @@ namespace Game.Tests
 			m_World = fixture.Server.m_World;
 		}
 
-		static string Text(uint id)
-		{
-			return _GAMEDATA_<uint, _STRINGDATA_>.GetData(id).pString;
-		}
-
 		static string Unique(string name)
 		{
 			return name + (System.Environment.TickCount / 16 + s_Next++) % 100000;	// names take 8 letters at most
@@ -68,7 +63,7 @@ namespace Game.Tests
 			Game.LogIn();
 			OpenFriendWnd("CheckFriend");
 			Press<InviteFriendSet>(x => x.m_CheckFriendName.text == name, "Agree");
-			Assert.True(Game.Until(() => Game.Shows(Text(31))));
+			Assert.True(Game.Until(() => Game.Shows(Game.Text(31))));
 			Assert.Contains(m_World.Main.m_uInviteID, me.m_Friends);
 
 			Game.Steps("CommonAskWnd(Clone):EnterClick", "06_FriendCheck(Clone):Back", "wait:30", "FriendWnd(Clone):FriendList");
@@ -102,7 +97,7 @@ namespace Game.Tests
 			Assert.Equal(money + 700, me.m_lMoney);
 
 			Game.Steps("04_ReceiveMail(Clone):ReturnMail", "m_SendContect=Thank you!", "04_ReceiveMail(Clone):SendMail", "CommonYesNoWnd(Clone):EnterClick");
-			Assert.True(Game.Until(() => Game.Shows(Text(11))));
+			Assert.True(Game.Until(() => Game.Shows(Game.Text(11))));
 			M2C_DB_MAIL_DATA answer = m_World.Main.m_Mails.Values.Last();
 			Assert.Equal(answers + 1, m_World.Main.m_Mails.Count);
 			Assert.Equal(("Gift", "Thank you!", me.InviteId), (answer.Title, answer.Content, answer.SenderID));
@@ -122,7 +117,7 @@ namespace Game.Tests
 				if (id.Length > 0 || text == 39)
 					Game.Steps("m_IDInput=" + id);
 				Game.Steps("03_IDSearch(Clone):Search");
-				Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Text(text))), id + " -> " + Text(text));
+				Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Game.Text(text))), id + " -> " + Game.Text(text));
 				Game.Steps("CommonAskWnd(Clone):EnterClick");
 			}
 			Assert.False(Game.Shows("FriendMessage/m_FriendName"));
@@ -150,7 +145,7 @@ namespace Game.Tests
 
 			GData.PlayerParams.m_nFriendLimitEx = -(int)GData.PlayerParams.GetFriendLimit();
 			Press<InviteFriendSet>(x => x.m_CheckFriendName.text == b.m_pName, "Agree");
-			Assert.True(Game.Shows(Text(23)));
+			Assert.True(Game.Shows(Game.Text(23)));
 			Assert.Contains(b.m_uInviteID, me.m_Applicants);
 			Assert.Empty(me.m_Friends);
 		}
@@ -163,7 +158,7 @@ namespace Game.Tests
 			int mails = m_World.Others(m_World.Main).Sum(x => x.m_Mails.Count);
 			OpenFriendWnd("SendMail");
 			Game.Steps("Friend(Clone)", "05_SendMail(Clone):SendMail");
-			Assert.True(Game.Shows(Text(12)));
+			Assert.True(Game.Shows(Game.Text(12)));
 			Game.Steps("CommonAskWnd(Clone):EnterClick");
 			Assert.Equal(mails, m_World.Others(m_World.Main).Sum(x => x.m_Mails.Count));
 		}

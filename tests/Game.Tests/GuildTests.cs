@@ -28,11 +28,6 @@ namespace Game.Tests
 			return a;
 		}
 
-		static string Text(uint id)
-		{
-			return _GAMEDATA_<uint, _STRINGDATA_>.GetData(id).pString;
-		}
-
 		static string PathOf(Component c)
 		{
 			return StartScene.PathOf(c.transform);
@@ -53,7 +48,7 @@ namespace Game.Tests
 			long money = GData.PlayerParams.m_lMoney;
 			Game.Steps("07_GuildList(Clone):NewGuildOpen", "m_GuildName=Lunaria", "m_GuildContect=Founded today", "m_EditBtn", "GuildIconUnit(Clone)(Clone)#3", "m_ConfirmBtn",
 				"NewGuild:CreateGuild", "CommonYesNoWnd(Clone):EnterClick");
-			Assert.True(Game.Until(() => Game.Shows(Text((uint)StringID.STRID_GUILD_CREATESUCCESS))));
+			Assert.True(Game.Until(() => Game.Shows(Game.Text((uint)StringID.STRID_GUILD_CREATESUCCESS))));
 			Game.Steps("CommonAskWnd(Clone):EnterClick");
 			Assert.True(Game.Until(() => GuildControll.Self != null && GuildControll.Self.m_GuildName.text == "Lunaria"));
 			Assert.Equal((byte)EnumGuildUserRole.gurLeader, GuildControll.Self.MemberType);
@@ -69,7 +64,7 @@ namespace Game.Tests
 			OpenGuild();
 			Assert.Equal((byte)EnumGuildUserRole.gurLeader, GuildControll.Self.MemberType);
 			Game.Steps("08_Guild(Clone):EditGuildOpen", Guild + "/GuildEditWnd/m_Introduction=Edited by the leader", Guild + "/GuildEditWnd/m_ConfirmBtn", "CommonYesNoWnd(Clone):EnterClick");
-			Assert.True(Game.Until(() => Game.Shows(Text(2970))));
+			Assert.True(Game.Until(() => Game.Shows(Game.Text(2970))));
 			Game.Steps("CommonAskWnd(Clone):EnterClick");
 			Assert.Equal("Edited by the leader", GuildControll.Self.m_Introduction.text);
 
@@ -77,19 +72,19 @@ namespace Game.Tests
 			Assert.Equal("Meeting", GuildMessage.SelfList[0].m_MessageTitle.text);
 			int count = GuildMessage.SelfList.Count;
 			Game.Steps(Guild + "/GuildMessageWnd(Clone)/ListGrid/GuildMessage_0/m_DeleteBtn", "CommonYesNoWnd(Clone):EnterClick");
-			Assert.True(Game.Until(() => Game.Shows(Text(3017))));
+			Assert.True(Game.Until(() => Game.Shows(Game.Text(3017))));
 			Assert.Equal(count - 1, GuildMessage.SelfList.Count);
 
 			long money = GData.PlayerParams.m_lMoney, point = GData.PlayerParams.GetGuildPoint();
 			Game.Steps("CommonAskWnd(Clone):EnterClick", Guild + "/GuildMessageWnd(Clone)/m_BackBtn", Guild + "/m_ContributionBtn", "m_ContributionMoneyBtn", "m_ConfirmContributionBtn");
-			Assert.True(Game.Until(() => Game.Shows(Text(3049))));
+			Assert.True(Game.Until(() => Game.Shows(Game.Text(3049))));
 			Assert.Equal(money - DB_GUILD_SHOP_DATA.GetSpendMoney(GuildControll.Self.CurrentMember.cContributionTimes), GData.PlayerParams.m_lMoney);
 			Assert.Equal(point + DB_GUILD_SHOP_DATA.GetReturnGuildPointByMoney(0), GData.PlayerParams.GetGuildPoint());
 
 			point = GData.PlayerParams.GetGuildPoint();
 			Game.Steps("CommonAskWnd(Clone):EnterClick", "m_GuildShopBtn");
 			Game.Steps(GuildShopItem.SelfList[0].name, "CommonYesNoWnd(Clone):EnterClick");
-			Assert.True(Game.Until(() => Game.Shows(Text((uint)StringID.STRID_G_SHOP_BUY_SUCCESS))));
+			Assert.True(Game.Until(() => Game.Shows(Game.Text((uint)StringID.STRID_G_SHOP_BUY_SUCCESS))));
 			Assert.True(GData.PlayerParams.GetGuildPoint() < point);
 		}
 
@@ -100,14 +95,14 @@ namespace Game.Tests
 			Game.LogIn("player4");
 			OpenGuild();
 			Game.Steps("Guild(Clone)#1", "08_Guild(Clone):JoinGuild", "CommonYesNoWnd(Clone):EnterClick");
-			Assert.True(Game.Until(() => Game.Shows(Text(2978))));
+			Assert.True(Game.Until(() => Game.Shows(Game.Text(2978))));
 
 			Game.LogIn();
 			OpenGuild();
 			Game.Steps("08_Guild(Clone):ApplyListOpen");
 			Assert.True(Game.Until(() => ApplySet.SelfList.Exists(a => a.m_MemberName.text == "Joiner4")));
 			Game.Steps(PathOf(ApplySet.SelfList.Find(a => a.m_MemberName.text == "Joiner4").m_BtnApply.transform), "CommonYesNoWnd(Clone):EnterClick");
-			Assert.True(Game.Until(() => Game.Shows(Text(2982))));
+			Assert.True(Game.Until(() => Game.Shows(Game.Text(2982))));
 			Game.Steps("CommonAskWnd(Clone):EnterClick", "ApplyList(Clone):MemberListOpen");
 			Assert.True(Game.Until(() => MemberSet.SelfList.Exists(m => m.m_MemberName.text == "Joiner4")));
 		}
@@ -124,7 +119,7 @@ namespace Game.Tests
 			long activity = GuildControll.Self.Guild.lGuildActivity;
 			Assert.False(GuildControll.Self.CurrentDBBossList.ContainsKey(6002));
 			Game.Steps("GuildBoss_6", "CommonYesNoWnd(Clone):EnterClick");
-			Assert.True(Game.Until(() => Game.Shows(Text(3057))));
+			Assert.True(Game.Until(() => Game.Shows(Game.Text(3057))));
 			Assert.True(GuildControll.Self.CurrentDBBossList.ContainsKey(6002));
 			Assert.Equal(activity - _GAMEDATA_<uint, _POINTDATA_>.GetData(6002).nNeedGuildActivity, GuildControll.Self.Guild.lGuildActivity);
 
@@ -143,7 +138,7 @@ namespace Game.Tests
 			Game.LogIn(leaver.m_pAccount);
 			OpenGuild();
 			Game.Steps(Guild + "/m_LeaveBtn", "CommonYesNoWnd(Clone):EnterClick");
-			Assert.True(Game.Until(() => Game.Shows(Text(2996))));
+			Assert.True(Game.Until(() => Game.Shows(Game.Text(2996))));
 
 			Game.LogIn();
 			OpenGuild();
@@ -153,7 +148,7 @@ namespace Game.Tests
 			Game.Steps(PathOf(MemberSet.SelfList.Find(m => m.m_MemberName.text == kicked.m_pName).m_MemberBtn.transform));
 			Game.Steps(PathOf(MemberWnd.Self.m_EditBtn.transform));
 			Game.Steps(PathOf(MemberEditWnd.Self.m_KickBtn.transform), "CommonYesNoWnd(Clone):EnterClick");
-			Assert.True(Game.Until(() => Game.Shows(Text(2995))));
+			Assert.True(Game.Until(() => Game.Shows(Game.Text(2995))));
 			Assert.DoesNotContain(MemberSet.SelfList, m => m.m_MemberName.text == kicked.m_pName);
 		}
 
@@ -172,7 +167,7 @@ namespace Game.Tests
 			{
 				Game.Steps(PathOf(MemberWnd.Self.m_WorshipBtn.transform), "CommonYesNoWnd(Clone):EnterClick");
 				Assert.True(Game.Until(() => GameObject.Find("CommonAskWnd(Clone)") != null));
-				Assert.Equal(i <= 3, Game.Shows(string.Format(Text(3069), _GAMEDATA_<uint, _ITEMDATA_>.GetData(item).pName, "1")));
+				Assert.Equal(i <= 3, Game.Shows(string.Format(Game.Text(3069), _GAMEDATA_<uint, _ITEMDATA_>.GetData(item).pName, "1")));
 				Game.Steps("CommonAskWnd(Clone):EnterClick");
 			}
 			Assert.Equal(3, GData.PlayerParams.m_Items.Values.Where(x => x.ItemID == item).Sum(x => x.Num));
@@ -186,7 +181,7 @@ namespace Game.Tests
 			OpenGuild();
 			long money = GData.PlayerParams.m_lMoney;
 			Game.Steps("07_GuildList(Clone):NewGuildOpen", "m_GuildContect=No name given", "NewGuild:CreateGuild");
-			Assert.True(Game.Shows(Text((uint)StringID.STRID_GUILD_TIP)));
+			Assert.True(Game.Shows(Game.Text((uint)StringID.STRID_GUILD_TIP)));
 			Assert.Null(GameObject.Find("CommonYesNoWnd(Clone)"));
 			Assert.Null(GameObject.Find("08_Guild(Clone)"));
 			Assert.Equal(money, GData.PlayerParams.m_lMoney);
@@ -198,7 +193,7 @@ namespace Game.Tests
 		{
 			Game.LogIn();
 			OpenGuild();
-			foreach (string rank in new[] { Text(2973), Text(2974) })
+			foreach (string rank in new[] { Game.Text(2973), Game.Text(2974) })
 			{
 				Game.Steps("08_Guild(Clone):MemberListOpen");
 				Assert.True(Game.Until(() => MemberSet.SelfList.Exists(m => m.m_MemberName.text == "Friend2")));

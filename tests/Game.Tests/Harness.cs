@@ -91,6 +91,25 @@ namespace Game.Tests
 			Assert.True(Until(() => MainScreenControll.g_Instance != null && GameObject.Find("NewsWnd(Clone)") != null));
 		}
 
+		public static string Text(uint id)
+		{
+			return TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(id).pString;
+		}
+
+		// Taps the rune on the board's centre cell until the battle is won, then finishes it to the result screen.
+		public static void WinBattle(BattleWnd wnd)
+		{
+			for (int i = 0; i < 60 && wnd.m_BattleAI.GetWinnder() == BattleAI.Winner.None; i++)
+			{
+				Assert.True(Until(() => wnd.m_RuneCamera.enabled || wnd.m_BattleAI.GetWinnder() != BattleAI.Winner.None));
+				Assert.Null(StartScene.Step("press:" + SkillOrderSet.g_Runes[4].name));
+				StartScene.Frames(200);
+			}
+			Assert.Equal(BattleAI.Winner.Hero, wnd.m_BattleAI.GetWinnder());
+			StartScene.Frames(400);
+			Steps("Finish");
+		}
+
 		public static bool Shows(string text)
 		{
 			return StartScene.Screen().Contains(text);

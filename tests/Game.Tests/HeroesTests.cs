@@ -19,11 +19,6 @@ namespace Game.Tests
 			m_World = fixture.Server.m_World;
 		}
 
-		static string Text(uint id)
-		{
-			return _GAMEDATA_<uint, _STRINGDATA_>.GetData(id).pString;
-		}
-
 		// A new account (past the tutorial: team 1001, 1002, 1003) with these heroes and items more and this energy, logged in.
 		GameServer.Account LogInNew(uint[] heroes, uint[] items, int energy = 20)
 		{
@@ -110,7 +105,7 @@ namespace Game.Tests
 			Assert.Equal(1, a.m_HeroBook[hero].feeling);
 			Assert.True(a.Energy() < 600f);
 			Game.Steps("m_HeroDetail:TalkCheck", "CommonYesNoWndWithNoTitle(Clone):EnterClick");
-			Assert.True(Game.Shows(Text(141)));	// not enough energy
+			Assert.True(Game.Shows(Game.Text(141)));	// not enough energy
 			Game.Steps("CommonAskWnd(Clone):EnterClick");
 			NetworkTask.PostPacket(new C2M_TalkToHero() { hero = hero }, UnityEngine.Object.FindObjectOfType<HeroDetail>());
 			Assert.True(Game.Until(() => GameObject.Find("CommonAskWnd(Clone)") != null));	// the server's refusal note
@@ -201,7 +196,7 @@ namespace Game.Tests
 			Assert.True(Game.Until(() => GameObject.Find("CommonAskWnd(Clone)") != null));	// the server's refusal note
 			Assert.Equal(4, a.m_Heros.Count);
 			Game.Steps("HeroWnd(Clone):HeroOrganize", "01_HeroOrganize(Clone):AutoOrganizeClick");
-			Assert.True(Game.Shows(Text(271)));
+			Assert.True(Game.Shows(Game.Text(271)));
 		}
 	}
 }

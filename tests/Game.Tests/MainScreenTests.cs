@@ -14,11 +14,6 @@ namespace Game.Tests
 			m_World = fixture.Server.m_World;
 		}
 
-		static string Text(uint id)
-		{
-			return _GAMEDATA_<uint, _STRINGDATA_>.GetData(id).pString;
-		}
-
 		static bool Open(string wnd)
 		{
 			return Game.Until(() => GameObject.Find(wnd + "(Clone)") != null);
@@ -55,7 +50,7 @@ namespace Game.Tests
 		{
 			Game.LogIn();
 			Game.Steps("MainScreen(Clone):AppQuit");
-			Assert.True(Game.Shows(Text(1023)));
+			Assert.True(Game.Shows(Game.Text(1023)));
 			Game.Steps("CommonYesNoWnd(Clone):ExitClick");
 			Assert.Null(GameObject.Find("CommonYesNoWnd(Clone)"));
 			Game.Steps("MainScreen(Clone):AppQuit");

@@ -23,7 +23,6 @@ namespace Game.Tests
 			Assert.True(Game.Until(() => Game.Shows("m_MapName: Arena")));
 		}
 
-		static string Note(uint id) => TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(id).pString;
 
 		// Clicks the map of the event map list whose vestige is `id` (MapSet's OnClick).
 		static void Map(uint id)
@@ -49,15 +48,7 @@ namespace Game.Tests
 			Game.Steps("PVP_Rival(Clone):Select", "PVP_SELECT_RIVAL(Clone):Battle");
 			Assert.True(Game.Until(() => MainScreenControll.g_Instance.m_BattleWnd != null));
 			BattleWnd wnd = MainScreenControll.g_Instance.m_BattleWnd;
-			for (int i = 0; i < 60 && wnd.m_BattleAI.GetWinnder() == BattleAI.Winner.None; i++)
-			{
-				Assert.True(Game.Until(() => wnd.m_RuneCamera.enabled || wnd.m_BattleAI.GetWinnder() != BattleAI.Winner.None));
-				Assert.Null(StartScene.Step("press:" + SkillOrderSet.g_Runes[4].name));
-				StartScene.Frames(200);
-			}
-			Assert.Equal(BattleAI.Winner.Hero, wnd.m_BattleAI.GetWinnder());
-			StartScene.Frames(400);
-			Game.Steps("Finish");
+			Game.WinBattle(wnd);
 			Assert.True(Game.Until(() => Game.Shows("CalculationWnd(Clone)/m_PVPAddScore: Score +20")));
 			Game.Steps("CalculationWnd(Clone):End");
 			Assert.True(Game.Until(() => Game.Shows("VES_PVP(Clone)/m_SelfPVPData/m_Score: " + (score + 20))));
@@ -74,7 +65,7 @@ namespace Game.Tests
 			EventMap();
 			Map(5000);
 			Game.Steps("VES_PVP(Clone):DefTeam", "PVPDefTeam:Hero4Click");
-			string mark = Note(498);
+			string mark = Game.Text(498);
 			HeroSet inTeam = null;
 			Assert.True(Game.Until(() => (inTeam = UnityEngine.Object.FindObjectsOfType<HeroSet>().FirstOrDefault(h => h.m_MarkMsg != null && h.m_MarkMsg.text == mark)) != null));
 			Assert.Contains(inTeam.m_HeroData.uniqID, m_World.Main.m_PVPDefTeam);
@@ -113,7 +104,7 @@ namespace Game.Tests
 			Game.Steps("VES_WORLDBOSS_AWARD(Clone):AwardGet");
 			Assert.True(Game.Until(() => GData.PlayerParams.GetFreePoint() == before + (rank == 1 ? 50 : 20)));
 			Game.Steps("VES_WORLDBOSS_AWARD(Clone):AwardTipClose", "VES_WORLDBOSS_AWARD(Clone):AwardGet");
-			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Note(GameServer.Handlers.NOTE_ALREADY))));
+			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Game.Text(GameServer.Handlers.NOTE_ALREADY))));
 			Assert.Equal(before + (rank == 1 ? 50 : 20), GData.PlayerParams.GetFreePoint());
 		}
 
@@ -129,7 +120,7 @@ namespace Game.Tests
 			Game.Steps("MainScreen(Clone):VestigesOnClick", "VestigesWnd(Clone):Rank", "VES_RANK(Clone):ActivityRank", "VES_SUB_RANK(Clone):GoAward");
 			Assert.True(Game.Until(() => Game.Shows("m_AwardName: Rank 1")));
 			Game.Steps("VES_RANK_AWARD(Clone):AwardGet");
-			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Note(GameServer.Handlers.NOTE_NOT_FOUND))));
+			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Game.Text(GameServer.Handlers.NOTE_NOT_FOUND))));
 			Game.Steps("CommonAskWnd(Clone):EnterClick");
 
 			me.m_PVPRecords.Insert(0, new DB_PVP_RECORD() { AtkerID = me.InviteId, RecordTime = DateTime.Now.Ticks, Rival = new DB_PVP_DATA() { Name = "Friend2" } });
@@ -137,7 +128,7 @@ namespace Game.Tests
 			Game.Steps("VES_RANK_AWARD(Clone):AwardGet");
 			Assert.True(Game.Until(() => GData.PlayerParams.GetReputation() == before + 1000));
 			Game.Steps("VES_RANK_AWARD(Clone):AwardGet");
-			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Note(GameServer.Handlers.NOTE_ALREADY))));
+			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Game.Text(GameServer.Handlers.NOTE_ALREADY))));
 			Assert.Equal(before + 1000, GData.PlayerParams.GetReputation());
 		}
 

@@ -6,11 +6,6 @@ namespace Game.Tests
 	[Collection("game")]
 	public class SettingsTests
 	{
-		static string Text(uint id)
-		{
-			return _GAMEDATA_<uint, _STRINGDATA_>.GetData(id).pString;
-		}
-
 		// Job 17: a switch turned off in the settings is kept (PlayerPrefs) and shown off after the game restarts.
 		[Fact]
 		public void MusicTurnedOffStaysOffAfterRestart()
@@ -40,8 +35,8 @@ namespace Game.Tests
 			Game.Steps("CachedHelp(Clone)");
 			Assert.Equal(new[] { "Teams", "Combine" }, Titles(help.m_SubMenuTrans));
 			Game.Steps("CachedSubHelp(Clone)");
-			Assert.Equal(Text(802), help.m_Content.text);
-			Assert.True(Game.Shows(Text(802)));
+			Assert.Equal(Game.Text(802), help.m_Content.text);
+			Assert.True(Game.Shows(Game.Text(802)));
 		}
 
 		static string[] Titles(Transform list)

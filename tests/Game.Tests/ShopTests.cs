@@ -10,11 +10,6 @@ namespace Game.Tests
 	[Collection("game")]
 	public class ShopTests
 	{
-		static string Text(uint id)
-		{
-			return _GAMEDATA_<uint, _STRINGDATA_>.GetData(id).pString;
-		}
-
 		static DB_ITEM_DATA FirstItem()
 		{
 			return GData.PlayerParams.GetItemList()[0];
@@ -29,7 +24,7 @@ namespace Game.Tests
 			DB_ITEM_DATA item = FirstItem();
 			int count = GData.PlayerParams.GetItemCount(item.ItemID);
 			Game.Steps("Item(Clone)", "m_ItemMsgControl:UseItem");
-			Assert.True(Game.Until(() => Game.Shows(Text(723))));
+			Assert.True(Game.Until(() => Game.Shows(Game.Text(723))));
 			Assert.Equal(count - 1, GData.PlayerParams.GetItemCount(item.ItemID));
 
 			long money = GData.PlayerParams.m_lMoney;
@@ -37,7 +32,7 @@ namespace Game.Tests
 			int left = GData.PlayerParams.GetItemCount(id);
 			Game.Steps("CommonAskWnd(Clone):EnterClick", "Item(Clone)", "m_ItemMsgControl:ItemSell");
 			Game.Steps("CommonCountAsk(Clone):AddNumber", "CommonCountAsk(Clone):OKFunc");
-			Assert.True(Game.Shows(string.Format(Text(2505), FirstItem().ItemData.pName, FirstItem().ItemData.nPriceRate * 100)));
+			Assert.True(Game.Shows(string.Format(Game.Text(2505), FirstItem().ItemData.pName, FirstItem().ItemData.nPriceRate * 100)));
 			Game.Steps("CommonYesNoWndWithNoTitle(Clone):EnterClick");
 			Assert.True(Game.Until(() => GData.PlayerParams.m_lMoney == money + FirstItem().ItemData.nPriceRate * 100));
 			Assert.Equal(left - 1, GData.PlayerParams.GetItemCount(id));
@@ -53,7 +48,7 @@ namespace Game.Tests
 			long money = GData.PlayerParams.m_lMoney;
 			Game.Steps("MainScreen(Clone):SetOnClick", "SetWnd(Clone):ItemChange", "m_CacheItemChange(Clone)", "m_ItemChangeAward(Clone):AwardClick");
 			Game.Steps("CommonYesNoWndWithNoTitle(Clone):EnterClick");
-			Assert.True(Game.Until(() => Game.Shows(Text(723))));
+			Assert.True(Game.Until(() => Game.Shows(Game.Text(723))));
 			Assert.Equal(medals - market.Price, GData.PlayerParams.GetItemCount(market.NeedItem));
 			Assert.Equal(money + _GAMEDATA_<uint, _REWARDDATA_>.GetData(market.Rewards[0]).Money, GData.PlayerParams.m_lMoney);
 		}
@@ -69,7 +64,7 @@ namespace Game.Tests
 			Assert.True(Game.Until(() => GData.PlayerParams.m_nItemLimit == limit + 5));
 			long left = points - _PRICEDATA_.GetItemExpand();
 			Assert.True(Game.Until(() => MainScreenControll.g_Instance.m_MainPoint.text == left.ToString()));
-			Assert.True(Game.Shows(string.Format(Text(364), 5, GData.PlayerParams.GetALLItemLimit())));
+			Assert.True(Game.Shows(string.Format(Game.Text(364), 5, GData.PlayerParams.GetALLItemLimit())));
 		}
 
 		// Job 6: buying points through the store stand-in: unpaid, so nothing is sent and the button still shows its price.
@@ -79,14 +74,14 @@ namespace Game.Tests
 			Game.LogIn();
 			long points = GData.PlayerParams.GetPoint();
 			Game.Steps("MainScreen(Clone):ShopOnClick", "ShopWnd(Clone):OpenBuyPoint");
-			Assert.True(Game.Shows(Text(3025)));
+			Assert.True(Game.Shows(Game.Text(3025)));
 
 			Game.Steps("CommonAskWnd(Clone):EnterClick");
 			MainScreenControll.g_Instance.CallLeave("BuyPoint");
 			Assert.True(Game.Until(() => GameObject.Find("BuyPointBtn(Clone)") != null));
 			Game.Steps("BuyPointBtn(Clone)");
 			_IABDATA_ iab = GameObject.Find("BuyPointBtn(Clone)").GetComponent<BuyPointBtn>().m_IabData;
-			Assert.True(Game.Shows(string.Format(Text(311), iab.nPrice)));
+			Assert.True(Game.Shows(string.Format(Game.Text(311), iab.nPrice)));
 			Assert.Equal(points, GData.PlayerParams.GetPoint());
 		}
 
@@ -117,7 +112,7 @@ namespace Game.Tests
 			long got = GData.PlayerParams.m_lMoney - money;
 			Assert.InRange(got, row[1], row[1] * 3);
 			Assert.Equal(points - row[0], GData.PlayerParams.GetPoint() + GData.PlayerParams.GetFreePoint());
-			Assert.True(Game.Shows(string.Format(Text(653), got)));
+			Assert.True(Game.Shows(string.Format(Game.Text(653), got)));
 		}
 
 		// Job 6: a known card number gives its money and item once, a second time it is refused, an unknown one is refused.
@@ -128,14 +123,14 @@ namespace Game.Tests
 			long money = GData.PlayerParams.m_lMoney;
 			int tickets = GData.PlayerParams.GetItemCount(11);
 			Game.Steps("MainScreen(Clone):SetOnClick", "SetWnd(Clone):InputVItemNo", "m_Input=CARD-0002", "04_VItem(Clone):OnInputVItemNo");
-			Assert.True(Game.Until(() => Game.Shows(string.Format(Text(192), 20000))));
+			Assert.True(Game.Until(() => Game.Shows(string.Format(Game.Text(192), 20000))));
 			Assert.Equal(money + 20000, GData.PlayerParams.m_lMoney);
 			Assert.Equal(tickets + 1, GData.PlayerParams.GetItemCount(11));
 
 			Game.Steps("04_VItem(Clone):GetItemClose", "04_VItem(Clone):OnInputVItemNo");
-			Assert.True(Game.Until(() => Game.Shows(Text(225))));
+			Assert.True(Game.Until(() => Game.Shows(Game.Text(225))));
 			Game.Steps("m_Input=CARD-9999", "04_VItem(Clone):OnInputVItemNo");
-			Assert.True(Game.Until(() => Game.Shows(Text(223))));
+			Assert.True(Game.Until(() => Game.Shows(Game.Text(223))));
 			Assert.Equal(money + 20000, GData.PlayerParams.m_lMoney);
 		}
 
@@ -147,12 +142,12 @@ namespace Game.Tests
 			Game.LogIn("player3");
 			int heroes = GData.PlayerParams.m_Heros.Count;
 			Game.Steps("MainScreen(Clone):DrawOnClick", "DrawWnd(Clone):FreeDraw", "02_DrawPage(Clone):OneDraw");
-			Assert.True(Game.Shows(Text(340)));
+			Assert.True(Game.Shows(Game.Text(340)));
 			Game.Steps("wait:30");
 			Assert.Equal(heroes, GData.PlayerParams.m_Heros.Count);
 
 			Game.Steps("CommonAskWnd(Clone):EnterClick", "MainScreen(Clone):SetOnClick", "SetWnd(Clone):ItemChange", "m_CacheItemChange(Clone)", "m_ItemChangeAward(Clone):AwardClick");
-			Assert.True(Game.Shows(Text(2530)));
+			Assert.True(Game.Shows(Game.Text(2530)));
 		}
 	}
 }

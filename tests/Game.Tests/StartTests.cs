@@ -6,11 +6,6 @@ namespace Game.Tests
 	[Collection("game")]
 	public class StartTests
 	{
-		static string Text(uint id)
-		{
-			return _GAMEDATA_<uint, _STRINGDATA_>.GetData(id).pString;
-		}
-
 		// Job 1: the settings load from the server stand-in and the title lists its servers.
 		[Fact]
 		public void StartLoadsSettingsAndShowsTheServerList()
@@ -43,10 +38,10 @@ namespace Game.Tests
 		{
 			Game.Title();
 			Game.Steps("TitleWnd(Clone):AgreeOK", "TitleWnd(Clone):TitleClick", "CreateCharacterWnd(Clone):CheckNameRepeat");
-			Assert.True(Game.Shows(Text(607)));
+			Assert.True(Game.Shows(Game.Text(607)));
 
 			Game.Steps("CommonAskWnd(Clone):EnterClick", "NameInput=Player1", "CreateCharacterWnd(Clone):CheckNameRepeat");
-			Assert.True(Game.Until(() => Game.Shows(Text(608))));
+			Assert.True(Game.Until(() => Game.Shows(Game.Text(608))));
 			Assert.True(GameObject.Find("PageName").activeSelf);
 		}
 	}

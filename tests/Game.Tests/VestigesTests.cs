@@ -35,15 +35,7 @@ namespace Game.Tests
 		public void BattlePlaysToTheResultAndClearsThePoint()
 		{
 			BattleWnd wnd = EnterBattle();
-			for (int i = 0; i < 60 && wnd.m_BattleAI.GetWinnder() == BattleAI.Winner.None; i++)
-			{
-				Assert.True(Game.Until(() => wnd.m_RuneCamera.enabled || wnd.m_BattleAI.GetWinnder() != BattleAI.Winner.None));
-				Assert.Null(StartScene.Step("press:" + SkillOrderSet.g_Runes[4].name));
-				StartScene.Frames(200);
-			}
-			Assert.Equal(BattleAI.Winner.Hero, wnd.m_BattleAI.GetWinnder());
-			StartScene.Frames(400);
-			Game.Steps("Finish");
+			Game.WinBattle(wnd);
 			Assert.True(Game.Until(() => Game.Shows("CalculationWnd(Clone)/m_PointName: Broken Gate")));
 			Game.Steps("CalculationWnd(Clone):End");
 			Assert.True(Game.Until(() => Game.Shows("Point00/Clear: clear")));
