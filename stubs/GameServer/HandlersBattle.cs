@@ -401,10 +401,7 @@ namespace GameServer
 				return;
 			}
 			M2C_GetActivityRankAward r = new M2C_GetActivityRankAward() { Money = (int)Settings.Get(row, "Money"), Reputation = Settings.Get(row, "Reputation"), FreePoint = Settings.Get(row, "Point"), Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0] };
-			a.m_lMoney += r.Money;
-			a.m_lReputation += r.Reputation;
-			a.m_lFreePoints += r.FreePoint;
-			a.m_lTotalFreePoints += r.FreePoint;
+			a.Gain(r.Money, r.Reputation, r.FreePoint);
 			s.Send(r);
 		}
 
@@ -443,10 +440,7 @@ namespace GameServer
 				if (Settings.Get(row, "Item") != 0)
 					m.Item = new DB_ITEM_DATA[] { m_World.AddItem(a, Settings.Get(row, "Item"), 1) };
 			}
-			a.m_lMoney += m.Money;
-			a.m_lReputation += m.Reputation;
-			a.m_lFreePoints += m.FreePoint;
-			a.m_lTotalFreePoints += m.FreePoint;
+			a.Gain(m.Money, m.Reputation, m.FreePoint);
 			s.Send(m);
 		}
 
@@ -513,8 +507,7 @@ namespace GameServer
 			s.Send(new M2C_UpdateAdventurerBook() { dbBookData = a.m_HeroBook.Values.ToArray() });
 			if (added.Count == 0)
 				return;
-			a.m_lFreePoints += 10 * added.Count;
-			a.m_lTotalFreePoints += 10 * added.Count;
+			a.Gain(0, 0, 10 * added.Count);
 			s.Send(new M2C_GettAdventurerBookBonus() { dbBookData = added[0], bonusData = new DB_ACTIVITYAWARD_DATA() { Point = (uint)(10 * added.Count), Name = "Adventurer book" } });
 		}
 

@@ -298,9 +298,7 @@ namespace GameServer
 				return;
 			}
 			a.m_TakenMails.Add(req.lMailID);
-			a.m_lMoney += att.m_lMoney;
-			a.m_lFreePoints += att.m_lFreePoint;
-			a.m_lTotalFreePoints += att.m_lFreePoint;
+			a.Gain(att.m_lMoney, 0, att.m_lFreePoint);
 			List<DB_ITEM_DATA> items = new List<DB_ITEM_DATA>();
 			List<DB_HERO_DATA> heroes = new List<DB_HERO_DATA>();
 			if (att.m_uItemID != 0)

@@ -372,7 +372,7 @@ namespace GameServer
 			List<DB_HERO_DATA> heroes = new List<DB_HERO_DATA>();
 			switch ((ITEMTYPE)type)
 			{
-				case ITEMTYPE.ITEM_POINT: a.m_lFreePoints += amount; a.m_lTotalFreePoints += amount; break;
+				case ITEMTYPE.ITEM_POINT: a.Gain(0, 0, amount); break;
 				case ITEMTYPE.ITEM_ENERGY: a.SetEnergy(Math.Min(a.Energy(), EnergyLimit(a) * 600f) + amount * 600f); break;
 				case ITEMTYPE.ITEM_CREDIT: a.m_lReputation += amount; break;
 				case ITEMTYPE.ITEM_CRYSTAL: a.m_lMoney += amount; break;
@@ -474,10 +474,7 @@ namespace GameServer
 					heroes.Add(h);
 				}
 			}
-			a.m_lMoney += reply.Money;
-			a.m_lReputation += reply.Reputation;
-			a.m_lFreePoints += reply.FreePoint;
-			a.m_lTotalFreePoints += reply.FreePoint;
+			a.Gain(reply.Money, reply.Reputation, reply.FreePoint);
 			AddExp(a, reply.Exp);
 			a.SetEnergy(Math.Min(a.Energy(), EnergyLimit(a) * 600f) + reply.AP * 600f);
 			reply.Item = items.ToArray();

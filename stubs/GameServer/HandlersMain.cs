@@ -399,10 +399,7 @@ namespace GameServer
 			TELRELIN.GameData._MONTHDATA_ row = day >= 1 && day <= rows.Count ? rows[day - 1] : null;
 			if (row == null)
 				return;
-			a.m_lReputation += row.Reputation;
-			a.m_lMoney += row.Money;
-			a.m_lFreePoints += row.Point;
-			a.m_lTotalFreePoints += row.Point;
+			a.Gain(row.Money, row.Reputation, row.Point);
 			a.m_lExtraEnergy += row.AP;
 			a.m_lExp += row.Exp;
 			foreach (uint item in row.Item)

@@ -185,6 +185,15 @@ namespace GameServer
 		public uint m_uBattlePoint;
 		public long m_lBattleID;
 
+		/// <summary>Money, reputation and free points given to the account.</summary>
+		public void Gain(long money, long reputation, long freePoints)
+		{
+			m_lMoney += money;
+			m_lReputation += reputation;
+			m_lFreePoints += freePoints;
+			m_lTotalFreePoints += freePoints;
+		}
+
 		public float Energy()
 		{
 			return m_fEnergySeconds + (float)(DateTime.Now - m_EnergyAt).TotalSeconds;
