@@ -514,8 +514,24 @@ namespace TELRELIN.GameData
 		public byte HeroLevel;
 	}
 
+	/// <summary>What an award row gives: the award, month login, PVP and world boss tables.</summary>
+	public abstract class _AWARDROW_<T> : _GAMEDATA_<uint, T> where T : _AWARDROW_<T>, new()
+	{
+		public uint Reputation;
+		public uint Money;
+		public uint Point;
+		public uint AP;
+		public uint Exp;
+		public uint[] Item = new uint[0];
+		public uint[] Hero = new uint[0];
+		public byte[] HeroRank = new byte[0];
+		public byte[] HeroType = new byte[0];
+		public byte[] HeroElement = new byte[0];
+		public byte[] HeroLevel = new byte[0];
+	}
+
 	/// <summary>Achievements and login / invite / event awards.</summary>
-	public class _AWARDDATA_ : _GAMEDATA_<uint, _AWARDDATA_>
+	public class _AWARDDATA_ : _AWARDROW_<_AWARDDATA_>
 	{
 		public enum AwardType : byte
 		{
@@ -563,34 +579,12 @@ namespace TELRELIN.GameData
 		public int Finval;                          // target value
 		public int Finterm;                         // second condition (rank, hour, minutes)
 		public uint Before;                         // award that must be taken first
-		public uint Reputation;
-		public uint Money;
-		public uint Point;
-		public uint AP;
-		public uint Exp;
-		public uint[] Item = new uint[0];
-		public uint[] Hero = new uint[0];
-		public byte[] HeroRank = new byte[0];
-		public byte[] HeroType = new byte[0];
-		public byte[] HeroElement = new byte[0];
-		public byte[] HeroLevel = new byte[0];
 	}
 
 	/// <summary>Month login awards: one row a day of cMonth.</summary>
-	public class _MONTHDATA_ : _GAMEDATA_<uint, _MONTHDATA_>
+	public class _MONTHDATA_ : _AWARDROW_<_MONTHDATA_>
 	{
 		public byte cMonth;
-		public uint Reputation;
-		public uint Money;
-		public uint Point;
-		public uint AP;
-		public uint Exp;
-		public uint[] Item = new uint[0];
-		public uint[] Hero = new uint[0];
-		public byte[] HeroRank = new byte[0];
-		public byte[] HeroType = new byte[0];
-		public byte[] HeroElement = new byte[0];
-		public byte[] HeroLevel = new byte[0];
 
 		public static List<_MONTHDATA_> GetMonthData(int month)
 		{
@@ -599,43 +593,21 @@ namespace TELRELIN.GameData
 	}
 
 	/// <summary>PVP season awards by rank (RankUp..RankDown) or score (ScoreUP..ScoreDown).</summary>
-	public class _PVPAWARDDATA_ : _GAMEDATA_<uint, _PVPAWARDDATA_>
+	public class _PVPAWARDDATA_ : _AWARDROW_<_PVPAWARDDATA_>
 	{
 		public uint RankUp;
 		public uint RankDown;
 		public uint ScoreUP;
 		public uint ScoreDown;
-		public uint Reputation;
-		public uint Money;
-		public uint Point;
-		public uint AP;
-		public uint Exp;
-		public uint[] Item = new uint[0];
-		public uint[] Hero = new uint[0];
-		public byte[] HeroRank = new byte[0];
-		public byte[] HeroType = new byte[0];
-		public byte[] HeroElement = new byte[0];
-		public byte[] HeroLevel = new byte[0];
 	}
 
 	/// <summary>World boss awards by rank or by damage percent (thousandths); ids from 10001 are the guild boss's.</summary>
-	public class _WORLDBOSSDATA_ : _GAMEDATA_<uint, _WORLDBOSSDATA_>
+	public class _WORLDBOSSDATA_ : _AWARDROW_<_WORLDBOSSDATA_>
 	{
 		public uint RankUp;
 		public uint RankDown;
 		public uint PercentUP;
 		public uint PercentDown;
-		public uint Reputation;
-		public uint Money;
-		public uint Point;
-		public uint AP;
-		public uint Exp;
-		public uint[] Item = new uint[0];
-		public uint[] Hero = new uint[0];
-		public byte[] HeroRank = new byte[0];
-		public byte[] HeroType = new byte[0];
-		public byte[] HeroElement = new byte[0];
-		public byte[] HeroLevel = new byte[0];
 	}
 
 	/// <summary>Lines of a dialog (uGroup = dialog id).</summary>
