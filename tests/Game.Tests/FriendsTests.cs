@@ -9,16 +9,12 @@ namespace Game.Tests
 	public class FriendsTests
 	{
 		readonly GameServer.World m_World;
-		static int s_Next;
+		readonly GameFixture m_Fixture;
 
 		public FriendsTests(GameFixture fixture)
 		{
+			m_Fixture = fixture;
 			m_World = fixture.Server.m_World;
-		}
-
-		static string Unique(string name)
-		{
-			return name + (System.Environment.TickCount / 16 + s_Next++) % 100000;	// names take 8 letters at most
 		}
 
 		// Clicks the row (a component of type T) that the condition picks, as NGUI sends the click to it.
@@ -30,20 +26,6 @@ namespace Game.Tests
 			StartScene.Frames(60);
 		}
 
-		// A new account in the world (past the tutorial), logged in as a saved account.
-		GameServer.Account LogInNew(string name, System.Action<GameServer.Account> before = null)
-		{
-			GameServer.Account a;
-			lock (m_World)
-			{
-				a = m_World.CreateAccount(Unique(name), 1, 1);
-				a.m_uFlag = GameServer.World.FLAG_TUTORIAL;
-				before?.Invoke(a);
-			}
-			Game.LogIn(a.m_pAccount);
-			return a;
-		}
-
 		static void OpenFriendWnd(string menu)
 		{
 			Game.Steps("MainScreen(Clone):FriendOnClick", "FriendWnd(Clone):" + menu);
@@ -53,7 +35,7 @@ namespace Game.Tests
 		[Fact]
 		public void FindApplyAcceptAndDeleteFriend()
 		{
-			GameServer.Account me = LogInNew("Finn");
+			GameServer.Account me = m_Fixture.LogInNew("Finn");
 			string name = me.m_pName;
 			OpenFriendWnd("IDSearch");
 			Game.Steps("m_IDInput=" + m_World.Main.InviteId, "03_IDSearch(Clone):Search", "FriendMessage:Delect");
@@ -79,7 +61,7 @@ namespace Game.Tests
 		public void ReadTakeAndAnswerMail()
 		{
 			M2C_DB_MAIL_DATA mail = null;
-			GameServer.Account me = LogInNew("Mia", a =>
+			GameServer.Account me = m_Fixture.LogInNew("Mia", a =>
 			{
 				mail = m_World.NewMail(a, m_World.Main, "Gift", "Some money for you.");
 				a.m_Attachments[mail.UniqID] = new GameServer.MailAttachment() { m_lMoney = 700 };
@@ -127,13 +109,8 @@ namespace Game.Tests
 		[Fact]
 		public void RefuseRequestAndFullListRefusesAccept()
 		{
-			GameServer.Account me = LogInNew("Rex");
-			GameServer.Account a, b;
-			lock (m_World)
-			{
-				a = m_World.CreateAccount(Unique("Ask"), 1, 1);
-				b = m_World.CreateAccount(Unique("Ask"), 2, 1);
-			}
+			GameServer.Account me = m_Fixture.LogInNew("Rex");
+			GameServer.Account a = m_Fixture.NewAccount("Ask"), b = m_Fixture.NewAccount("Ask");
 			me.m_Applicants.Add(a.m_uInviteID);
 			me.m_Applicants.Add(b.m_uInviteID);
 

@@ -10,22 +10,24 @@ namespace Game.Tests
 	{
 		const string Guild = "GameMainObject/CameraMain/MainPanel/MainScreen(Clone)/FriendWnd(Clone)/08_Guild(Clone)";
 		readonly GameServer.World m_World;
+		readonly GameFixture m_Fixture;
 
 		public GuildTests(GameFixture fixture)
 		{
+			m_Fixture = fixture;
 			m_World = fixture.Server.m_World;
 		}
 
 		/// <summary>A new account (tutorial done, level 1) that the server puts in player1's guild as a plain member.</summary>
 		GameServer.Account NewMember(string name)
 		{
-			GameServer.Account a = m_World.CreateAccount(name + System.Environment.TickCount % 100000, 1, 1);
 			GameServer.Guild g = m_World.m_Guilds[m_World.Main.m_lGuildID];
-			a.m_uFlag |= GameServer.World.FLAG_TUTORIAL;
-			a.m_lGuildID = g.m_lID;
-			a.m_cGuildType = 1;				// a plain member
-			g.m_Members.Add(a.m_uInviteID);
-			return a;
+			return m_Fixture.NewAccount(name, a =>
+			{
+				a.m_lGuildID = g.m_lID;
+				a.m_cGuildType = 1;				// a plain member
+				g.m_Members.Add(a.m_uInviteID);
+			});
 		}
 
 		static string PathOf(Component c)

@@ -23,6 +23,28 @@ namespace Game.Tests
 		{
 			Server.Stop();
 		}
+
+		static int s_Next;
+
+		// A new account in the server's world, past the tutorial, named prefix + a number (8 letters with a 4-letter prefix).
+		public GameServer.Account NewAccount(string prefix, Action<GameServer.Account> setUp = null)
+		{
+			lock (Server.m_World)
+			{
+				GameServer.Account a = Server.m_World.CreateAccount(prefix + (Environment.TickCount / 16 + s_Next++) % 10000, 1, 1);
+				a.m_uFlag |= GameServer.World.FLAG_TUTORIAL;
+				setUp?.Invoke(a);
+				return a;
+			}
+		}
+
+		// The same, logged in as a saved account.
+		public GameServer.Account LogInNew(string prefix, Action<GameServer.Account> setUp = null)
+		{
+			GameServer.Account a = NewAccount(prefix, setUp);
+			Game.LogIn(a.m_pAccount);
+			return a;
+		}
 	}
 
 	[CollectionDefinition("game")]

@@ -12,29 +12,25 @@ namespace Game.Tests
 	public class HeroesTests
 	{
 		readonly GameServer.World m_World;
-		static int s_Next;
+		readonly GameFixture m_Fixture;
 
 		public HeroesTests(GameFixture fixture)
 		{
+			m_Fixture = fixture;
 			m_World = fixture.Server.m_World;
 		}
 
 		// A new account (past the tutorial: team 1001, 1002, 1003) with these heroes and items more and this energy, logged in.
 		GameServer.Account LogInNew(uint[] heroes, uint[] items, int energy = 20)
 		{
-			GameServer.Account a;
-			lock (m_World)
+			return m_Fixture.LogInNew("Hero", a =>
 			{
-				a = m_World.CreateAccount("Hero" + (System.Environment.TickCount / 16 + s_Next++) % 10000, 1, 1);
-				a.m_uFlag = GameServer.World.FLAG_TUTORIAL;
 				a.SetEnergy(energy * 600f);
 				foreach (uint h in heroes)
 					m_World.AddHero(a, h, 1);
 				foreach (uint i in items)
 					m_World.AddItem(a, i, 1);
-			}
-			Game.LogIn(a.m_pAccount);
-			return a;
+			});
 		}
 
 		// Job 3: from the hero window, the leader eats the two heroes not in the team: they are gone, its exp grew.
