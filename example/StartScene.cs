@@ -97,7 +97,7 @@ public static class StartScene
 	}
 
 	// A tap as NGUI's UICamera gives it: the touch at the object's point on the nearest UICamera (none while that
-	// camera is disabled: the input is locked), OnPress(true), OnPress(false), OnClick.
+	// camera is disabled: the input is locked, nor on an object whose collider is off), OnPress(true), OnPress(false), OnClick.
 	static string Press(string name)
 	{
 		GameObject go = GameObject.Find(name);
@@ -108,6 +108,8 @@ public static class StartScene
 			cam = t.GetComponentInChildren<UICamera>();
 		if (cam == null || !cam.enabled)
 			return "no camera takes the touch on " + name;
+		if (go.collider != null && !go.collider.enabled)
+			return name + " takes no touch now: its collider is off";
 		Vector3 p = cam.camera.WorldToScreenPoint(go.transform.position);
 		UICamera.currentTouch = new MouseOrTouch() { pos = new Vector2(p.x, p.y) };
 		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);

@@ -67,6 +67,15 @@ namespace GameServer
 			}
 			else
 			{
+				// a world boss challenge counts against the day's limit (price row 400), as WorldBossSet shows what is left
+				bool worldBoss = Settings.Get(m_World.m_Settings.Row("_POINTDATA_", req.uPoint), "uGroup") == 4000;
+				if (worldBoss && new DateTime(a.m_lWorldBossTime).Date != DateTime.Today)
+					a.m_uWorldBossTimes = 0;
+				if (worldBoss && a.m_uWorldBossTimes >= PriceParam(400, 0, 3))
+				{
+					Note(s, NOTE_REFUSED, "No world boss challenges are left today.");
+					return;
+				}
 				if (!m_World.m_Settings.Rows("_POINTDATA_").Any() || m_World.m_Settings.Row("_POINTDATA_", req.uPoint) != null)
 				{
 					if (!SpendEnergy(a, (int)PointEnergy(req.uPoint)))
@@ -79,6 +88,11 @@ namespace GameServer
 				{
 					Note(s, NOTE_NOT_FOUND, "No such point.");
 					return;
+				}
+				if (worldBoss)
+				{
+					a.m_uWorldBossTimes++;
+					a.m_lWorldBossTime = DateTime.Now.Ticks;
 				}
 				heroes = Team(a, Math.Max(0, req.nTeam)).ToList();
 				b.m_Mate = m_World.ByInvite(req.pInvite);
@@ -137,7 +151,10 @@ namespace GameServer
 					damage -= ai.m_ActionResules.OfType<BattleAI.HPResult>().Where(h => h.owner >= b.m_Create.heros.Length && h.delta < 0).Sum(h => h.delta);
 			}
 			if (pd != null && pd.uGroup == 4000)
+			{
 				a.m_uWorldBossScore += (uint)damage;
+				s.Send(new M2C_UpdateWorldBoss() { WorldBoss = WorldBossData(a) });
+			}
 			if (ai.GetWinnder() != BattleAI.Winner.Hero)
 			{
 				if (b.m_Rival != null)
@@ -412,7 +429,7 @@ namespace GameServer
 			int rank = m_World.m_Accounts.Values.Count(x => x.m_uWorldBossScore > a.m_uWorldBossScore) + 1;
 			uint percent = (uint)(rank * 100 / Math.Max(rank, m_World.m_Accounts.Values.Count(x => x.m_uWorldBossScore > 0)));	// the place's top percent among those who hit it
 			return new DB_WORLDBOSS_DATA() { Score = a.m_uWorldBossScore, Rank = a.m_uWorldBossScore == 0 ? 0u : (uint)rank, LastScore = a.m_uWorldBossScore, LastRank = (uint)rank, Leader = Leader(a), Level = a.m_cLevel, Name = a.m_pName,
-				Percent = percent, LastPercent = percent };
+				Percent = percent, LastPercent = percent, Times = a.m_uWorldBossTimes, UpdateTime = a.m_lWorldBossTime };
 		}
 
 		void On(Session s, C2M_GetWorldBossAward req)

@@ -176,6 +176,8 @@ namespace GameServer
 		public HashSet<uint> m_TakenRankAwards = new HashSet<uint>();
 		public uint m_uWorldBossScore;
 		public bool m_bWorldBossAwardTaken;
+		public uint m_uWorldBossTimes;			// world boss challenges on the day of m_lWorldBossTime
+		public long m_lWorldBossTime;
 
 		public string m_pContinueID = string.Empty;
 		public string m_pContinuePassword = string.Empty;

@@ -118,15 +118,23 @@ namespace Game.Tests
 			return TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(id).pString;
 		}
 
-		// Taps the rune on the board's centre cell until the battle is won, then finishes it to the result screen.
-		public static void WinBattle(BattleWnd wnd)
+		// Taps the rune on the board's centre cell, each time the board takes a touch, until the battle is over.
+		public static void PlayBattle(BattleWnd wnd, Func<bool> over)
 		{
-			for (int i = 0; i < 60 && wnd.m_BattleAI.GetWinnder() == BattleAI.Winner.None; i++)
+			for (int i = 0; i < 60 && !over(); i++)
 			{
-				Assert.True(Until(() => wnd.m_RuneCamera.enabled || wnd.m_BattleAI.GetWinnder() != BattleAI.Winner.None));
-				Assert.Null(StartScene.Step("press:" + SkillOrderSet.g_Runes[4].name));
+				Assert.True(Until(() => wnd.m_RuneCamera.enabled || over()));
+				if (!over())
+					Assert.Null(StartScene.Step("press:" + SkillOrderSet.g_Runes[4].name));
 				StartScene.Frames(200);
 			}
+			Assert.True(over());
+		}
+
+		// Plays the battle to a win, then finishes it to the result screen.
+		public static void WinBattle(BattleWnd wnd)
+		{
+			PlayBattle(wnd, () => wnd.m_BattleAI.GetWinnder() != BattleAI.Winner.None);
 			Assert.Equal(BattleAI.Winner.Hero, wnd.m_BattleAI.GetWinnder());
 			StartScene.Frames(400);
 			Steps("Finish");

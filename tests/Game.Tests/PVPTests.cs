@@ -89,6 +89,34 @@ namespace Game.Tests
 			Assert.True(screen.IndexOf("m_WBName: Friend2") < screen.IndexOf("m_WBName: Player1"));
 		}
 
+		// Job 14: the world boss fight, tapped until it is over (the heroes fall or its actions run out), ends on BattleWnd's
+		// world boss note; its orders go to the server, which adds the damage that the client showed to the score and counts
+		// one challenge, and the boss panel shows both.
+		[Fact]
+		public void WorldBossFightAddsItsDamageAndUsesAChallenge()
+		{
+			GameServer.Account me = m_World.Main;
+			me.m_uWorldBossTimes = 0;
+			me.SetEnergy(600f * 29);
+			uint score = me.m_uWorldBossScore;
+			EventMap();
+			Map(4000);
+			Game.Steps("Point00", "Mate(Clone)", "VES_SELECT_TEAM(Clone):Sally", "CommonYesNoWnd(Clone):EnterClick");
+			Assert.True(Game.Until(() => MainScreenControll.g_Instance.m_BattleWnd != null));
+			BattleWnd wnd = MainScreenControll.g_Instance.m_BattleWnd;
+			int boss = wnd.m_CreateBattle.heros.Length;
+			long hp = wnd.m_BattleAI.GetCurrentHPResult(boss).delta;
+			Game.PlayBattle(wnd, () => Game.Shows("m_ContentLabel: " + Game.Text(383)));
+			Assert.True(wnd.m_BattleAI.Action > 1);
+			hp -= wnd.m_BattleAI.GetCurrentHPResult(boss).delta;
+			Game.Steps("CommonAskWnd(Clone):EnterClick");
+			Assert.True(Game.Until(() => MainScreenControll.g_Instance.m_BattleWnd == null));
+			Assert.Equal(score + hp, me.m_uWorldBossScore);
+			Map(4000);
+			Assert.True(Game.Until(() => Game.Shows("WorldBoss(Clone)/m_Times: " + string.Format(Game.Text(377), 2, 3))));
+			Assert.True(Game.Shows("WorldBoss(Clone)/m_Score: " + me.m_uWorldBossScore));
+		}
+
 		// The world boss award is the award list's row for the place (rank 1: 50 points, ranks 2-10: 20 points), taken once.
 		[Fact]
 		public void WorldBossAwardOfThePlaceIsTakenOnce()
