@@ -242,6 +242,31 @@ namespace GameServer
 
 		void On(Session s, C2M_InputInviteCode req)
 		{
+			Account a = Me(s);
+			if (a != null)
+				TakeInviteCode(s, a, req.pInvite);
+		}
+
+		/// <summary>Another player's invite code (from the settings or the tutorial's last page), taken once: crystals (free points)
+		/// and a note saying so. One's own code, an unknown code or a second code is refused with a note. True when taken.</summary>
+		bool TakeInviteCode(Session s, Account a, string code)
+		{
+			Account inviter = m_World.ByInvite(code);
+			if (a.m_uInvitedBy != 0)
+				Note(s, NOTE_ALREADY, "An invite code was entered already.");
+			else if (inviter == a)
+				Note(s, NOTE_REFUSED, "That is your own invite code.");
+			else if (inviter == null)
+				Note(s, NOTE_NOT_FOUND, "No player has that invite code.");
+			else
+			{
+				a.m_uInvitedBy = inviter.m_uInviteID;
+				a.Gain(0, 0, INVITE_AWARD);
+				s.Send(Points(a));
+				Note(s, NOTE_INVITE_TAKEN, INVITE_AWARD.ToString());
+				return true;
+			}
+			return false;
 		}
 
 		// ---- mail

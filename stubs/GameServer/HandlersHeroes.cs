@@ -728,7 +728,9 @@ namespace GameServer
 			Account a = Me(s);
 			if (a == null)
 				return;
-			// the first tutorial and the new home's end (its invite code step waits for eFLAG_TUTORIAL_2)
+			// the first tutorial and the new home's end (its invite code step waits for eFLAG_TUTORIAL_2; a refused code keeps it open)
+			if (!string.IsNullOrEmpty(req.pInvite) && !TakeInviteCode(s, a, req.pInvite))
+				return;
 			a.m_uFlag |= World.FLAG_TUTORIAL | (uint)M2G_Login.EnumFlag.eFLAG_TUTORIAL_2;
 			List<uint> points = m_World.PointIds();
 			if (points.Count > 0 && !a.m_Map.Contains(points[0]))

@@ -19,6 +19,8 @@ namespace GameServer
 		public const uint NOTE_FULL = 224;
 		public const uint NOTE_ALREADY = 225;
 		public const uint NOTE_REFUSED = 227;
+		public const uint NOTE_INVITE_TAKEN = 1040;		// an invite code was taken: {0} crystals added
+		public const int INVITE_AWARD = 50;
 
 		void AccountNote(Session s, uint id, string text)
 		{

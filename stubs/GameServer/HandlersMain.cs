@@ -167,8 +167,8 @@ namespace GameServer
 				pInviteId = a.InviteId,
 				lFriendNumber = a.m_lFriendNumber,
 				lLeader = a.m_lLeader,
-				InviteNumber = 0,
-				IsInvite = false,
+				InviteNumber = m_World.InviteNumber(a),
+				IsInvite = a.m_uInvitedBy != 0,
 				lLoginToday = month != null ? month.UpdateTime : 0,
 				lVipTime = 0,
 				uBuyEnergyTimes = 0,
@@ -229,7 +229,7 @@ namespace GameServer
 			{
 				Award = a.m_Awards.Values.ToArray(),
 				ActivityAward = new DB_ACTIVITYAWARD_DATA[0],
-				uInviteNumber = 0,
+				uInviteNumber = m_World.InviteNumber(a),
 				DecPointLog = new DEPOSIT_COMSUME_DATA[0],
 			});
 		}

@@ -103,6 +103,7 @@ namespace GameServer
 		public string m_pName;
 		public uint m_uInviteID;
 		public string InviteId { get { return m_uInviteID.ToString(); } }
+		public uint m_uInvitedBy;				// the invite code entered (once), 0 for none
 		public long m_lLoginID;
 		public string m_pVerify = string.Empty;
 		public byte m_cType = 1;
@@ -273,6 +274,12 @@ namespace GameServer
 		public Account ByInvite(uint invite)
 		{
 			return m_Accounts.Values.FirstOrDefault(a => a.m_uInviteID == invite);
+		}
+
+		/// <summary>How many players entered the account's invite code.</summary>
+		public uint InviteNumber(Account a)
+		{
+			return (uint)m_Accounts.Values.Count(x => x.m_uInvitedBy == a.m_uInviteID);
 		}
 
 		public Account ByInvite(string invite)

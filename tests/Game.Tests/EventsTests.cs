@@ -119,6 +119,18 @@ namespace Game.Tests
 			Assert.Equal(1, p2.m_AwardRecords[(byte)AWARDRECORD_TYPE.MONTHLOGIN].Count);
 		}
 
+		// Job 16: the settings' month login entry opens the month card that the login showed (its award record, 14).
+		[Fact]
+		public void MonthLoginPageOpensFromTheSettings()
+		{
+			Game.LogIn("player2");
+			Assert.True(Game.Until(() => GameObject.Find("MonthLogin(Clone)") != null));
+			Game.Steps("MonthLogin(Clone):CloseTodayAward", "MonthLogin(Clone):Back", "MainScreen(Clone):SetOnClick");
+			Assert.Null(GameObject.Find("MonthLogin(Clone)"));
+			Game.Steps("SetWnd(Clone):MonthLogin");
+			Assert.NotNull(GameObject.Find("MonthLogin(Clone)"));
+		}
+
 		// A month login of yesterday (same month) gives the next day's award: the second row of the month's card.
 		[Fact]
 		public void MonthLoginNextDayGivesTheNextAward()

@@ -6,6 +6,48 @@ namespace Game.Tests
 	[Collection("game")]
 	public class SettingsTests
 	{
+		readonly GameFixture m_Fixture;
+
+		public SettingsTests(GameFixture fixture)
+		{
+			m_Fixture = fixture;
+		}
+
+		// Types an invite code in the settings' invite code page and sends it.
+		static void InviteCode(string code)
+		{
+			Game.Steps("MainScreen(Clone):SetOnClick", "SetWnd(Clone):InviteCode", "Input=" + code, "InputInviteCode:EnterClick");
+		}
+
+		// Job 17: another player's invite code is taken with its crystals, shown on the main screen; a second code is refused.
+		[Fact]
+		public void InviteCodeIsTakenOnce()
+		{
+			GameServer.Account me = m_Fixture.LogInNew("Invt");
+			long points = GData.PlayerParams.GetFreePoint();
+			InviteCode("100000002");
+			Assert.True(Game.Shows("m_ContentLabel: " + string.Format(Game.Text(GameServer.Handlers.NOTE_INVITE_TAKEN), GameServer.Handlers.INVITE_AWARD)));
+			Assert.Equal(points + GameServer.Handlers.INVITE_AWARD, GData.PlayerParams.GetFreePoint());
+			Assert.Equal(m_Fixture.Server.m_World.ByInvite("100000002").m_uInviteID, me.m_uInvitedBy);
+			Game.Steps("CommonAskWnd(Clone):EnterClick");
+			InviteCode("100000003");
+			Assert.True(Game.Shows("m_ContentLabel: " + Game.Text(GameServer.Handlers.NOTE_ALREADY)));
+			Assert.Equal(points + GameServer.Handlers.INVITE_AWARD, GData.PlayerParams.GetFreePoint());
+		}
+
+		// One's own invite code and a code that nobody has are refused with their notes, and give nothing.
+		[Fact]
+		public void OwnOrUnknownInviteCodeIsRefused()
+		{
+			GameServer.Account me = m_Fixture.LogInNew("Invt");
+			InviteCode(me.InviteId);
+			Assert.True(Game.Shows("m_ContentLabel: " + string.Format(Game.Text(GameServer.Handlers.NOTE_REFUSED), "That is your own invite code.")));
+			Game.Steps("CommonAskWnd(Clone):EnterClick");
+			InviteCode("999999999");
+			Assert.True(Game.Shows("m_ContentLabel: " + Game.Text(GameServer.Handlers.NOTE_NOT_FOUND)));
+			Assert.Equal(0u, me.m_uInvitedBy);
+		}
+
 		// Job 17: a switch turned off in the settings is kept (PlayerPrefs) and shown off after the game restarts.
 		[Fact]
 		public void MusicTurnedOffStaysOffAfterRestart()

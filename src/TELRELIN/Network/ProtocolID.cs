@@ -179,6 +179,6 @@ namespace TELRELIN.Network.Protocols.GameClient.GameServer
 
 	public enum AWARDRECORD_TYPE : byte
 	{
-		MONTHLOGIN = 1,	// the month login award record (DB_AWARD_RECORD.AwardType)
+		MONTHLOGIN = 14,	// the month login award record (DB_AWARD_RECORD.AwardType), as SetWndControll looks it up
 	}
 }
