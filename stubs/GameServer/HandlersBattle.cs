@@ -244,17 +244,26 @@ namespace GameServer
 			if (a == null)
 				return;
 			List<uint> taken = new List<uint>();
-			int money = 0;
+			M2C_FastGet r = new M2C_FastGet() { Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0], uActivityAward = new uint[0] };
 			foreach (uint id in req.uNormalAward ?? new uint[0])
 			{
 				if (a.m_Awards.ContainsKey(id))
 					continue;
 				a.m_Awards.Add(id, new M2C_DB_AWARD_DATA() { uAwardID = id, lFinishTime = DateTime.Now.Ticks });
-				money += (int)Math.Max(100u, Settings.Get(m_World.m_Settings.Row("_AWARDDATA_", id), "Money"));
+				// what the award row gives: money, reputation, points, an item, a hero card (which may open a vestige: uOpenHero)
+				Dictionary<string, string> row = m_World.m_Settings.Row("_AWARDDATA_", id);
+				r.Money += (int)Settings.Get(row, "Money");
+				r.Reputation += Settings.Get(row, "Reputation");
+				r.FreePoint += Settings.Get(row, "Point");
+				if (Settings.Get(row, "Item") != 0)
+					r.Item = r.Item.Append(m_World.AddItem(a, Settings.Get(row, "Item"), 1)).ToArray();
+				if (Settings.Get(row, "Hero") != 0)
+					r.Hero = r.Hero.Append(m_World.AddHero(a, Settings.Get(row, "Hero"), (byte)Math.Max(1u, Settings.Get(row, "HeroLevel")))).ToArray();
 				taken.Add(id);
 			}
-			a.m_lMoney += money;
-			s.Send(new M2C_FastGet() { Money = money, Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0], uNormalAward = taken.ToArray(), uActivityAward = new uint[0] });
+			a.Gain(r.Money, r.Reputation, r.FreePoint);
+			r.uNormalAward = taken.ToArray();
+			s.Send(r);
 		}
 
 		void On(Session s, C2M_SaveAward req)

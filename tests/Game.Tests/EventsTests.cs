@@ -123,6 +123,7 @@ namespace Game.Tests
 		[Fact]
 		public void MonthLoginPageOpensFromTheSettings()
 		{
+			Player2().m_AwardRecords.Remove((byte)AWARDRECORD_TYPE.MONTHLOGIN);
 			Game.LogIn("player2");
 			Assert.True(Game.Until(() => GameObject.Find("MonthLogin(Clone)") != null));
 			Game.Steps("MonthLogin(Clone):CloseTodayAward", "MonthLogin(Clone):Back", "MainScreen(Clone):SetOnClick");

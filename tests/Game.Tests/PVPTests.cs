@@ -36,6 +36,9 @@ namespace Game.Tests
 		[Fact]
 		public void ArenaListsRivalsSetsDefenceAndFights()
 		{
+			// the rivals are the three nearest scores: accounts that other tests made are put out of reach
+			foreach (GameServer.Account other in m_World.m_Accounts.Values.Where(x => !x.m_pAccount.StartsWith("player")))
+				other.m_nPVPScore = 0;
 			EventMap();
 			Map(5000);
 			Assert.True(Game.Until(() => Game.Shows("m_NameLabel: Player1")));

@@ -6,6 +6,64 @@ namespace Game.Tests
 	[Collection("game")]
 	public class VestigesTests
 	{
+		readonly GameFixture m_Fixture;
+
+		public VestigesTests(GameFixture fixture)
+		{
+			m_Fixture = fixture;
+		}
+
+		// A new account opens the vestiges' award page and takes what is due there (FastGet).
+		GameServer.Account TakeAwards()
+		{
+			GameServer.Account me = m_Fixture.LogInNew("Awrd");
+			Game.Steps("MainScreen(Clone):VestigesOnClick", "VestigesWnd(Clone):Award");
+			Assert.True(Game.Until(() => Game.Shows("VestigesMap(Clone)/m_MapName: " + Game.Text(1511))));
+			Game.Steps("VES_AWARD(Clone):FastGet");
+			Assert.True(Game.Until(() => Game.Shows("m_AwardTip/m_AwardContent: ")));
+			return me;
+		}
+
+		// Job 11: the award page lists each kind of award with what can be taken (the adventurer book's treasure, award 7);
+		// FastGet takes it through the server, the tip shows the hero it gave, and the kind has nothing left.
+		[Fact]
+		public void AwardPageListsWhatIsDueAndTakesIt()
+		{
+			GameServer.Account me = TakeAwards();
+			Assert.True(Game.Shows(string.Format(Game.Text(196), "Sela")));
+			Assert.True(me.m_Awards.ContainsKey(7));
+			Assert.Contains(me.m_Heros.Values, h => h.heroID == 1007);
+			Assert.Contains(GData.PlayerParams.m_Heros.Values, h => h.heroID == 1007);
+			Game.Steps("VES_AWARD(Clone):AwardTipClose");
+			Assert.Equal(0, GData.PlayerParams.GetAwardCountByFinType((byte)_AWARDDATA_.AwardFinType.BOOK));
+		}
+
+		// OpenPointControl: the hero from the award opens the vestige that needs it (Hidden Grove), its panel names it, and
+		// Green Island then lists that map.
+		[Fact]
+		public void HeroFromAnAwardOpensItsMap()
+		{
+			TakeAwards();
+			Game.Steps("VES_AWARD(Clone):AwardTipClose");
+			Assert.True(Game.Shows("m_OpenPointControl/m_OpenPointLabel: " + string.Format(Game.Text(182), "Hidden Grove\n").Replace("\n", "\\n")));
+			Game.Steps("VES_AWARD(Clone):OpenPointTipClose", "VES_AWARD(Clone):Back", "VestigesWnd(Clone):Island", "Island(Clone)");
+			Assert.True(Game.Until(() => Game.Shows("VestigesMap(Clone)/m_MapName: Hidden Grove")));
+		}
+
+		// The story page from the settings: its story entry opens the story map (the Trial Tower reached), which goes back to
+		// the story menu, and back again to the settings.
+		[Fact]
+		public void StoryPageOpensTheStoryMapAndGoesBack()
+		{
+			m_Fixture.LogInNew("Stry", a => a.m_Map.Add(1011));
+			Game.Steps("MainScreen(Clone):SetOnClick", "SetWnd(Clone):Story", "VES_STORY(Clone):Story");
+			Assert.True(Game.Until(() => Game.Shows("VES_MAP(Clone)/m_MapGrid/VestigesMap(Clone)/m_MapName: Trial Tower")));
+			Game.Steps("VES_MAP(Clone):Back");
+			Assert.True(Game.Until(() => Game.Shows("VES_STORY(Clone)/Menu/Story/Label: Story")));
+			Game.Steps("VES_STORY(Clone):Back");
+			Assert.True(Game.Until(() => Game.Shows("SetWnd(Clone)/Menu/Story/Label: Story") && GameObject.Find("VES_STORY(Clone)") == null));
+		}
+
 		const uint POINT = 10004; // Green Island, Old Ruins, Broken Gate: the first point of the first map
 
 		// From the main screen: vestiges, the first island, its first map and point, the first mate, the team's sally

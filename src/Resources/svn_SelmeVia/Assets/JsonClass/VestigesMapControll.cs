@@ -411,7 +411,7 @@ public class VestigesMapControll : MonoBehaviour
                                 }
                             }
 
-                            m_StoryWndControll = GameObject.Find("StoryWnd(Clone)").GetComponent<StoryWndControll>();
+                            m_StoryWndControll = GameObject.Find("VES_STORY(Clone)").GetComponent<StoryWndControll>();
 
                             if (VesData[VesData.Count - MAGIC_NUM.VEST_LAST_LATEST].uOpen == GData.PlayerParams.m_Map[101] && GData.PlayerParams.IsActivityEnd("2102"))
                             {
