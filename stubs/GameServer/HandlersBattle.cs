@@ -369,9 +369,18 @@ namespace GameServer
 				return;
 			}
 			a.m_TakenRankAwards.Add(key);
-			int money = a.m_nPVPScore;
-			a.m_lMoney += money;
-			s.Send(new M2C_PVPAward() { Self = PVPData(a), Money = money, Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0] });
+			// each row of the award list (PVPAwardControl) that the place (RankUp..RankDown) or the score (ScoreDown..ScoreUP) reaches
+			DB_PVP_DATA me = PVPData(a);
+			M2C_PVPAward m = new M2C_PVPAward() { Self = me, Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0] };
+			foreach (Dictionary<string, string> row in m_World.m_Settings.Rows("_PVPAWARDDATA_").Where(r => Settings.Get(r, "RankUp") != 0
+				? Settings.Get(r, "RankUp") <= me.Rank && me.Rank <= Settings.Get(r, "RankDown") : Settings.Get(r, "ScoreDown") <= me.Score && me.Score <= Settings.Get(r, "ScoreUP")))
+			{
+				m.Money += (int)Settings.Get(row, "Money");
+				m.Reputation += Settings.Get(row, "Reputation");
+				m.FreePoint += Settings.Get(row, "Point");
+			}
+			a.Gain(m.Money, m.Reputation, m.FreePoint);
+			s.Send(m);
 		}
 
 		// ---- ranks

@@ -21,6 +21,7 @@ namespace GameServer
 		public const uint NOTE_REFUSED = 227;
 		public const uint NOTE_INVITE_TAKEN = 1040;		// an invite code was taken: {0} crystals added
 		public const int INVITE_AWARD = 50;
+		public const uint ENERGY_RESUME_LIMIT = 100;	// refills a day, as PlayerParams.GetEnergyResumeTimesLimit says
 
 		void AccountNote(Session s, uint id, string text)
 		{

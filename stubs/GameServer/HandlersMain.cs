@@ -171,8 +171,8 @@ namespace GameServer
 				IsInvite = a.m_uInvitedBy != 0,
 				lLoginToday = month != null ? month.UpdateTime : 0,
 				lVipTime = 0,
-				uBuyEnergyTimes = 0,
-				lBuyEnergyTimesDate = 0,
+				uBuyEnergyTimes = new DateTime(a.m_lBuyEnergyDate).Date == DateTime.Today ? a.m_uBuyEnergyTimes : 0,
+				lBuyEnergyTimesDate = a.m_lBuyEnergyDate,
 				WorldBoss = WorldBossData(a),
 				cAchievementGet = a.m_cAchievementGet,
 				AchievementTime = a.m_lAchievementTime,
@@ -291,13 +291,21 @@ namespace GameServer
 			Account a = Me(s);
 			if (a == null)
 				return;
-			const int cost = 10;
-			if (a.m_lFreePoints + a.m_lPoints < cost)
+			// the price of this refill of the day (price row 6, as the shop asks it), up to the day's limit (PlayerParams.GetEnergyResumeTimesLimit)
+			if (new DateTime(a.m_lBuyEnergyDate).Date != DateTime.Today)
+				a.m_uBuyEnergyTimes = 0;
+			if (a.m_uBuyEnergyTimes >= ENERGY_RESUME_LIMIT)
+			{
+				Note(s, NOTE_REFUSED, "The day's energy refills are used up.");
+				return;
+			}
+			if (!SpendPoints(a, TELRELIN.GameData._PRICEDATA_.GetEnergyResume(a.m_uBuyEnergyTimes)))
 			{
 				Note(s, NOTE_NOT_ENOUGH_POINT, "Not enough crystals.");
 				return;
 			}
-			SpendPoints(a, cost);
+			a.m_uBuyEnergyTimes++;
+			a.m_lBuyEnergyDate = DateTime.Now.Ticks;
 			a.SetEnergy(Math.Max(a.Energy(), 0) + EnergyLimit(a) * 600f);
 			s.Send(new M2C_EnergyResume() { resources = Resources(a), points = Points(a) });
 		}

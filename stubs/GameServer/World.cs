@@ -121,6 +121,8 @@ namespace GameServer
 		public float m_fEnergySeconds;			// energy as the client counts it: 600 seconds a point
 		public DateTime m_EnergyAt = DateTime.Now;
 		public long m_lExtraEnergy;
+		public uint m_uBuyEnergyTimes;			// energy refills bought on the day of m_lBuyEnergyDate
+		public long m_lBuyEnergyDate;
 		public int m_nHeroLimit = 60;
 		public int m_nItemLimit = 60;
 		public int m_nFriendLimitEx;

@@ -120,6 +120,28 @@ namespace Game.Tests
 			Assert.True(Game.Shows("WorldBoss(Clone)/m_Score: " + me.m_uWorldBossScore));
 		}
 
+		// Job 13: the arena award pays each row of its list that the place and the score reach (rank 1: 30 points or ranks
+		// 2-10: 10 points; score 500-1000: 2000 money), once a day.
+		[Fact]
+		public void ArenaAwardPaysTheRowsOfThePlaceAndScore()
+		{
+			GameServer.Account me = m_World.Main;
+			me.m_nPVPScore = 1000;
+			me.m_TakenRankAwards.RemoveWhere(k => (k & 0x80000000u) != 0);
+			int rank = m_World.m_Accounts.Values.Count(x => x.m_nPVPScore > 1000) + 1;
+			EventMap();
+			Map(5000);
+			Game.Steps("VES_PVP(Clone):Award");
+			Assert.True(Game.Until(() => Game.Shows("m_AwardName: Score 500 - 1000")));
+			long money = GData.PlayerParams.m_lMoney, points = GData.PlayerParams.GetFreePoint();
+			Game.Steps("PVP_AWARD(Clone):AwardGet");
+			Assert.True(Game.Until(() => GData.PlayerParams.m_lMoney == money + 2000));
+			Assert.Equal(points + (rank == 1 ? 30 : 10), GData.PlayerParams.GetFreePoint());
+			Game.Steps("PVP_AWARD(Clone):AwardGet");
+			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Game.Text(GameServer.Handlers.NOTE_ALREADY))));
+			Assert.Equal(money + 2000, me.m_lMoney);
+		}
+
 		// The world boss award is the award list's row for the place (rank 1: 50 points, ranks 2-10: 20 points), taken once.
 		[Fact]
 		public void WorldBossAwardOfThePlaceIsTakenOnce()

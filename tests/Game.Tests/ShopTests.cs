@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using TELRELIN;
 using TELRELIN.GameData;
@@ -10,6 +11,45 @@ namespace Game.Tests
 	[Collection("game")]
 	public class ShopTests
 	{
+		readonly GameFixture m_Fixture;
+
+		public ShopTests(GameFixture fixture)
+		{
+			m_Fixture = fixture;
+		}
+
+		// A new account (50 points, no energy, `refills` energy refills bought today) asks the shop for a refill and says yes.
+		GameServer.Account RefillEnergy(uint refills)
+		{
+			GameServer.Account me = m_Fixture.LogInNew("Enrg", a => { a.SetEnergy(0); a.m_uBuyEnergyTimes = refills; a.m_lBuyEnergyDate = DateTime.Now.Ticks; });
+			Game.Steps("MainScreen(Clone):ShopOnClick", "ShopWnd(Clone):OpenEnergyResume");
+			Assert.True(Game.Shows("m_TitleLabel: " + string.Format(Game.Text(359), _PRICEDATA_.GetEnergyResume(refills))));
+			Game.Steps("CommonYesNoWnd(Clone):EnterClick");
+			return me;
+		}
+
+		// Job 6: the energy refill takes the points that the shop asked (price row 6 for today's third refill), counts it,
+		// and fills the energy.
+		[Fact]
+		public void EnergyRefillTakesThePriceItAsked()
+		{
+			GameServer.Account me = RefillEnergy(2);
+			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Game.Text(342))));
+			Assert.Equal(50 - _PRICEDATA_.GetEnergyResume(2), GData.PlayerParams.GetFreePoint());
+			Assert.Equal(3u, me.m_uBuyEnergyTimes);
+			Assert.Equal(GData.PlayerParams.GetEnergyLimit(), GData.PlayerParams.GetEnergy());
+		}
+
+		// Past the day's refills (PlayerParams.GetEnergyResumeTimesLimit) the refill is refused and takes nothing.
+		[Fact]
+		public void EnergyRefillPastTheDaysLimitIsRefused()
+		{
+			GameServer.Account me = RefillEnergy(GameServer.Handlers.ENERGY_RESUME_LIMIT);
+			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + string.Format(Game.Text(GameServer.Handlers.NOTE_REFUSED), "The day's energy refills are used up."))));
+			Assert.Equal(50, me.m_lFreePoints);
+			Assert.Equal(0, GData.PlayerParams.GetEnergy());
+		}
+
 		static DB_ITEM_DATA FirstItem()
 		{
 			return GData.PlayerParams.GetItemList()[0];
