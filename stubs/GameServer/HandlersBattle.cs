@@ -19,6 +19,7 @@ namespace GameServer
 			public uint m_uPoint;
 			public Account m_Mate;
 			public Account m_Rival;
+			public long m_lGuildBoss;			// the guild's boss fought (C2M_CreateBattle.lGuildBossID), 0 for none
 			public int m_nSeed;
 			public short m_nReborn;
 			public M2C_CreateBattle m_Create;	// a copy of what the client got, to replay its orders on
@@ -94,6 +95,9 @@ namespace GameServer
 					a.m_uWorldBossTimes++;
 					a.m_lWorldBossTime = DateTime.Now.Ticks;
 				}
+				Guild g = MyGuild(a);
+				if (g != null && g.m_Bosses.Any(x => x.lUniqeID == req.lGuildBossID))
+					b.m_lGuildBoss = req.lGuildBossID;
 				heroes = Team(a, Math.Max(0, req.nTeam)).ToList();
 				b.m_Mate = m_World.ByInvite(req.pInvite);
 				if (b.m_Mate != null && b.m_Mate != a)
@@ -155,6 +159,8 @@ namespace GameServer
 				a.m_uWorldBossScore += (uint)damage;
 				s.Send(new M2C_UpdateWorldBoss() { WorldBoss = WorldBossData(a) });
 			}
+			if (b.m_lGuildBoss != 0)
+				s.Send(new M2C_UpdateGuildBossRecord() { guildBossRecord = FightGuildBoss(a, b.m_lGuildBoss, damage) });
 			if (ai.GetWinnder() != BattleAI.Winner.Hero)
 			{
 				if (b.m_Rival != null)

@@ -477,6 +477,27 @@ namespace GameServer
 			s.Send(new M2C_RequestGuildBossList() { guildBossList = g.m_Bosses.ToArray() });
 		}
 
+		/// <summary>The account's record of a guild boss after a fight that did `damage`: the score adds up, the day's fights count,
+		/// and the place is among those who fought that boss (its guild's members).</summary>
+		DB_GUILDBOSS_RECORD_DATA FightGuildBoss(Account a, long boss, long damage)
+		{
+			DB_GUILDBOSS_RECORD_DATA r;
+			if (!a.m_GuildBossRecords.TryGetValue(boss, out r))
+				a.m_GuildBossRecords.Add(boss, r = new DB_GUILDBOSS_RECORD_DATA() { lGuildBossID = boss, lUniqeID = boss });
+			if (new DateTime(r.UpdateTime).Date != DateTime.Today)
+				r.Times = 0;
+			r.Times++;
+			r.UpdateTime = DateTime.Now.Ticks;
+			r.Score += (int)damage;
+			List<DB_GUILDBOSS_RECORD_DATA> all = m_World.m_Accounts.Values.Where(x => x.m_GuildBossRecords.ContainsKey(boss)).Select(x => x.m_GuildBossRecords[boss]).ToList();
+			r.Rank = all.Count(o => o.Score > r.Score) + 1;
+			r.Percent = (uint)(r.Rank * 100 / all.Count);
+			r.LastScore = r.Score;
+			r.LastRank = (uint)r.Rank;
+			r.LastPercent = (int)r.Percent;
+			return r;
+		}
+
 		/// <summary>A manager or up opens a boss of the guild boss map (group 6000) that is not open yet, for its nNeedGuildActivity of the guild's activity.</summary>
 		void On(Session s, C2M_RequestOpenGuildBoss req)
 		{

@@ -187,7 +187,7 @@ namespace GameServer
 				HeroBook = a.m_HeroBook.Values.ToArray(),
 				MailData = Mails(a),
 				ExploreMaps = a.m_ExploreMaps.Values.ToArray(),
-				m_GuildBossRecordList = new DB_GUILDBOSS_RECORD_DATA[0],
+				m_GuildBossRecordList = a.m_GuildBossRecords.Values.ToArray(),
 			};
 		}
 

@@ -179,6 +179,7 @@ namespace GameServer
 		public HashSet<uint> m_TakenRankAwards = new HashSet<uint>();
 		public uint m_uWorldBossScore;
 		public bool m_bWorldBossAwardTaken;
+		public Dictionary<long, DB_GUILDBOSS_RECORD_DATA> m_GuildBossRecords = new Dictionary<long, DB_GUILDBOSS_RECORD_DATA>();	// guild boss -> my fights
 		public uint m_uWorldBossTimes;			// world boss challenges on the day of m_lWorldBossTime
 		public long m_lWorldBossTime;
 

@@ -124,12 +124,40 @@ namespace Game.Tests
 			Assert.True(Game.Until(() => Game.Shows(Game.Text(3057))));
 			Assert.True(GuildControll.Self.CurrentDBBossList.ContainsKey(6002));
 			Assert.Equal(activity - _GAMEDATA_<uint, _POINTDATA_>.GetData(6002).nNeedGuildActivity, GuildControll.Self.Guild.lGuildActivity);
+			Assert.True(Game.Shows("m_ActivityInGuild: " + string.Format(Game.Text(3062), GuildControll.Self.Guild.lGuildActivity)));
 
 			Game.Steps("CommonAskWnd(Clone):EnterClick", Guild + "/GuildBossListWnd(Clone)/m_BackBtn", "Battle_Guild");
 			Assert.True(Game.Until(() => Game.Shows("VES_POINT(Clone)/PointMenu/Grid/Point01/m_PointName: Dragon Raid")));
 			Game.Steps("Point01", "Mate(Clone)", "VES_SELECT_TEAM(Clone):Sally", "CommonYesNoWnd(Clone):EnterClick");
 			Assert.True(Game.Until(() => MainScreenControll.g_Instance.m_BattleWnd != null));
 			Assert.Equal(GuildControll.Self.CurrentDBBossList[6002].lUniqeID, VestigesPointControll.Self.CurrentGuildBoss.lUniqeID);
+		}
+
+		// Job 10: the guild boss fight, won, ends back on the guild's boss points: the battle's start closed the mate and team
+		// selection, and the server's record of the boss (the damage, one fight today) shows on the boss panel.
+		[Fact]
+		public void GuildBossFightEndsOnTheBossPointsWithItsRecord()
+		{
+			GameServer.Account me = m_World.Main;
+			long boss = m_World.m_Guilds[me.m_lGuildID].m_Bosses.First(b => b.uXmlID == 6001).lUniqeID;
+			me.m_GuildBossRecords.Remove(boss);
+			me.SetEnergy(600f * 29);
+			foreach (long hero in me.m_Team.Take(4).Where(me.m_Heros.ContainsKey))
+				me.m_Heros[hero].level = 30;	// a team that wins against the golem, whatever other tests did to it
+			Game.LogIn();
+			OpenGuild();
+			Game.Steps("08_Guild(Clone):RequestGuildBossList", "Battle_Guild", "Point00", "Mate(Clone)", "VES_SELECT_TEAM(Clone):Sally", "CommonYesNoWnd(Clone):EnterClick");
+			Assert.True(Game.Until(() => MainScreenControll.g_Instance.m_BattleWnd != null));
+			Assert.Null(GameObject.Find("VES_SELECT_TEAM(Clone)"));
+			Game.WinBattle(MainScreenControll.g_Instance.m_BattleWnd);
+			Assert.True(Game.Until(() => GameObject.Find("CalculationWnd(Clone)") != null));
+			Game.Steps("CalculationWnd(Clone):End");
+			Assert.True(Game.Until(() => Game.Shows("VES_POINT(Clone)/PointMenu/Grid/Point00/m_PointName: Golem Raid")));
+			DB_GUILDBOSS_RECORD_DATA record = me.m_GuildBossRecords[boss];
+			Assert.True(record.Score > 0);
+			Assert.Equal(1u, record.Times);
+			Assert.True(Game.Shows("VES_POINT(Clone)/PointMenu/WorldBoss(Clone)/m_Score: " + record.Score));
+			Assert.Null(GameObject.Find("VES_SELECT_MATE(Clone)"));
 		}
 
 		// Job 10: a member leaves the guild; the leader's member list no longer has them, and the leader kicks another member out.

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -118,12 +119,21 @@ namespace Game.Tests
 			return TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(id).pString;
 		}
 
-		// Taps the rune on the board's centre cell, each time the board takes a touch, until the battle is over.
+		// Taps the rune on the board's centre cell, each time the board takes a touch, until the battle is over; a hero whose
+		// skill is ready is tapped first and its skill confirmed (the skills break a boss's skill shields).
 		public static void PlayBattle(BattleWnd wnd, Func<bool> over)
 		{
 			for (int i = 0; i < 60 && !over(); i++)
 			{
 				Assert.True(Until(() => wnd.m_RuneCamera.enabled || over()));
+				AdventurerControll ready = wnd.m_Adventurers.FirstOrDefault(h => h != null && h.m_nCooldown == 0 && h.m_MagicData != null);
+				if (!over() && ready != null && !wnd.m_isPVP)
+				{
+					ready.SendMessage("ClickHero");
+					if (GameObject.Find("CommonYesNoWnd(Clone)") != null)
+						Steps("CommonYesNoWnd(Clone):EnterClick");
+					Assert.True(Until(() => wnd.m_RuneCamera.enabled || over()));
+				}
 				if (!over())
 					Assert.Null(StartScene.Step("press:" + SkillOrderSet.g_Runes[4].name));
 				StartScene.Frames(200);

@@ -47,6 +47,7 @@ public class GuildBossListWnd : UIBaseAnime<GuildBossListWnd>
     public void Open()
     {
         CleanUpMenuUnit();
+        UpdateActvityPoint(UIBase<GuildControll>.Self.Guild);
 
         GuildBossListUnit.Create();
         foreach (GuildBossListUnit member in GuildBossListUnit.SelfList)

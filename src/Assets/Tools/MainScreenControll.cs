@@ -1100,6 +1100,10 @@ public partial class MainScreenControll : MonoBehaviour
                 }
             }
         }
+        else if (UIBase<VestigesPointControll>.Self != null)   // the guild battle's boss points
+        {
+            UIBase<VestigesPointControll>.Self.BattleStart();
+        }
     }
 
     public void BattleOver(M2C_BattleResult Protocol)
@@ -1107,6 +1111,10 @@ public partial class MainScreenControll : MonoBehaviour
         if (m_VestigesWndControll != null)
         {
             m_VestigesWndControll.BattleOver(Protocol);
+        }
+        else if (UIBase<VestigesPointControll>.Self != null)
+        {
+            UIBase<VestigesPointControll>.Self.BattleOver(Protocol);
         }
     }
 

@@ -2,6 +2,7 @@ using TELRELIN.GameData;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// 遺跡マップの関卡選択画面 (VES_POINT)
@@ -102,8 +103,9 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
         for (int i = 0; i < _GAMEDATA_<uint, _POINTDATA_>.GetMaxCount(); i++)
         {
             _POINTDATA_ point = _GAMEDATA_<uint, _POINTDATA_>.GetByIndex(i);
-            if (point.uGroup != m_MapID || (progress != 0 && point.id > progress))
+            if (point.uGroup != m_MapID || (progress != 0 && point.id > progress && m_MapID != GUILDBOSS_MAP))
                 continue;
+            // the guild boss map lists the bosses its guild has opened, won or not
             if (m_MapID == GUILDBOSS_MAP && (UIBase<GuildControll>.Self == null || !UIBase<GuildControll>.Self.CurrentDBBossList.ContainsKey(point.id)))
                 continue;
             PointSet set = NGUITools.AddChild(m_PointGrid.gameObject, Resources.Load("THSGUIEx/VestigesWnd/VestigesPoint") as GameObject).GetComponent<PointSet>();
@@ -287,6 +289,7 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
     public void UpdateGuildBossRecordResponse()
     {
         RefreshClear();
+        WorldBossOpen();
     }
 
     public void UpdateDataResponse()
@@ -294,13 +297,15 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
         RefreshClear();
     }
 
-    // 世界BOSS: on the world boss map (activity map 4000) the boss panel and its award button show
+    // 世界BOSS: on the world boss map (activity map 4000) the boss panel and its award button show; on the guild boss map
+    // the same panel shows the player's record of the boss chosen last (or of the first open one)
     void WorldBossOpen()
     {
         bool IsWorldBossMap = m_Type == 1001 && m_MapID == 4000;
+        bool IsGuildBossMap = m_MapID == GUILDBOSS_MAP && UIBase<GuildControll>.Self != null;
         if (m_WorldBossAward != null)
             m_WorldBossAward.SetActive(IsWorldBossMap && GData.PlayerParams.GetWorldBoss() != null);
-        if (!IsWorldBossMap)
+        if (!IsWorldBossMap && !IsGuildBossMap)
         {
             if (m_WorldBossSet != null)
                 m_WorldBossSet.gameObject.SetActive(false);
@@ -312,14 +317,25 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
             m_WorldBossSet.m_UpdateFunc = WorldBossUpdate;
             m_WorldBossSet.m_AttackFunc = WorldBossAttack;
             m_WorldBossSet.m_RankFunc = WorldBossRankOpen;
+            m_WorldBossSet.m_AttacGuildBossFunc = GuildBossAttack;
         }
         m_WorldBossSet.gameObject.SetActive(true);
-        m_WorldBossSet.SetData();
+        if (IsGuildBossMap)
+            m_WorldBossSet.SetGuildBoss(CurrentGuildBoss ?? UIBase<GuildControll>.Self.CurrentDBBossList.Values.FirstOrDefault());
+        else
+            m_WorldBossSet.SetData();
     }
 
     void WorldBossUpdate()
     {
-        m_WorldBossSet.SetData();
+        WorldBossOpen();
+    }
+
+    // 挑战公会BOSS: the boss's point, through the mate selection like any point
+    void GuildBossAttack(DB_GUILDBOSS_DATA guildBoss, DB_GUILDBOSS_RECORD_DATA guildBossRecord)
+    {
+        if (guildBoss != null)
+            SelectPoint(guildBoss.uXmlID);
     }
 
     // 挑战世界BOSS: its point, through the mate selection like any point
