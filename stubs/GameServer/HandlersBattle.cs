@@ -258,16 +258,13 @@ namespace GameServer
 				a.m_Awards.Add(id, new M2C_DB_AWARD_DATA() { uAwardID = id, lFinishTime = DateTime.Now.Ticks });
 				// what the award row gives: money, reputation, points, an item, a hero card (which may open a vestige: uOpenHero)
 				Dictionary<string, string> row = m_World.m_Settings.Row("_AWARDDATA_", id);
-				r.Money += (int)Settings.Get(row, "Money");
-				r.Reputation += Settings.Get(row, "Reputation");
-				r.FreePoint += Settings.Get(row, "Point");
+				GiveRow(a, row, ref r.Money, ref r.Reputation, ref r.FreePoint);
 				if (Settings.Get(row, "Item") != 0)
 					r.Item = r.Item.Append(m_World.AddItem(a, Settings.Get(row, "Item"), 1)).ToArray();
 				if (Settings.Get(row, "Hero") != 0)
 					r.Hero = r.Hero.Append(m_World.AddHero(a, Settings.Get(row, "Hero"), (byte)Math.Max(1u, Settings.Get(row, "HeroLevel")))).ToArray();
 				taken.Add(id);
 			}
-			a.Gain(r.Money, r.Reputation, r.FreePoint);
 			r.uNormalAward = taken.ToArray();
 			s.Send(r);
 		}
@@ -380,12 +377,7 @@ namespace GameServer
 			M2C_PVPAward m = new M2C_PVPAward() { Self = me, Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0] };
 			foreach (Dictionary<string, string> row in m_World.m_Settings.Rows("_PVPAWARDDATA_").Where(r => Settings.Get(r, "RankUp") != 0
 				? Settings.Get(r, "RankUp") <= me.Rank && me.Rank <= Settings.Get(r, "RankDown") : Settings.Get(r, "ScoreDown") <= me.Score && me.Score <= Settings.Get(r, "ScoreUP")))
-			{
-				m.Money += (int)Settings.Get(row, "Money");
-				m.Reputation += Settings.Get(row, "Reputation");
-				m.FreePoint += Settings.Get(row, "Point");
-			}
-			a.Gain(m.Money, m.Reputation, m.FreePoint);
+				GiveRow(a, row, ref m.Money, ref m.Reputation, ref m.FreePoint);
 			s.Send(m);
 		}
 
@@ -441,9 +433,21 @@ namespace GameServer
 				Note(s, NOTE_ALREADY, "The award was taken already.");
 				return;
 			}
-			M2C_GetActivityRankAward r = new M2C_GetActivityRankAward() { Money = (int)Settings.Get(row, "Money"), Reputation = Settings.Get(row, "Reputation"), FreePoint = Settings.Get(row, "Point"), Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0] };
-			a.Gain(r.Money, r.Reputation, r.FreePoint);
+			M2C_GetActivityRankAward r = new M2C_GetActivityRankAward() { Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0] };
+			GiveRow(a, row, ref r.Money, ref r.Reputation, ref r.FreePoint);
 			s.Send(r);
+		}
+
+		/// <summary>Gives the account what an award row holds in money, reputation and points (Money, Reputation, Point),
+		/// and adds it to the reply's totals.</summary>
+		static void GiveRow(Account a, Dictionary<string, string> row, ref int money, ref long reputation, ref long points)
+		{
+			int m = (int)Settings.Get(row, "Money");
+			long r = Settings.Get(row, "Reputation"), p = Settings.Get(row, "Point");
+			a.Gain(m, r, p);
+			money += m;
+			reputation += r;
+			points += p;
 		}
 
 		// ---- world boss
@@ -475,13 +479,10 @@ namespace GameServer
 			M2C_GetWorldBossAward m = new M2C_GetWorldBossAward() { WorldBoss = wb, Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0] };
 			if (row != null)
 			{
-				m.Money = (int)Settings.Get(row, "Money");
-				m.Reputation = Settings.Get(row, "Reputation");
-				m.FreePoint = Settings.Get(row, "Point");
+				GiveRow(a, row, ref m.Money, ref m.Reputation, ref m.FreePoint);
 				if (Settings.Get(row, "Item") != 0)
 					m.Item = new DB_ITEM_DATA[] { m_World.AddItem(a, Settings.Get(row, "Item"), 1) };
 			}
-			a.Gain(m.Money, m.Reputation, m.FreePoint);
 			s.Send(m);
 		}
 
