@@ -213,7 +213,7 @@ namespace GameServer
 			foreach (DB_HERO_DATA h in Team(a, 0))
 				h.exp += r.exp;
 			r.resources = Resources(a);
-			r.map = a.m_Map.ToArray();
+			r.map = Map(a);
 			r.point = b.m_uPoint;
 			r.SerialNumber = req.SerialNum ?? string.Empty;
 			s.Send(r);
@@ -255,14 +255,7 @@ namespace GameServer
 			{
 				if (a.m_Awards.ContainsKey(id))
 					continue;
-				a.m_Awards.Add(id, new M2C_DB_AWARD_DATA() { uAwardID = id, lFinishTime = DateTime.Now.Ticks });
-				// what the award row gives: money, reputation, points, an item, a hero card (which may open a vestige: uOpenHero)
-				Dictionary<string, string> row = m_World.m_Settings.Row("_AWARDDATA_", id);
-				GiveRow(a, row, ref r.Money, ref r.Reputation, ref r.FreePoint);
-				if (Settings.Get(row, "Item") != 0)
-					r.Item = r.Item.Append(m_World.AddItem(a, Settings.Get(row, "Item"), 1)).ToArray();
-				if (Settings.Get(row, "Hero") != 0)
-					r.Hero = r.Hero.Append(m_World.AddHero(a, Settings.Get(row, "Hero"), (byte)Math.Max(1u, Settings.Get(row, "HeroLevel")))).ToArray();
+				TakeAward(a, id, ref r.Money, ref r.Reputation, ref r.FreePoint, ref r.Item, ref r.Hero);
 				taken.Add(id);
 			}
 			r.uNormalAward = taken.ToArray();
@@ -279,10 +272,22 @@ namespace GameServer
 				Note(s, NOTE_ALREADY, "The award was taken already.");
 				return;
 			}
-			a.m_Awards.Add(req.uAwardID, new M2C_DB_AWARD_DATA() { uAwardID = req.uAwardID, lFinishTime = DateTime.Now.Ticks });
-			int money = (int)Math.Max(100u, Settings.Get(m_World.m_Settings.Row("_AWARDDATA_", req.uAwardID), "Money"));
-			a.m_lMoney += money;
-			s.Send(new M2C_SaveAward() { Money = money, Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0], cType = req.cType, uAwardID = req.uAwardID });
+			M2C_SaveAward r = new M2C_SaveAward() { Item = new DB_ITEM_DATA[0], Hero = new DB_HERO_DATA[0], cType = req.cType, uAwardID = req.uAwardID };
+			TakeAward(a, req.uAwardID, ref r.Money, ref r.Reputation, ref r.FreePoint, ref r.Item, ref r.Hero);
+			s.Send(r);
+		}
+
+		/// <summary>Records an award as taken and gives what its row holds: money, reputation, points, an item, a hero card
+		/// (which may open a vestige: uOpenHero), added to the reply's.</summary>
+		void TakeAward(Account a, uint id, ref int money, ref long reputation, ref long points, ref DB_ITEM_DATA[] items, ref DB_HERO_DATA[] heros)
+		{
+			a.m_Awards.Add(id, new M2C_DB_AWARD_DATA() { uAwardID = id, lFinishTime = DateTime.Now.Ticks });
+			Dictionary<string, string> row = m_World.m_Settings.Row("_AWARDDATA_", id);
+			GiveRow(a, row, ref money, ref reputation, ref points);
+			if (Settings.Get(row, "Item") != 0)
+				items = items.Append(m_World.AddItem(a, Settings.Get(row, "Item"), 1)).ToArray();
+			if (Settings.Get(row, "Hero") != 0)
+				heros = heros.Append(m_World.AddHero(a, Settings.Get(row, "Hero"), (byte)Math.Max(1u, Settings.Get(row, "HeroLevel")))).ToArray();
 		}
 
 		// ---- PVP

@@ -735,7 +735,7 @@ namespace GameServer
 			List<uint> points = m_World.PointIds();
 			if (points.Count > 0 && !a.m_Map.Contains(points[0]))
 				a.m_Map.Add(points[0]);
-			s.Send(new M2C_FinishTutorial() { heros = a.m_Heros.Values.ToArray(), resources = Resources(a), map = a.m_Map.ToArray(), point_record = a.m_PointRecords.Values.ToArray(), herobooks = a.m_HeroBook.Values.ToArray() });
+			s.Send(new M2C_FinishTutorial() { heros = a.m_Heros.Values.ToArray(), resources = Resources(a), map = Map(a), point_record = a.m_PointRecords.Values.ToArray(), herobooks = a.m_HeroBook.Values.ToArray() });
 			s.Send(new M2C_ModifyFlag() { flag = a.m_uFlag });
 		}
 	}

@@ -25,6 +25,12 @@ namespace GameServer
 			};
 		}
 
+		// the cleared points, the furthest first: PlayerParams.LoadMapData keeps the first point that it reads of each group
+		public uint[] Map(Account a)
+		{
+			return a.m_Map.OrderByDescending(p => p).ToArray();
+		}
+
 		public M2C_UpdatePoint Points(Account a)
 		{
 			return new M2C_UpdatePoint()
@@ -179,7 +185,7 @@ namespace GameServer
 				cGoldFinger = a.m_cGoldFinger,
 				lGoldFingerTime = a.m_GoldFingerTime.Ticks,
 				ResourcesData = Resources(a),
-				Map = a.m_Map.ToArray(),
+				Map = Map(a),
 				FriendList = Friends(a),
 				CheckCFriendList = CheckFriends(a),
 				ApplayGuildList = GuildApplies(a),
@@ -308,6 +314,7 @@ namespace GameServer
 			a.m_lBuyEnergyDate = DateTime.Now.Ticks;
 			a.SetEnergy(Math.Max(a.Energy(), 0) + EnergyLimit(a) * 600f);
 			s.Send(new M2C_EnergyResume() { resources = Resources(a), points = Points(a) });
+			s.Send(SelfData(a));	// the day's refill count, which the client reads only from M2C_SelfData (PlayerParams.m_uBuyEnergyTimes)
 		}
 
 		/// <summary>Energy points the account's level allows (the client caps by its own table).</summary>

@@ -44,7 +44,7 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
     private uint m_Type;
     private uint m_MapID;
     private uint m_PointID;
-    private List<PointSet> m_Points = new List<PointSet>();
+    private List<MonoBehaviour> m_Points = new List<MonoBehaviour>();   // the points (PointSet), or on the award page the awards (AwardSet)
     private bool m_WorldBossRankIsLast;                         // the ranking asked for is the last (ended) world boss's
 
     public static VestigesPointControll Create(Transform parentTransform)
@@ -88,23 +88,35 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
         WorldBossOpen();
     }
 
-    // 関卡一覧を作り直す (このマップの関卡のうち、進度まで)
+    // 関卡一覧を作り直す (このマップの関卡のうち、最遠の通過点の uOpen まで: VestigesItemTest.SetData の規則)
     public void RefreshClear()
     {
-        foreach (PointSet set in m_Points)
+        foreach (MonoBehaviour set in m_Points)
             Destroy(set.gameObject);
         m_Points.Clear();
+        if (m_Type == 1)
+        {
+            LoadAwards();
+            return;
+        }
 
         _VESTIGESDATA_ map = _GAMEDATA_<uint, _VESTIGESDATA_>.GetData(m_MapID);
         if (map == null)
             return;
         m_PointLabel.text = map.pName;
-        uint progress = GData.PlayerParams.m_Map.ContainsKey(m_MapID) ? GData.PlayerParams.m_Map[m_MapID] : 0;
         for (int i = 0; i < _GAMEDATA_<uint, _POINTDATA_>.GetMaxCount(); i++)
         {
             _POINTDATA_ point = _GAMEDATA_<uint, _POINTDATA_>.GetByIndex(i);
-            if (point.uGroup != m_MapID || (progress != 0 && point.id > progress && m_MapID != GUILDBOSS_MAP))
+            if (point.uGroup != m_MapID)
                 continue;
+            // the furthest point cleared, under the key that PlayerParams.LoadMapData gives it (the main story's points under 1001 share 101)
+            uint head;
+            if (GData.PlayerParams.m_Map.TryGetValue(point.id >= 1001 ? point.uGroup : 101, out head))
+            {
+                _POINTDATA_ PointHead = _GAMEDATA_<uint, _POINTDATA_>.GetData(head);
+                if (PointHead != null && PointHead.uOpen != 0 && point.id > PointHead.uOpen)
+                    continue;
+            }
             // the guild boss map lists the bosses its guild has opened, won or not
             if (m_MapID == GUILDBOSS_MAP && (UIBase<GuildControll>.Self == null || !UIBase<GuildControll>.Self.CurrentDBBossList.ContainsKey(point.id)))
                 continue;
@@ -115,6 +127,30 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
             m_Points.Add(set);
         }
         m_PointGrid.Reposition();
+    }
+
+    // 奖励: the awards of one kind (m_MapID: the kind that MapSet.SetAwardData hands on), each taken on its own
+    void LoadAwards()
+    {
+        m_PointLabel.text = _GAMEDATA_<uint, _STRINGDATA_>.GetData(m_MapID == 22 ? 1501u : 1501u + m_MapID).pString;
+        foreach (_AWARDDATA_ award in GData.PlayerParams.GetShowAwardByFinType((byte)m_MapID))
+        {
+            AwardSet set = NGUITools.AddChild(m_PointGrid.gameObject, Resources.Load("THSGUIEx/VestigesWnd/Award") as GameObject).GetComponent<AwardSet>();
+            set.SetData(award.id);
+            set.m_ClickFunc = SaveAward;
+            m_Points.Add(set);
+        }
+        m_PointGrid.Reposition();
+    }
+
+    void SaveAward(uint AwardID)
+    {
+        if (m_NowScene != Scene.MAIN)
+            return;
+        C2M_SaveAward Protocol = new C2M_SaveAward();
+        Protocol.uAwardID = AwardID;
+        Protocol.cType = (byte)DB_ACTIVITYAWARD_DATA.STATUS.WAIT;
+        TELRELIN.NetworkTasks.NetworkTask.PostPacket(Protocol, this);
     }
 
     // 関卡を押した：助っ人を要求
@@ -281,9 +317,30 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
         Leave("Mate");
     }
 
+    // what the award gave, as IabActivityControll tells it (MainTask has already dropped it from the list and the counts)
     public void SaveAwardRespose(M2C_SaveAward Protocol)
     {
         RefreshClear();
+        List<string> Tip = new List<string>();
+        if (Protocol.Reputation > 0)
+            Tip.Add(string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(191).pString, Protocol.Reputation));
+        if (Protocol.Money > 0)
+            Tip.Add(string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(192).pString, Protocol.Money));
+        if (Protocol.FreePoint > 0)
+            Tip.Add(string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(193).pString, Protocol.FreePoint));
+        if (Protocol.AP > 0)
+            Tip.Add(string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(194).pString, Protocol.AP));
+        if (Protocol.Exp > 0)
+            Tip.Add(string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(195).pString, Protocol.Exp));
+        Tip.AddRange(Protocol.Item.Select(x => string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(196).pString, x.ItemData.pName)));
+        Tip.AddRange(Protocol.Hero.Select(x => string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(196).pString, x.HeroData.pName)));
+        foreach (DB_HERO_DATA Hero in Protocol.Hero)
+        {
+            if (!GData.PlayerParams.m_HeroBookList.ContainsKey(Hero.heroID))
+                GData.PlayerParams.m_HeroBookList.Add(Hero.heroID, DB_HEROBOOK_DATA.CreateHeroBook(Hero.heroID));
+        }
+        m_NowScene = Scene.TIP;
+        CommonAskWnd.CreateCommonAskWnd(string.Empty, string.Join("\n", Tip), OnTipClose, OnTipClose);
     }
 
     public void UpdateGuildBossRecordResponse()
