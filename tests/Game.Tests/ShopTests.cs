@@ -28,16 +28,22 @@ namespace Game.Tests
 			return me;
 		}
 
-		// Job 6: the energy refill takes the points that the shop asked (price row 6 for today's third refill), counts it,
-		// and fills the energy.
+		// Job 6: each energy refill takes the points that the shop asked (price row 6 for the day's count), counts it, and fills
+		// the energy: the second refill of the day, then (the energy spent again) the third in the same session.
 		[Fact]
 		public void EnergyRefillTakesThePriceItAsked()
 		{
-			GameServer.Account me = RefillEnergy(2);
+			GameServer.Account me = RefillEnergy(1);
 			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Game.Text(342))));
-			Assert.Equal(50 - _PRICEDATA_.GetEnergyResume(2), GData.PlayerParams.GetFreePoint());
-			Assert.Equal(3u, me.m_uBuyEnergyTimes);
 			Assert.Equal(GData.PlayerParams.GetEnergyLimit(), GData.PlayerParams.GetEnergy());
+			me.SetEnergy(0);
+			GData.PlayerParams.AddEnergy(-GData.PlayerParams.GetEnergy());
+			Game.Steps("CommonAskWnd(Clone):EnterClick", "ShopWnd(Clone):OpenEnergyResume");
+			Assert.True(Game.Shows("m_TitleLabel: " + string.Format(Game.Text(359), _PRICEDATA_.GetEnergyResume(2))));
+			Game.Steps("CommonYesNoWnd(Clone):EnterClick");
+			Assert.True(Game.Until(() => Game.Shows("m_ContentLabel: " + Game.Text(342))));
+			Assert.Equal(50 - _PRICEDATA_.GetEnergyResume(1) - _PRICEDATA_.GetEnergyResume(2), GData.PlayerParams.GetFreePoint());
+			Assert.Equal(3u, me.m_uBuyEnergyTimes);
 		}
 
 		// Past the day's refills (PlayerParams.GetEnergyResumeTimesLimit) the refill is refused and takes nothing.

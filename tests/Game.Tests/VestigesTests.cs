@@ -1,4 +1,5 @@
 using TELRELIN.GameData;
+using System.Linq;
 using UnityEngine;
 
 namespace Game.Tests
@@ -50,14 +51,14 @@ namespace Game.Tests
 			Assert.True(Game.Until(() => Game.Shows("VestigesMap(Clone)/m_MapName: Hidden Grove")));
 		}
 
-		// The story page from the settings: its story entry opens the story map (the Trial Tower reached), which goes back to
-		// the story menu, and back again to the settings.
+		// The story page from the settings: its story entry opens the story map (the chapter of the tutorial's point reached),
+		// which goes back to the story menu, and back again to the settings.
 		[Fact]
 		public void StoryPageOpensTheStoryMapAndGoesBack()
 		{
-			m_Fixture.LogInNew("Stry", a => a.m_Map.Add(1011));
+			m_Fixture.LogInNew("Stry", a => a.m_Map.Add(100));
 			Game.Steps("MainScreen(Clone):SetOnClick", "SetWnd(Clone):Story", "VES_STORY(Clone):Story");
-			Assert.True(Game.Until(() => Game.Shows("VES_MAP(Clone)/m_MapGrid/VestigesMap(Clone)/m_MapName: Trial Tower")));
+			Assert.True(Game.Until(() => Game.Shows("VES_MAP(Clone)/m_MapGrid/VestigesMap(Clone)/m_MapName: First Battle")));
 			Game.Steps("VES_MAP(Clone):Back");
 			Assert.True(Game.Until(() => Game.Shows("VES_STORY(Clone)/Menu/Story/Label: Story")));
 			Game.Steps("VES_STORY(Clone):Back");
@@ -98,6 +99,38 @@ namespace Game.Tests
 			Game.Steps("CalculationWnd(Clone):End");
 			Assert.True(Game.Until(() => Game.Shows("Point00/Clear: clear")));
 			Assert.True(GData.PlayerParams.m_Map[_GAMEDATA_<uint, _POINTDATA_>.GetData(POINT).uGroup] >= POINT);
+			Assert.True(Game.Shows("Point01/m_PointName: Golem Hall"));
+		}
+
+		// The main story's points show up to the uOpen of the furthest point cleared (the server lists it first of its group):
+		// with the tutorial's point and Tower Floor 1 cleared, in that order, the Trial Tower lists Floors 1 and 2, not 3.
+		[Fact]
+		public void MainStoryListsPointsUpToTheFurthestPointsOpen()
+		{
+			m_Fixture.LogInNew("Twr", a => a.m_Map.AddRange(new uint[] { 100, 1011 }));
+			Game.Steps("MainScreen(Clone):VestigesOnClick", "VestigesWnd(Clone):MainStory", "VestigesMap(Clone)");
+			Assert.True(Game.Until(() => Game.Shows("Point01/m_PointName: Tower Floor 2")));
+			Assert.True(Game.Shows("Point00/Clear: clear"));
+			Assert.False(Game.Shows("Tower Floor 3"));
+		}
+
+		// Job 11: an award kind opens its awards (AwardSet rows); pressing one takes it through C2M_SaveAward: the server gives
+		// what its row says, the tip tells it, the list and the kind's count drop it, and back shows the kinds again.
+		[Fact]
+		public void AwardKindListsItsAwardsAndTakesOne()
+		{
+			GameServer.Account me = m_Fixture.LogInNew("Kind", a => a.m_cLevel = 10);
+			Game.Steps("MainScreen(Clone):VestigesOnClick", "VestigesWnd(Clone):Award");
+			Assert.True(Game.Until(() => UnityEngine.Object.FindObjectsOfType<MapSet>().Length > 0));
+			UnityEngine.Object.FindObjectsOfType<MapSet>().First(m => m.m_AwardType == (byte)_AWARDDATA_.AwardFinType.LEVEL).SendMessage("OnClick");
+			Assert.True(Game.Until(() => Game.Shows("VES_POINT(Clone)/PointMenu/Grid/Award(Clone)/m_AwardName: Level 5")));
+			Game.Steps("Award(Clone)");
+			Assert.True(Game.Until(() => Game.Shows("CommonAskWnd(Clone)/m_ContentLabel: " + string.Format(Game.Text(196), "Energy Potion"))));
+			Assert.True(me.m_Awards.ContainsKey(3));
+			Assert.False(Game.Shows("Award(Clone)"));
+			Assert.Equal(0, GData.PlayerParams.GetAwardCountByFinType((byte)_AWARDDATA_.AwardFinType.LEVEL));
+			Game.Steps("CommonAskWnd(Clone):EnterClick", "VES_POINT(Clone):TouchBack");
+			Assert.True(Game.Until(() => GameObject.Find("VES_POINT(Clone)") == null && Game.Shows("VES_AWARD(Clone)/m_MapLabel: " + Game.Text(505))));
 		}
 
 		// The server replays the result's orders on the battle it created: a battle quit with no orders (not won) closes the
