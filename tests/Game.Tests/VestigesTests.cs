@@ -1,5 +1,4 @@
 using TELRELIN.GameData;
-using System.Linq;
 using UnityEngine;
 
 namespace Game.Tests

@@ -317,10 +317,10 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
         Leave("Mate");
     }
 
-    // what the award gave, as IabActivityControll tells it (MainTask has already dropped it from the list and the counts)
+    // what the award gave, as IabActivityControll tells it (MainTask has already dropped it, and its SetNewAwardIcon has
+    // rebuilt the list and the counts through VestigesMapControll.UpdateAwards)
     public void SaveAwardRespose(M2C_SaveAward Protocol)
     {
-        RefreshClear();
         List<string> Tip = new List<string>();
         if (Protocol.Reputation > 0)
             Tip.Add(string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(191).pString, Protocol.Reputation));
