@@ -94,7 +94,7 @@ namespace Game.Tests
 
 		// Job 14: the world boss fight, tapped until it is over (the heroes fall or its actions run out), ends on BattleWnd's
 		// world boss note; its orders go to the server, which adds the damage that the client showed to the score and counts
-		// one challenge, and the boss panel shows both.
+		// one challenge, and the boss panel (under the battle, as the point list) shows both.
 		[Fact]
 		public void WorldBossFightAddsItsDamageAndUsesAChallenge()
 		{
@@ -115,7 +115,6 @@ namespace Game.Tests
 			Game.Steps("CommonAskWnd(Clone):EnterClick");
 			Assert.True(Game.Until(() => MainScreenControll.g_Instance.m_BattleWnd == null));
 			Assert.Equal(score + hp, me.m_uWorldBossScore);
-			Map(4000);
 			Assert.True(Game.Until(() => Game.Shows("WorldBoss(Clone)/m_Times: " + string.Format(Game.Text(377), 2, 3))));
 			Assert.True(Game.Shows("WorldBoss(Clone)/m_Score: " + me.m_uWorldBossScore));
 		}

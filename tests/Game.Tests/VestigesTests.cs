@@ -57,7 +57,7 @@ namespace Game.Tests
 		{
 			m_Fixture.LogInNew("Stry", a => a.m_Map.Add(100));
 			Game.Steps("MainScreen(Clone):SetOnClick", "SetWnd(Clone):Story", "VES_STORY(Clone):Story");
-			Assert.True(Game.Until(() => Game.Shows("VES_MAP(Clone)/m_MapGrid/VestigesMap(Clone)/m_MapName: First Battle")));
+			Assert.True(Game.Until(() => Game.Shows("VES_MAP(Clone)/m_MapMenu/m_MapGrid/VestigesMap(Clone)/m_MapName: First Battle")));
 			Game.Steps("VES_MAP(Clone):Back");
 			Assert.True(Game.Until(() => Game.Shows("VES_STORY(Clone)/Menu/Story/Label: Story")));
 			Game.Steps("VES_STORY(Clone):Back");
@@ -99,6 +99,36 @@ namespace Game.Tests
 			Assert.True(Game.Until(() => Game.Shows("Point00/Clear: clear")));
 			Assert.True(GData.PlayerParams.m_Map[_GAMEDATA_<uint, _POINTDATA_>.GetData(POINT).uGroup] >= POINT);
 			Assert.True(Game.Shows("Point01/m_PointName: Golem Hall"));
+		}
+
+		// Job 12: a lost battle asks to revive the team. Giving up ends on the map's points, which the point list keeps under the
+		// battle (not the map rows); at the next loss a revive (5 points) closes the lose screen and the battle goes on. The
+		// team is one level-1 hero and the mate, which Tower Floor 2's Ruin Golem beats.
+		[Fact]
+		public void LostBattleGivesUpToThePointsOrRevives()
+		{
+			GameServer.Account me = m_Fixture.LogInNew("Lost", a => { a.m_Map.AddRange(new uint[] { 100, 1011 }); a.m_Team[1] = a.m_Team[2] = 0; });
+			Game.Steps("MainScreen(Clone):VestigesOnClick", "VestigesWnd(Clone):MainStory", "VestigesMap(Clone)");
+			BattleWnd Lose()
+			{
+				Game.Steps("Point01", "Mate(Clone)", "VES_SELECT_TEAM(Clone):Sally", "CommonYesNoWnd(Clone):EnterClick");
+				Assert.True(Game.Until(() => MainScreenControll.g_Instance.m_BattleWnd != null));
+				BattleWnd battle = MainScreenControll.g_Instance.m_BattleWnd;
+				Game.PlayBattle(battle, () => GameObject.Find("AskBattleReborn") != null);
+				return battle;
+			}
+
+			Lose();
+			Game.Steps("AskBattleReborn:ExitClick");
+			Assert.True(Game.Until(() => MainScreenControll.g_Instance.m_BattleWnd == null));
+			Assert.True(Game.Shows("VES_POINT(Clone)/PointMenu/Grid/Point01/m_PointName: Tower Floor 2"));
+			Assert.False(Game.Shows("VestigesMap(Clone)/m_MapName"));
+
+			BattleWnd wnd = Lose();
+			long points = me.m_lFreePoints;
+			Game.Steps("AskBattleReborn:EnterClick");
+			Assert.True(Game.Until(() => wnd.m_BattleAI.m_HerosHP == wnd.m_BattleAI.m_HerosMaxHP && !wnd.m_FinishCollider.activeSelf && wnd.m_RuneCamera.enabled));
+			Assert.Equal(points - 5, me.m_lFreePoints);
 		}
 
 		// The main story's points show up to the uOpen of the furthest point cleared (the server lists it first of its group):

@@ -293,7 +293,7 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
         if (m_MateSelectControl != null)
             m_MateSelectControl.BattleStart();
         m_MateSelectControl = null;
-        gameObject.SetActive(false);
+        Open();                                                 // under the battle, as VestigesItemTest.BattleStart: there when it ends, won or not
     }
 
     public void BattleOver(M2C_BattleResult Protocol)
@@ -349,9 +349,11 @@ public class VestigesPointControll : UIBase<VestigesPointControll>
         WorldBossOpen();
     }
 
+    // M2C_UpdateWorldBoss: the boss panel shows the new score and challenges
     public void UpdateDataResponse()
     {
         RefreshClear();
+        WorldBossOpen();
     }
 
     // 世界BOSS: on the world boss map (activity map 4000) the boss panel and its award button show; on the guild boss map
