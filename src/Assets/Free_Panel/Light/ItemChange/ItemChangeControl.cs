@@ -252,6 +252,10 @@ public class ItemChangeControl : MonoBehaviour {
 			
 			StartCoroutine(SubMenuOpen(i, delay));
 		}
+		if(m_SubList.Count == 0)
+		{
+			m_MenuLock = false;
+		}
 	}
 
 	void SubLeave(string pNextWnd)
