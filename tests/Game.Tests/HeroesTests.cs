@@ -171,6 +171,16 @@ namespace Game.Tests
 			Assert.Equal(2, leader.rank);
 		}
 
+		// Job 3: the team window shows a team whose leader has no leader skill with its heroes' power counted once.
+		[Fact]
+		public void TeamPowerCountsEachHeroOnce()
+		{
+			GameServer.Account a = m_Fixture.LogInNew("Team", x => x.m_Team[4] = m_World.AddHero(x, 1004, 1).uniqID);
+			Game.Steps("MainScreen(Clone):HeroOnClick", "HeroWnd(Clone):HeroOrganize");
+			TeamSet team = UnityEngine.Object.FindObjectsOfType<TeamSet>().First(t => t.m_Team == 1);
+			Assert.Equal(string.Format(Game.Text(268), a.m_Heros[a.m_Team[4]].GetPowerCost()), team.m_PowerCost.text);
+		}
+
 		// What can be sold: a hero not in a team sells for its price; the sell window marks a locked one, and the
 		// server refuses to sell a locked or teamed hero. Auto organize on a team that has heroes shows its message.
 		[Fact]

@@ -300,6 +300,7 @@ public class TeamSet : MonoBehaviour
         #endregion
 
         //战斗力
+        m_nNowPower = 0;
         for (int i = 0; i < m_Heros.Length; ++i)
         {
             if (m_Heros[i].gameObject.activeSelf)
@@ -337,6 +338,8 @@ public class TeamSet : MonoBehaviour
         long nTotalAttackLight = 0;
         long nTotalAttackHeart = 0;
         m_NowCost = 0;
+        m_nNowPower = 0;
+        bool bPowerAdded = false;
         DB_HERO_DATA heroDB = null;
         for (int i = 0; i < 4; ++i)
         {
@@ -441,10 +444,10 @@ public class TeamSet : MonoBehaviour
 
                                     nPowerChange = m_Heros[j].m_HeroData.GetPowerCost();
                                     if (pcy.cType != 0 && pcy.cType != m_Heros[j].m_HeroData.type)
-                                        continue;
+                                        { m_nNowPower += nPowerChange; continue; }
 
                                     if (pcy.cElement != 0 && pcy.cElement != m_Heros[j].m_HeroData.element)
-                                        continue;
+                                        { m_nNowPower += nPowerChange; continue; }
 
                                     BuffHP = (int)m_Heros[j].m_HeroData.Attr.nMaxHP;
                                     BuffWater = (int)m_Heros[j].m_HeroData.Attr.nATK;
@@ -469,6 +472,7 @@ public class TeamSet : MonoBehaviour
 
                                 m_nNowPower += nPowerChange;
                             }
+                            bPowerAdded = true;
                             break;
                         }
                     case _PECULIARITYDATA_.Rule.eRule_ParamElement:
@@ -539,6 +543,14 @@ public class TeamSet : MonoBehaviour
                         break;
                 }
             }
+            if (!bPowerAdded)
+            {
+                for (int j = 0; j < m_Heros.Length; ++j)
+                {
+                    if (m_Heros[j].gameObject.activeSelf && m_Heros[j].m_HeroData != null)
+                        m_nNowPower += m_Heros[j].m_HeroData.GetPowerCost();
+                }
+            }
             if (isChange)
             {
                 m_PowerCost.text = "[ff7d00]" + string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(268).pString, m_nNowPower) + "[-]";
@@ -557,7 +569,7 @@ public class TeamSet : MonoBehaviour
             
             for (int i = 0; i < m_Heros.Length; ++i)      //战斗力
             {
-                if (m_Heros[i].m_HeroData != null)
+                if (m_Heros[i].gameObject.activeSelf && m_Heros[i].m_HeroData != null)
                     m_nNowPower += m_Heros[i].m_HeroData.GetPowerCost();
             }
 
