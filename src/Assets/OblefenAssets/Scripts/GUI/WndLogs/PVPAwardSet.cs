@@ -36,6 +36,8 @@ public class PVPAwardSet : MonoBehaviour {
         }
 
         int nAwardCount = 0;
+        for (int i = 0; i < AWARD_COUNT; i++)
+            m_AwardPic[i].gameObject.SetActive(true);
         if (pAwardData.Reputation > 0 && nAwardCount < AWARD_COUNT)
         {
             m_AwardCount[nAwardCount].gameObject.SetActive(true);
