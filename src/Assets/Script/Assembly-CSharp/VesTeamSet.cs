@@ -26,6 +26,8 @@ public class VesTeamSet : MonoBehaviour
 	public void SetData(int TeamNumber, TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA MateHero, bool IsFriend)
 	{
         m_TotalPowerCost = 0;
+		m_PeculiarityString = string.Empty;
+		m_PeculiarityExplainString = string.Empty;
         List<TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA> HeroDatas = new List<TELRELIN.Network.Protocols.GameClient.GameServer.DB_HERO_DATA>();
 		List<_PECULIARITYDATA_> TmepPecuiliaritys = new List<_PECULIARITYDATA_>();
 		for (int i = 0; i < 4; i++)
@@ -72,6 +74,8 @@ public class VesTeamSet : MonoBehaviour
 		else
 		{
 			m_Heros[4].gameObject.SetActive(false);  
+			m_MatePeculiarityString = string.Empty;
+			m_MatePeculiarityExplainString = string.Empty;
 		}
 		bool IsTakeEffect = true;// 判断生效状态
 		int[] HPPlus = new int[HeroDatas.Count];//额外加成的数据
