@@ -26,7 +26,7 @@ public class ButtonSway : MonoBehaviour
 	void Start()
 	{
 		m_fStartTime = Time.time;
-		m_StartPos = m_Button.transform.position;
+		m_StartPos = m_Button.transform.localPosition;
 	}
 	#endregion
 	
