@@ -946,7 +946,7 @@ public partial class PlayerParams
         {
             List<_VESTIGESDATA_> IslandData = new List<_VESTIGESDATA_>();
             List<uint> StoryIslandID = new List<uint>();
-            foreach (uint key in m_Map.Keys)
+            foreach (uint key in m_Map.Values)
             {
                 _POINTDATA_ PointData = _POINTDATA_.GetData(key);
                 if (PointData != null)
