@@ -837,6 +837,7 @@ public class HeroCombineControl : MonoBehaviour
             record.AwardType = 12;
             record.Count = 1;
             record.UpdateTime = GData.ServerTime.Ticks;
+            GData.PlayerParams.m_AwardRecords[12] = record;
         }
         if (this.m_HeroWndControl != null)
         {
