@@ -169,6 +169,7 @@ public class ApplySet : UIListElementBase<ApplySet>
                 break;
             case (byte)0x01:
                 CommonAskWnd.CreateCommonAskWnd(string.Empty, TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(2985).pString);
+                m_SelfList.Remove(this);
                 Destroy(this.gameObject);
                 UIBase<ApplyListControll>.Self.m_ListGrid.Reposition();
                 break;
