@@ -248,7 +248,7 @@ static public partial class GData
 
     static public void SendMessageForFieldTask(int messageID, object param)
     {
-        taskScheduler.PostMessage(TaskType.FieldTask, messageID, param);
+        taskScheduler.SendMessage(TaskType.FieldTask, messageID, param);
     }
 
     // 文字列テーブル
