@@ -475,6 +475,9 @@ public partial class HeroDetail : UIBase<HeroDetail> {
         m_MenuLock = true;
         switch (NextWnd)
         {
+            case "Talk":
+                m_MenuLock = false;
+                break;
             case "Back":
                 if (m_Close != null)
                 {
@@ -759,7 +762,7 @@ public partial class HeroDetail : UIBase<HeroDetail> {
 
     public IEnumerator ShareToFB()
     {
-        string message = "#" + _GAMEDATA_<uint, _STRINGDATA_>.GetData(670) + "#" + string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(672).pString, GData.PlayerParams.m_pName, m_HeroData.rank, m_HeroData.HeroData.pName);
+        string message = "#" + _GAMEDATA_<uint, _STRINGDATA_>.GetData(670).pString + "#" + string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(672).pString, GData.PlayerParams.m_pName, m_HeroData.rank, m_HeroData.HeroData.pName);
         SocialInterface.CaptureScreenAndShare(message);
         FaceBookInterface.Share();
         yield break;
