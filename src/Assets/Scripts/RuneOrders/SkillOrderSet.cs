@@ -836,6 +836,7 @@ public class SkillOrderSet : MonoBehaviour
 		
 		int Count = 0;
 		List<ParticleSystem> Pars = new List<ParticleSystem>();
+		HashSet<EffectRuneParticle> Landed = new HashSet<EffectRuneParticle>();
 		while (Count < ERPs.Count)
 		{
 			Count = 0;
@@ -846,7 +847,7 @@ public class SkillOrderSet : MonoBehaviour
 					int ParB = System.Convert.ToInt32(ERP.gameObject.name) + 3;
 					GameObject Par2 = GData.dataLoadManager.LoadObject("Data/par" + ParB.ToString("0000") + "/par" + ParB.ToString("0000"));
 					
-					if (Par2 != null)
+					if (Par2 != null && Landed.Add(ERP))
 					{
 						Par2 = Instantiate(Par2) as GameObject;
 						Par2.transform.parent = g_PopPanel;
