@@ -908,6 +908,7 @@ public class ReceiveMailControll : MonoBehaviour
                             return;
                         }
                     }
+                    m_AwardCount[nIndex].gameObject.SetActive(true);
                     m_AwardCount[nIndex].text = szGets[2];
                     m_AwardHeroSet[nIndex].gameObject.SetActive(false);
                     m_AwardPic[nIndex].gameObject.SetActive(true);   
@@ -990,6 +991,7 @@ public class ReceiveMailControll : MonoBehaviour
                     m_AwardCount[nIndex].gameObject.SetActive(true);
                     m_AwardCount[nIndex].text = nNums.ToString();
                     m_AwardHeroSet[nIndex].gameObject.SetActive(false);
+                    m_AwardPic[nIndex].gameObject.SetActive(true);
                     m_AwardPic[nIndex].atlas = GData.dataLoadManager.LoadObject("Data/icon3/icon3").GetComponent<UIAtlas>();
                     m_AwardPic[nIndex].spriteName = "reputation";
                     break;
