@@ -705,7 +705,10 @@ public class HeroOrganizeControl : MonoBehaviour
             GData.PlayerParams.m_lLeader = GData.PlayerParams.m_Team[M2C_Team.IndexOf(Team, 1)];
             m_HeroWndControl.m_MainScreenControll.SetLeaderIcon();
         }
-        SelectHeroBack();
+        if (m_NowScene == Scene.SELECT)
+        {
+            SelectHeroBack();
+        }
     }
 
     #endregion
