@@ -41,7 +41,8 @@ namespace Game.Tests
 			Assert.True(Game.Until(() => GuildControll.Self != null || GuildListControll.Self != null));
 		}
 
-		// Job 10: an account in no guild founds one with a name, an introduction and an icon, and leads it.
+		// Job 10: an account in no guild founds one with a name, an introduction and an icon (asked a first time, it says no),
+		// and leads it.
 		[Fact]
 		public void FounderCreatesGuild()
 		{
@@ -49,7 +50,7 @@ namespace Game.Tests
 			OpenGuild();
 			long money = GData.PlayerParams.m_lMoney;
 			Game.Steps("07_GuildList(Clone):NewGuildOpen", "m_GuildName=Lunaria", "m_GuildContect=Founded today", "m_EditBtn", "GuildIconUnit(Clone)(Clone)#3", "m_ConfirmBtn",
-				"NewGuild:CreateGuild", "CommonYesNoWnd(Clone):EnterClick");
+				"NewGuild:CreateGuild", "CommonYesNoWnd(Clone):ExitClick", "NewGuild:CreateGuild", "CommonYesNoWnd(Clone):EnterClick");
 			Assert.True(Game.Until(() => Game.Shows(Game.Text((uint)StringID.STRID_GUILD_CREATESUCCESS))));
 			Game.Steps("CommonAskWnd(Clone):EnterClick");
 			Assert.True(Game.Until(() => GuildControll.Self != null && GuildControll.Self.m_GuildName.text == "Lunaria"));

@@ -168,7 +168,7 @@ public class GuildNewControll : MonoBehaviour {
 		
 		CommonAskWnd.CreateCommonYesNoWnd(string.Empty,
 			string.Format(_GAMEDATA_<uint,_STRINGDATA_>.GetData((uint)StringID.STRID_GUILD_CREATETIP).pString,m_GuildName.text),
-			(CommonAskWnd.Func)this.CreateGuildOK,null);
+			(CommonAskWnd.Func)this.CreateGuildOK,(CommonAskWnd.Func)this.CreateGuildCancel);
 	}
 	
 	private bool CreateGuildOK()
