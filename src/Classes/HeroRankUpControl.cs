@@ -118,7 +118,14 @@ public class HeroRankUpControl : MonoBehaviour
 			m_Order.Back() ;
 			break ;
 		case Scene.DETAIL :
-			DetailClose() ;
+			if ( ( m_HeroDetail != null ) && m_HeroDetail.gameObject.activeSelf )
+			{
+				m_HeroDetail.Back() ;
+			}
+			else
+			{
+				DetailClose() ;
+			}
 			break ;
 		case Scene.TIP :
 			break;
