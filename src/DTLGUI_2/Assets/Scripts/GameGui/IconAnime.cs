@@ -7,7 +7,7 @@ public class IconAnime : MonoBehaviour
     public float m_fSpeed = 23f;            //搖晃的速度
     public float m_fAddScale = 1.2f;        //要增加的比例
 
-    private float m_fStartTime = Time.time;
+    private float m_fStartTime;
     private Vector3 StartScale1;            //起始缩放
     private Vector3 StartScale2;            //起始缩放
 
