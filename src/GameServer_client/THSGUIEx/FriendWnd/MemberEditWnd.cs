@@ -196,6 +196,11 @@ public class MemberEditWnd : UIBase<MemberEditWnd>
                     return;
                 }
             }
+            else
+            {
+                var st = GData.GetString(2999);
+                content = string.Format("{0}?", st.pString);
+            }
 
             CommonAskWnd.CreateCommonYesNoWnd(string.Empty, content, RequestEditGuildCompetence, null);
         }
