@@ -451,7 +451,24 @@ public class IabActivityControll
         }
         else
         {
-            Back();
+            switch (NextWnd)
+            {
+                case "DayPoint": m_Type = 3; break;
+                case "TotalPoint": m_Type = 2; break;
+                case "TotalCost": m_Type = 4; break;
+                case "Reload": break;
+                default: Back(); return;
+            }
+
+            Resume();
+
+            m_AwardTitle.SetActive(true);
+            m_AwardMenu.SetActive(true);
+            LoadIabActivity();
+
+            OpenMenu();
+
+            m_MenuLock = false;
         }
     }
     
