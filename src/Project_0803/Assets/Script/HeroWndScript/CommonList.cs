@@ -116,11 +116,11 @@ public class CommonList : MonoBehaviour
 			else
 			{
 				//Move Drag 1/2
-				if (m_ListPanel.gameObject.transform.localPosition.x <= ((m_nNowPage * -m_ListSpacing) - (m_ListSpacing * 0.5f)))
+				if (m_ListPanel.gameObject.transform.localPosition.x <= ((m_nNowPage * -m_ListSpacing) - (m_ListSpacing * 0.5f)) && m_nNowPage < (MAX_PAGES - 1))
 				{
 					StartCoroutine(ListDrageEffect(new Vector3((m_nNowPage + 1) * -m_ListSpacing, 0, 0), 1));
 				}
-				if (m_ListPanel.gameObject.transform.localPosition.x >= ((m_nNowPage * -m_ListSpacing) + (m_ListSpacing * 0.5f)))
+				if (m_ListPanel.gameObject.transform.localPosition.x >= ((m_nNowPage * -m_ListSpacing) + (m_ListSpacing * 0.5f)) && m_nNowPage > 0)
 				{
 					StartCoroutine(ListDrageEffect(new Vector3((m_nNowPage - 1) * -m_ListSpacing, 0, 0), -1));
 				}
