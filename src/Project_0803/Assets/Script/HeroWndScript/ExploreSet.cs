@@ -22,6 +22,7 @@ public class ExploreSet : MonoBehaviour
 	float m_StartTime = 0;
 	float m_StartTime2 = 0;
 	List<UnityEngine.Material> m_Mats = new List<Material>();
+	Dictionary<UISprite, UnityEngine.Material> m_OrigMats = new Dictionary<UISprite, Material>();
 	List<UnityEngine.GameObject> m_Elements = new List<GameObject>();
 	List<Int64> m_Treasures = new List<Int64>();
 
@@ -121,10 +122,12 @@ public class ExploreSet : MonoBehaviour
 			UISprite[] UIs = GetComponentsInChildren<UISprite>();
 			foreach (UISprite ui in UIs)
 			{
+				if (!m_OrigMats.ContainsKey(ui)) m_OrigMats[ui] = ui.material;
 				ui.material = new UnityEngine.Material(ui.material);
 				ui.material.shader = UnityEngine.Shader.Find("FY/GuiGray");
 				m_Mats.Add(ui.material);
 			}
+			if (!m_OrigMats.ContainsKey(m_Background)) m_OrigMats[m_Background] = m_Background.material;
 			m_Background.material = new UnityEngine.Material(m_Background.material);
 			m_Background.material.shader = UnityEngine.Shader.Find("FY/GuiGray");
 			m_Mats.Add(m_Background.material);
@@ -183,6 +186,11 @@ public class ExploreSet : MonoBehaviour
 			UnityEngine.Object.Destroy(m_HeroTransform.GetChild(i).gameObject);
 		}
 		m_HeroTransform.DetachChildren();			// 解除父子依赖关系
+		foreach (KeyValuePair<UISprite, UnityEngine.Material> it in m_OrigMats)
+		{
+			if (it.Key != null) it.Key.material = it.Value;
+		}
+		m_OrigMats.Clear();
 		foreach (UnityEngine.Material itMat in m_Mats)                      //Material泄漏
 		{
 			UnityEngine.Object.Destroy(itMat);
