@@ -315,7 +315,7 @@ public class ItemListControl : MonoBehaviour
                     }
                     else
                     {
-                        NotExpand = NullSlot.Clone();
+                        NotExpand = NotExpand.Clone();
                     }
 
                     NotExpand.Center = vPos;
