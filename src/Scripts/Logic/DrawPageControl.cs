@@ -507,7 +507,7 @@ public class DrawPageControl : MonoBehaviour
 				{
 					CommonAskWnd.CreateCommonYesNoWndWithNoTitle(string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(2513).pString, ItemCount), UseTenDrawItem, DontUseTenDrawItem, _GAMEDATA_<uint, _STRINGDATA_>.GetData(1018).pString, _GAMEDATA_<uint, _STRINGDATA_>.GetData(1054).pString);
 				}
-				else if (GData.PlayerParams.GetPoint() + GData.PlayerParams.GetFreePoint() < _GAMEDATA_<uint, _PRICEDATA_>.GetData(2).Point && (GData.PlayerParams.m_uFlag & 0x1) != 0)
+				else if (GData.PlayerParams.GetReputation() < _GAMEDATA_<uint, _PRICEDATA_>.GetData(2).Reputation && (GData.PlayerParams.m_uFlag & 0x1) != 0)
 				{
 					m_NowScene = Scene.TIP;
 					CommonAskWnd.CreateCommonAskWnd(_GAMEDATA_<uint, _STRINGDATA_>.GetData(1011).pString, _GAMEDATA_<uint, _STRINGDATA_>.GetData(340).pString, IsCancel, IsCancel);
@@ -636,7 +636,7 @@ public class DrawPageControl : MonoBehaviour
 
 			//詺杯
 			case 1:
-				if (GData.PlayerParams.GetPoint() + GData.PlayerParams.GetFreePoint() < _GAMEDATA_<uint, _PRICEDATA_>.GetData(2).Point && (GData.PlayerParams.m_uFlag & 0x1) != 0)
+				if (GData.PlayerParams.GetReputation() < _GAMEDATA_<uint, _PRICEDATA_>.GetData(2).Reputation && (GData.PlayerParams.m_uFlag & 0x1) != 0)
 				{
 					m_NowScene = Scene.TIP;
 					CommonAskWnd.CreateCommonAskWnd(_GAMEDATA_<uint, _STRINGDATA_>.GetData(1011).pString, _GAMEDATA_<uint, _STRINGDATA_>.GetData(340).pString, IsCancel, IsCancel);
