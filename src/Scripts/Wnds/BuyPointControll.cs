@@ -74,8 +74,8 @@ public class BuyPointControll : MonoBehaviour {
 
 
 		// Title
-		m_TitleStartPos		= m_Title.transform.position;
-		m_Title.transform.position		+= new Vector3(-370f,0f);
+		m_TitleStartPos		= m_Title.transform.localPosition;
+		m_Title.transform.localPosition	+= new Vector3(-370f,0f);
 		m_Title.SetActive(false);
 
 		m_Menu.SetActive(false);
