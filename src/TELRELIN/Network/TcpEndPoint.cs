@@ -104,7 +104,7 @@ namespace TELRELIN.Network
 				m_Client = client;
 				m_Stream = stream;
 			}
-			Enqueue(() => Raise(Connected, new ConnectedEventArgs(ConnectedResult.SUCCESS)));
+			Enqueue(() => { m_DisconnectRaised = false; Raise(Connected, new ConnectedEventArgs(ConnectedResult.SUCCESS)); });
 			ReceiveLoop(stream);
 		}
 
