@@ -1028,15 +1028,15 @@ namespace Oblefen.Tasks {
             {
                 m_MainScreenControll.m_VestigesWndControll.m_VestigesMapControll.m_VestigesPointControll.SaveAwardRespose(recvparam);
             }
-            else if (m_MainScreenControll.m_VestigesWndControll.m_IabActivityControll != null)
+            else if (m_MainScreenControll.m_VestigesWndControll != null && m_MainScreenControll.m_VestigesWndControll.m_IabActivityControll != null)
             {
                 m_MainScreenControll.m_VestigesWndControll.m_IabActivityControll.SaveAwardRespose(recvparam);
             }
             else
             {
                 Debug.Log("(m_MainScreenControll.m_VestigesWndControll != null) = " + (m_MainScreenControll.m_VestigesWndControll != null));
-                Debug.Log("(m_MainScreenControll.m_VestigesWndControll.m_VestigesMapControll != nul) = " + (m_MainScreenControll.m_VestigesWndControll.m_VestigesMapControll != null));
-                Debug.Log("(m_MainScreenControll.m_VestigesWndControll.m_VestigesMapControll.m_VestigesPointControll != null) = " + (m_MainScreenControll.m_VestigesWndControll.m_VestigesMapControll.m_VestigesPointControll != null));
+                Debug.Log("(m_MainScreenControll.m_VestigesWndControll.m_VestigesMapControll != nul) = " + (m_MainScreenControll.m_VestigesWndControll != null && m_MainScreenControll.m_VestigesWndControll.m_VestigesMapControll != null));
+                Debug.Log("(m_MainScreenControll.m_VestigesWndControll.m_VestigesMapControll.m_VestigesPointControll != null) = " + (m_MainScreenControll.m_VestigesWndControll != null && m_MainScreenControll.m_VestigesWndControll.m_VestigesMapControll != null && m_MainScreenControll.m_VestigesWndControll.m_VestigesMapControll.m_VestigesPointControll != null));
             }
          } 
          
