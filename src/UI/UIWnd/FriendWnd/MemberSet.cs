@@ -125,7 +125,7 @@ public class MemberSet : UIListElementBase<MemberSet>
 		}
 		m_SelfList.Clear();
 		m_CurrentSelect = null;
-		ApplyListControll.Self.m_ListGrid.Reposition();
+		MemberListControll.Self.m_ListGrid.Reposition();
 	}
 
     /// <summary>
