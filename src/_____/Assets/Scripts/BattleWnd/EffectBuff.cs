@@ -151,6 +151,12 @@ public class EffectBuff : EffectBase
 			GameObject.Destroy(m_AtkRound.gameObject);
 		}
 		
+		if(m_ArrowAtk != null && pResult.Atk != 0)
+		{
+			GameObject.Destroy(m_ArrowAtk.gameObject);
+			m_ArrowAtk = null;
+		}
+		
 		if(m_ArrowAtk == null && pResult.Atk>0)
 		{
 			m_ArrowAtk = (UISprite)GameObject.Instantiate(m_BattleWnd.m_CachedUpArrow);
@@ -180,6 +186,12 @@ public class EffectBuff : EffectBase
 		else if(m_DefRound != null && pResult.Def == 0)
 		{
 			GameObject.Destroy(m_DefRound.gameObject);
+		}
+		
+		if(m_ArrowDef != null && pResult.Def != 0)
+		{
+			GameObject.Destroy(m_ArrowDef.gameObject);
+			m_ArrowDef = null;
 		}
 		
 		if(m_ArrowDef == null && pResult.Def>0)
