@@ -150,7 +150,7 @@ public class CalculationWnd : MonoBehaviour
         for (var i = 0; i < m_Protocol.drop_heros.Length && i < m_DropIcon.Length; ++i)
             if (m_Protocol.drop_heros[i] > 0)
             {
-                if (!ShowHeros.Contains(DropHeros[herocount].heroID))
+                if (herocount < DropHeros.Count && !ShowHeros.Contains(DropHeros[herocount].heroID))
                 {
                     TreasureControl go =
                         ((GameObject)
@@ -171,7 +171,7 @@ public class CalculationWnd : MonoBehaviour
             }
             else
             {
-                if (!ShowItems.Contains(DropItems[itemcount].ItemID))
+                if (itemcount < DropItems.Count && !ShowItems.Contains(DropItems[itemcount].ItemID))
                 {
                     TreasureControl go =
                         ((GameObject)
