@@ -5,7 +5,7 @@ public class SetLabel : MonoBehaviour {
 	
 	public uint m_uStringID = 9999;
 	
-	private void aWake()
+	private void Awake()
 	{
 		TELRELIN.GameData._STRINGDATA_	data = TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(m_uStringID);
 		if(data == null) {
