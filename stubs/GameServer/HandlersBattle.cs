@@ -1,4 +1,4 @@
-// Game server stand-in: vestiges battles, PVP, ranks, world boss, achievements bonus and the adventurer book (jobs 11 to 15).
+// Game server stand-in: vestiges battles, PVP, ranks, world boss, achievements bonus and the adventurer book.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Game server stand-in: friends, energy, mates and mail (jobs 8 and 9).
+// Game server stand-in: friends, energy, mates and mail.
 using System;
 using System.Collections.Generic;
 using System.Linq;

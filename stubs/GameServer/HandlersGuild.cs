@@ -1,4 +1,4 @@
-// Game server stand-in: the guild, its members, messages, contribution, shop and bosses (job 10).
+// Game server stand-in: the guild, its members, messages, contribution, shop and bosses.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Game server stand-in: heroes, explore, items, shop and draw (jobs 3 to 7).
+// Game server stand-in: heroes, explore, items, shop and draw.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Game server stand-in: job 1, account login, name check, character creation, continue code, entry world and map login.
+// Game server stand-in: account login, name check, character creation, continue code, entry world and map login.
 using System;
 using System.Linq;
 using TELRELIN.Network;

@@ -1,4 +1,4 @@
-// Game server stand-in: self data, resources, government, achievements and the main screen's requests (job 1 and 2), with the record builders.
+// Game server stand-in: self data, resources, government, achievements and the main screen's requests, with the record builders.
 using System;
 using System.Collections.Generic;
 using System.Linq;

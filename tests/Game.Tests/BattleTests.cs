@@ -45,7 +45,7 @@ namespace Game.Tests
 			return ai.GetWinnder();
 		}
 
-		// Job 12: a battle from M2C_CreateBattle plays to a winner; the heroes' links damage the enemies,
+		// A battle from M2C_CreateBattle plays to a winner; the heroes' links damage the enemies,
 		// and the same seed and orders give the same battle.
 		[Fact]
 		public void BattlePlaysToAWinnerAndReplaysTheSame()

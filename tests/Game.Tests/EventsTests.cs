@@ -37,7 +37,7 @@ namespace Game.Tests
 			me.m_cAchievementGet = 0;
 		}
 
-		// Job 15: the first bonus (250 points: achievements 1-5 done today) is given as an item; asked again it is refused.
+		// The first bonus (250 points: achievements 1-5 done today) is given as an item; asked again it is refused.
 		[Fact]
 		public void AchievementBonusIsTakenThenRefused()
 		{
@@ -98,7 +98,7 @@ namespace Game.Tests
 			return m_World.m_Accounts.Values.First(a => a.m_pAccount == "player2");
 		}
 
-		// Job 16: player2 (every tutorial done) logs in: the month card opens with today's stamp and its award, the money
+		// Player2 (every tutorial done) logs in: the month card opens with today's stamp and its award, the money
 		// is added once; the next login the same day gives nothing and opens no card.
 		[Fact]
 		public void MonthLoginAwardsOnceADay()
@@ -119,7 +119,7 @@ namespace Game.Tests
 			Assert.Equal(1, p2.m_AwardRecords[(byte)AWARDRECORD_TYPE.MONTHLOGIN].Count);
 		}
 
-		// Job 16: the settings' month login entry opens the month card that the login showed (its award record, 14).
+		// The settings' month login entry opens the month card that the login showed (its award record, 14).
 		[Fact]
 		public void MonthLoginPageOpensFromTheSettings()
 		{
@@ -149,7 +149,7 @@ namespace Game.Tests
 			Assert.Equal(2, p2.m_AwardRecords[(byte)AWARDRECORD_TYPE.MONTHLOGIN].Count);
 		}
 
-		// Job 18: a new account plays the tutorial from its first battle to the invite code; an empty code is refused
+		// A new account plays the tutorial from its first battle to the invite code; an empty code is refused
 		// with the window's message, the code is skipped, and the tutorial flags are set.
 		[Fact]
 		public void NewAccountPlaysTheTutorialThrough()
@@ -171,7 +171,7 @@ namespace Game.Tests
 			Assert.True(Game.Until(() => GameObject.Find("TutorialWnd(Clone)") == null));
 		}
 
-		// Job 16: player4's adventurer book is not made yet, so the set window asks for it: the heroes met are registered with
+		// Player4's adventurer book is not made yet, so the set window asks for it: the heroes met are registered with
 		// the book's bonus (10 points a hero) and show their cards, the others a question mark; made again, no bonus is given.
 		[Fact]
 		public void AdventurerBookShowsTheHeroesMetAndGivesItsBonusOnce()

@@ -31,7 +31,7 @@ namespace Game.Tests
 			Game.Steps("MainScreen(Clone):FriendOnClick", "FriendWnd(Clone):" + menu);
 		}
 
-		// Job 8: a new player finds player1 by ID and applies; player1 accepts the request, then deletes the friend.
+		// A new player finds player1 by ID and applies; player1 accepts the request, then deletes the friend.
 		[Fact]
 		public void FindApplyAcceptAndDeleteFriend()
 		{
@@ -56,7 +56,7 @@ namespace Game.Tests
 			Assert.DoesNotContain(m_World.Main.m_uInviteID, me.m_Friends);
 		}
 
-		// Job 9: a mail with an attachment is read (the news count drops), its money taken, and answered.
+		// A mail with an attachment is read (the news count drops), its money taken, and answered.
 		[Fact]
 		public void ReadTakeAndAnswerMail()
 		{

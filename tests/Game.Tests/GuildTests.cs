@@ -41,7 +41,7 @@ namespace Game.Tests
 			Assert.True(Game.Until(() => GuildControll.Self != null || GuildListControll.Self != null));
 		}
 
-		// Job 10: an account in no guild founds one with a name, an introduction and an icon (asked a first time, it says no),
+		// An account in no guild founds one with a name, an introduction and an icon (asked a first time, it says no),
 		// and leads it.
 		[Fact]
 		public void FounderCreatesGuild()
@@ -59,7 +59,7 @@ namespace Game.Tests
 			Assert.Equal(money - _GAMEDATA_<uint, _PRICEDATA_>.GetData((uint)PriceEnum.FreeCoin).Money, GData.PlayerParams.m_lMoney);
 		}
 
-		// Job 10: the leader edits the guild, posts and deletes a message, contributes money and buys from the guild shop.
+		// The leader edits the guild, posts and deletes a message, contributes money and buys from the guild shop.
 		[Fact]
 		public void LeaderEditsPostsContributesAndBuys()
 		{
@@ -91,7 +91,7 @@ namespace Game.Tests
 			Assert.True(GData.PlayerParams.GetGuildPoint() < point);
 		}
 
-		// Job 10: an account in no guild applies to one; its leader adopts the application and sees the new member.
+		// An account in no guild applies to one; its leader adopts the application and sees the new member.
 		[Fact]
 		public void ApplicantIsAdoptedByLeader()
 		{
@@ -110,7 +110,7 @@ namespace Game.Tests
 			Assert.True(Game.Until(() => MemberSet.SelfList.Exists(m => m.m_MemberName.text == "Joiner4")));
 		}
 
-		// Job 10: the leader lists the guild bosses from the guild battle window, opens one for the guild's activity,
+		// The leader lists the guild bosses from the guild battle window, opens one for the guild's activity,
 		// and enters its battle from the battle window's guild boss map.
 		[Fact]
 		public void LeaderOpensGuildBossAndEntersItsBattle()
@@ -134,7 +134,7 @@ namespace Game.Tests
 			Assert.Equal(GuildControll.Self.CurrentDBBossList[6002].lUniqeID, VestigesPointControll.Self.CurrentGuildBoss.lUniqeID);
 		}
 
-		// Job 10: the guild boss fight, won, ends back on the guild's boss points: the battle's start closed the mate and team
+		// The guild boss fight, won, ends back on the guild's boss points: the battle's start closed the mate and team
 		// selection, and the server's record of the boss (the damage, one fight today) shows on the boss panel.
 		[Fact]
 		public void GuildBossFightEndsOnTheBossPointsWithItsRecord()
@@ -161,7 +161,7 @@ namespace Game.Tests
 			Assert.Null(GameObject.Find("VES_SELECT_MATE(Clone)"));
 		}
 
-		// Job 10: a member leaves the guild; the leader's member list no longer has them, and the leader kicks another member out.
+		// A member leaves the guild; the leader's member list no longer has them, and the leader kicks another member out.
 		[Fact]
 		public void MemberLeavesAndLeaderKicksAnother()
 		{

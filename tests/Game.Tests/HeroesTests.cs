@@ -33,7 +33,7 @@ namespace Game.Tests
 			});
 		}
 
-		// Job 3: from the hero window, the leader eats the two heroes not in the team: they are gone, its exp grew.
+		// From the hero window, the leader eats the two heroes not in the team: they are gone, its exp grew.
 		[Fact]
 		public void CombineEatsTheChosenHeroes()
 		{
@@ -49,7 +49,7 @@ namespace Game.Tests
 			Assert.True(a.m_Heros[leader].exp > 0);
 		}
 
-		// Job 4: the explore map sends a hero out; finishing it at once for points brings its award (money) to the screen.
+		// The explore map sends a hero out; finishing it at once for points brings its award (money) to the screen.
 		[Fact]
 		public void ExploreSendAndFinish()
 		{
@@ -66,7 +66,7 @@ namespace Game.Tests
 			Assert.True(Game.Until(() => Game.Shows("m_Number: 1000")));
 		}
 
-		// Job 3: a hero's detail from the list: a gift of its favourite item (Alice likes the bouquet: +20, as the question
+		// A hero's detail from the list: a gift of its favourite item (Alice likes the bouquet: +20, as the question
 		// says) raises its feeling on screen and on the server, which takes the item; the lock button locks it.
 		[Fact]
 		public void DetailGiftRaisesFeelingAndLocks()
@@ -171,7 +171,7 @@ namespace Game.Tests
 			Assert.Equal(2, leader.rank);
 		}
 
-		// Job 3: the team window shows a team whose leader has no leader skill with its heroes' power counted once.
+		// The team window shows a team whose leader has no leader skill with its heroes' power counted once.
 		[Fact]
 		public void TeamPowerCountsEachHeroOnce()
 		{

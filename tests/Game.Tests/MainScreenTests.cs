@@ -19,7 +19,7 @@ namespace Game.Tests
 			return Game.Until(() => GameObject.Find(wnd + "(Clone)") != null);
 		}
 
-		// Job 2: each main-screen button replaces the open window with its own; the news button brings the news back.
+		// Each main-screen button replaces the open window with its own; the news button brings the news back.
 		[Fact]
 		public void MainScreenButtonsSwitchWindowsAndNewsComesBack()
 		{

@@ -31,7 +31,7 @@ namespace Game.Tests
 			StartScene.Frames(60);
 		}
 
-		// Job 13: the arena lists the rivals, a hero put in the defence team's 4th slot is stored, a rival's fight played
+		// The arena lists the rivals, a hero put in the defence team's 4th slot is stored, a rival's fight played
 		// to a win settles the score, and the records show the won challenge.
 		[Fact]
 		public void ArenaListsRivalsSetsDefenceAndFights()
@@ -79,7 +79,7 @@ namespace Game.Tests
 			Assert.True(Game.Shows("m_MarkMsg: " + mark));
 		}
 
-		// Job 14: the world boss map shows the boss panel (score, place) and its ranking, best score first.
+		// The world boss map shows the boss panel (score, place) and its ranking, best score first.
 		[Fact]
 		public void WorldBossShowsItsRanking()
 		{
@@ -92,7 +92,7 @@ namespace Game.Tests
 			Assert.True(screen.IndexOf("m_WBName: Friend2") < screen.IndexOf("m_WBName: Player1"));
 		}
 
-		// Job 14: the world boss fight, tapped until it is over (the heroes fall or its actions run out), ends on BattleWnd's
+		// The world boss fight, tapped until it is over (the heroes fall or its actions run out), ends on BattleWnd's
 		// world boss note; its orders go to the server, which adds the damage that the client showed to the score and counts
 		// one challenge, and the boss panel (under the battle, as the point list) shows both.
 		[Fact]
@@ -119,7 +119,7 @@ namespace Game.Tests
 			Assert.True(Game.Shows("WorldBoss(Clone)/m_Score: " + me.m_uWorldBossScore));
 		}
 
-		// Job 13: the arena award pays each row of its list that the place and the score reach (rank 1: 30 points or ranks
+		// The arena award pays each row of its list that the place and the score reach (rank 1: 30 points or ranks
 		// 2-10: 10 points; score 500-1000: 2000 money), once a day.
 		[Fact]
 		public void ArenaAwardPaysTheRowsOfThePlaceAndScore()
@@ -160,7 +160,7 @@ namespace Game.Tests
 			Assert.Equal(before + (rank == 1 ? 50 : 20), GData.PlayerParams.GetFreePoint());
 		}
 
-		// Job 13 (rankings): with no arena win today the award is refused ("not found" note); after a win the award
+		// Rankings: with no arena win today the award is refused ("not found" note); after a win the award
 		// of the place's row (rank 1: 1000 reputation) is shown and added, once.
 		[Fact]
 		public void RankAwardNeedsAPlaceAndIsTakenOnce()

@@ -19,7 +19,7 @@ namespace Game.Tests
 			Game.Steps("MainScreen(Clone):SetOnClick", "SetWnd(Clone):InviteCode", "Input=" + code, "InputInviteCode:EnterClick");
 		}
 
-		// Job 17: another player's invite code is taken with its crystals, shown on the main screen; a second code is refused.
+		// Another player's invite code is taken with its crystals, shown on the main screen; a second code is refused.
 		[Fact]
 		public void InviteCodeIsTakenOnce()
 		{
@@ -48,7 +48,7 @@ namespace Game.Tests
 			Assert.Equal(0u, me.m_uInvitedBy);
 		}
 
-		// Job 17: a switch turned off in the settings is kept (PlayerPrefs) and shown off after the game restarts.
+		// A switch turned off in the settings is kept (PlayerPrefs) and shown off after the game restarts.
 		[Fact]
 		public void MusicTurnedOffStaysOffAfterRestart()
 		{

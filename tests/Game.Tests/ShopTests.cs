@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace Game.Tests
 {
-	// Jobs 5, 6 and 7: items (use, sell, exchange), the shop (expansion with points, paid points) and the draw.
+	// Items (use, sell, exchange), the shop (expansion with points, paid points) and the draw.
 	[Collection("game")]
 	public class ShopTests
 	{
@@ -28,7 +28,7 @@ namespace Game.Tests
 			return me;
 		}
 
-		// Job 6: each energy refill takes the points that the shop asked (price row 6 for the day's count), counts it, and fills
+		// Each energy refill takes the points that the shop asked (price row 6 for the day's count), counts it, and fills
 		// the energy: the second refill of the day, then (the energy spent again) the third in the same session.
 		[Fact]
 		public void EnergyRefillTakesThePriceItAsked()
@@ -61,7 +61,7 @@ namespace Game.Tests
 			return GData.PlayerParams.GetItemList()[0];
 		}
 
-		// Job 5: the hero window's item list uses the first item, then sells one, at nPriceRate * 100 money.
+		// The hero window's item list uses the first item, then sells one, at nPriceRate * 100 money.
 		[Fact]
 		public void ItemIsUsedAndSold()
 		{
@@ -84,7 +84,7 @@ namespace Game.Tests
 			Assert.Equal(left - 1, GData.PlayerParams.GetItemCount(id));
 		}
 
-		// Job 5: the settings' item exchange gives the first market row's reward for its price in medals.
+		// The settings' item exchange gives the first market row's reward for its price in medals.
 		[Fact]
 		public void ItemIsExchanged()
 		{
@@ -99,7 +99,7 @@ namespace Game.Tests
 			Assert.Equal(money + _GAMEDATA_<uint, _REWARDDATA_>.GetData(market.Rewards[0]).Money, GData.PlayerParams.m_lMoney);
 		}
 
-		// Job 6: the shop adds 5 bag places for the points of price row 8, taken from what the main screen shows.
+		// The shop adds 5 bag places for the points of price row 8, taken from what the main screen shows.
 		[Fact]
 		public void BagIsExpandedWithPoints()
 		{
@@ -113,7 +113,7 @@ namespace Game.Tests
 			Assert.True(Game.Shows(string.Format(Game.Text(364), 5, GData.PlayerParams.GetALLItemLimit())));
 		}
 
-		// Job 6: buying points through the store stand-in: unpaid, so nothing is sent and the button still shows its price.
+		// Buying points through the store stand-in: unpaid, so nothing is sent and the button still shows its price.
 		[Fact]
 		public void PaidPointsAreNotGranted()
 		{
@@ -131,7 +131,7 @@ namespace Game.Tests
 			Assert.Equal(points, GData.PlayerParams.GetPoint());
 		}
 
-		// Job 7: a reputation draw adds the drawn hero and the draw animation shows its name.
+		// A reputation draw adds the drawn hero and the draw animation shows its name.
 		[Fact]
 		public void DrawShowsTheNewHero()
 		{
@@ -145,7 +145,7 @@ namespace Game.Tests
 			Assert.Equal(reputation - _GAMEDATA_<uint, _PRICEDATA_>.GetData(1).Reputation, GData.PlayerParams.GetReputation());
 		}
 
-		// Job 6: the day's first crystal change takes exchange row 1's points and gives its money times the server's scale (x1.0-x3.0).
+		// The day's first crystal change takes exchange row 1's points and gives its money times the server's scale (x1.0-x3.0).
 		[Fact]
 		public void CrystalChangeGivesMoneyForPoints()
 		{
@@ -161,7 +161,7 @@ namespace Game.Tests
 			Assert.True(Game.Shows(string.Format(Game.Text(653), got)));
 		}
 
-		// Job 6: a known card number gives its money and item once, a second time it is refused, an unknown one is refused.
+		// A known card number gives its money and item once, a second time it is refused, an unknown one is refused.
 		[Fact]
 		public void CardNumberGivesOnce()
 		{

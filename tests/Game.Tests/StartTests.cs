@@ -6,7 +6,7 @@ namespace Game.Tests
 	[Collection("game")]
 	public class StartTests
 	{
-		// Job 1: the settings load from the server stand-in and the title lists its servers.
+		// The settings load from the server stand-in and the title lists its servers.
 		[Fact]
 		public void StartLoadsSettingsAndShowsTheServerList()
 		{
@@ -16,7 +16,7 @@ namespace Game.Tests
 			Assert.True(Game.Shows("Local Test Server"));
 		}
 
-		// Job 1: a new account creates its character, logs in on the map server and opens the main screen;
+		// A new account creates its character, logs in on the map server and opens the main screen;
 		// the next start with the saved account goes straight there.
 		[Fact]
 		public void NewAccountCreatesCharacterAndLogsIn()

@@ -24,7 +24,7 @@ namespace Game.Tests
 			return me;
 		}
 
-		// Job 11: the award page lists each kind of award with what can be taken (the adventurer book's treasure, award 7);
+		// The award page lists each kind of award with what can be taken (the adventurer book's treasure, award 7);
 		// FastGet takes it through the server, the tip shows the hero it gave, and the kind has nothing left.
 		[Fact]
 		public void AwardPageListsWhatIsDueAndTakesIt()
@@ -77,7 +77,7 @@ namespace Game.Tests
 			return MainScreenControll.g_Instance.m_BattleWnd;
 		}
 
-		// Job 11: island, map, point, mate and team start the point's battle: the battle window shows its board and first round,
+		// Island, map, point, mate and team start the point's battle: the battle window shows its board and first round,
 		// and the team select is gone.
 		[Fact]
 		public void IslandMapPointMateAndTeamStartABattle()
@@ -87,7 +87,7 @@ namespace Game.Tests
 			Assert.Null(GameObject.Find("VES_SELECT_TEAM(Clone)"));
 		}
 
-		// Job 12: taps on the rune board (the rune on the centre cell) play the battle to a win; the result screen
+		// Taps on the rune board (the rune on the centre cell) play the battle to a win; the result screen
 		// shows the point's money, and back on the map the point is cleared.
 		[Fact]
 		public void BattlePlaysToTheResultAndClearsThePoint()
@@ -101,7 +101,7 @@ namespace Game.Tests
 			Assert.True(Game.Shows("Point01/m_PointName: Golem Hall"));
 		}
 
-		// Job 12: a lost battle asks to revive the team. Giving up ends on the map's points, which the point list keeps under the
+		// A lost battle asks to revive the team. Giving up ends on the map's points, which the point list keeps under the
 		// battle (not the map rows); at the next loss a revive (5 points) closes the lose screen and the battle goes on. The
 		// team is one level-1 hero and the mate, which Tower Floor 2's Ruin Golem beats.
 		[Fact]
@@ -143,7 +143,7 @@ namespace Game.Tests
 			Assert.False(Game.Shows("Tower Floor 3"));
 		}
 
-		// Job 11: an award kind opens its awards (AwardSet rows); pressing one takes it through C2M_SaveAward: the server gives
+		// An award kind opens its awards (AwardSet rows); pressing one takes it through C2M_SaveAward: the server gives
 		// what its row says, the tip tells it, the list and the kind's count drop it, and back shows the kinds again.
 		[Fact]
 		public void AwardKindListsItsAwardsAndTakesOne()

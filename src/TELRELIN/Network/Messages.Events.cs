@@ -1,4 +1,4 @@
-// Requests of the rankings and the world boss (jobs 13, 14); each is answered by the reply of the same ProtocolID.
+// Requests of the rankings and the world boss; each is answered by the reply of the same ProtocolID.
 namespace TELRELIN.Network.Protocols.GameClient.GameServer
 {
 	/// <summary>Takes the award of the PvP activity ranking (RankAwardControl); answered by M2C_GetActivityRankAward.</summary>
