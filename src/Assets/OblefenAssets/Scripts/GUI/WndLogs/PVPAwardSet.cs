@@ -16,23 +16,23 @@ public class PVPAwardSet : MonoBehaviour {
 
         if (pAwardData.RankUp != 0 && pAwardData.RankDown != 0 && pAwardData.RankUp == pAwardData.RankDown)
         {
-            m_AwardName.text = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(0u * 0u + 379u).pString, pAwardData.RankUp);
+            m_AwardName.text = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(379).pString, pAwardData.RankUp);
         }
         else if (pAwardData.RankUp != 0 && pAwardData.RankDown != 0 && pAwardData.RankUp < pAwardData.RankDown)
         {
-            m_AwardName.text = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(0u * 0u + 380u).pString, pAwardData.RankUp, pAwardData.RankDown);
+            m_AwardName.text = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(380).pString, pAwardData.RankUp, pAwardData.RankDown);
         }
         else if (pAwardData.ScoreUP == 0 && pAwardData.ScoreDown > 0)
         {
-            m_AwardName.text = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(0u * 0u + 1416u).pString, pAwardData.ScoreDown);
+            m_AwardName.text = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(1416).pString, pAwardData.ScoreDown);
         }
         else if (pAwardData.ScoreUP > 0 && pAwardData.ScoreDown == 0)
         {
-            m_AwardName.text = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(0u * 0u + 1417u).pString, pAwardData.ScoreUP);
+            m_AwardName.text = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(1417).pString, pAwardData.ScoreUP);
         }
         else if (pAwardData.ScoreUP > 0 && pAwardData.ScoreDown > 0)
         {
-            m_AwardName.text = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(0u * 0u + 1418u).pString, pAwardData.ScoreDown, pAwardData.ScoreUP);
+            m_AwardName.text = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(1418).pString, pAwardData.ScoreDown, pAwardData.ScoreUP);
         }
 
         int nAwardCount = 0;

@@ -212,61 +212,61 @@ public class PVPAwardControl : MonoBehaviour
         string strContent = string.Empty;
         if (Protocol.Reputation > 0)
         {
-            strContent = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(0u * 0u + 191u).pString, Protocol.Reputation);
+            strContent = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(191).pString, Protocol.Reputation);
         }
         if (Protocol.Money > 0)
         {
             if (strContent == string.Empty)
             {
-                strContent += string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(0u * 0u + 192u).pString, Protocol.Money);
+                strContent += string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(192).pString, Protocol.Money);
             }
             else
             {
-                strContent += "\n" + string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(0u * 0u + 192u).pString, Protocol.Money);
+                strContent += "\n" + string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(192).pString, Protocol.Money);
             }
         }
         if (Protocol.FreePoint > 0)
         {
             if (strContent == string.Empty)
             {
-                strContent += string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(0u * 0u + 193u).pString, Protocol.FreePoint);
+                strContent += string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(193).pString, Protocol.FreePoint);
             }
             else
             {
-                strContent += "\n" + string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(0u * 0u + 193u).pString, Protocol.FreePoint);
+                strContent += "\n" + string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(193).pString, Protocol.FreePoint);
             }            
         }
         if (Protocol.AP > 0)
         {
             if (strContent == string.Empty)
             {
-                strContent += string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(0u * 0u + 194u).pString, Protocol.AP);
+                strContent += string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(194).pString, Protocol.AP);
             }
             else
             {
-                strContent += "\n" + string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(0u * 0u + 194u).pString, Protocol.AP);
+                strContent += "\n" + string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(194).pString, Protocol.AP);
             }
         }
         if (Protocol.Exp > 0)
         {
             if (strContent == string.Empty)
             {
-                strContent += string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(0u * 0u + 195u).pString, Protocol.Exp);
+                strContent += string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(195).pString, Protocol.Exp);
             }
             else
             {
-                strContent += "\n" + string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(0u * 0u + 195u).pString, Protocol.Exp);
+                strContent += "\n" + string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(195).pString, Protocol.Exp);
             }
         }
         foreach (DB_ITEM_DATA pItem in Protocol.Item)
         {
             if (strContent == string.Empty)
             {
-                strContent += string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(0u * 0u + 196u).pString, pItem.ItemData.pName);
+                strContent += string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(196).pString, pItem.ItemData.pName);
             }
             else
             {
-                strContent += "\n" + string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(0u * 0u + 196u).pString, pItem.ItemData.pName);
+                strContent += "\n" + string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(196).pString, pItem.ItemData.pName);
             }            
         }
 
@@ -275,11 +275,11 @@ public class PVPAwardControl : MonoBehaviour
         {
             if (strContent == string.Empty)
             {
-                strContent += string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(0u * 0u + 196u).pString, Hero.HeroData.pName);
+                strContent += string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(196).pString, Hero.HeroData.pName);
             }
             else
             {
-                strContent += "\n" + string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(0u * 0u + 196u).pString, Hero.HeroData.pName);
+                strContent += "\n" + string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(196).pString, Hero.HeroData.pName);
             }
 
             //攻略
@@ -297,7 +297,7 @@ public class PVPAwardControl : MonoBehaviour
             }
         }
 
-        m_AwardTitleLabel.text = _GAMEDATA_<uint, _STRINGDATA_>.GetData(0u * 0u + 723u).pString;
+        m_AwardTitleLabel.text = _GAMEDATA_<uint, _STRINGDATA_>.GetData(723).pString;
         m_AwardContent.text = strContent;
         m_AwardTip.SetActive(true);
     }
