@@ -126,23 +126,13 @@ public class HeroSellControl : MonoBehaviour
 
 	private void DragMainHero()
 	{
-		float num = this.m_CommonList.m_ListPanel.clipRange.x - this.m_CommonList.m_ListPanel.clipRange.z / 2f - this.m_CommonList.m_Grid.transform.localPosition.x - 66f;
-		float num2 = this.m_CommonList.m_ListPanel.clipRange.x + this.m_CommonList.m_ListPanel.clipRange.z / 2f - this.m_CommonList.m_Grid.transform.localPosition.x + 66f;
-		float num3 = this.m_CommonList.m_ListPanel.clipRange.y - this.m_CommonList.m_ListPanel.clipRange.w / 2f - this.m_CommonList.m_Grid.transform.localPosition.y - 66f;
-		float num4 = this.m_CommonList.m_ListPanel.clipRange.y + this.m_CommonList.m_ListPanel.clipRange.w / 2f - this.m_CommonList.m_Grid.transform.localPosition.y + 66f;
+		float MinX = this.m_CommonList.m_ListPanel.clipRange.x - this.m_CommonList.m_ListPanel.clipRange.z / 2f - this.m_CommonList.m_Grid.transform.localPosition.x - 66f;
+		float MaxX = this.m_CommonList.m_ListPanel.clipRange.x + this.m_CommonList.m_ListPanel.clipRange.z / 2f - this.m_CommonList.m_Grid.transform.localPosition.x + 66f;
+		float MinY = this.m_CommonList.m_ListPanel.clipRange.y - this.m_CommonList.m_ListPanel.clipRange.w / 2f - this.m_CommonList.m_Grid.transform.localPosition.y - 66f;
+		float MaxY = this.m_CommonList.m_ListPanel.clipRange.y + this.m_CommonList.m_ListPanel.clipRange.w / 2f - this.m_CommonList.m_Grid.transform.localPosition.y + 66f;
 		foreach (HeroSet heroSet in this.m_CommonList.m_Grid.GetComponentsInChildren<HeroSet>(true))
 		{
-			HeroSet heroSet2 = heroSet;
-			bool flag;
-			if (heroSet.Center.x >= num && heroSet.Center.x <= num2 && heroSet.Center.y >= num3)
-			{
-				flag = (heroSet.Center.y <= num4);
-			}
-			else
-			{
-				flag = false;
-			}
-			heroSet2.enabled = flag;
+			heroSet.enabled = heroSet.Center.x >= MinX && heroSet.Center.x <= MaxX && heroSet.Center.y >= MinY && heroSet.Center.y <= MaxY;
 			if (heroSet.enabled)
 			{
 				heroSet.SetData(heroSet.m_HeroData);
@@ -164,101 +154,101 @@ public class HeroSellControl : MonoBehaviour
 	public void Load()
 	{
 		this.m_Heros.Clear();
-		List<DB_HERO_DATA> list = new List<DB_HERO_DATA>();
-		List<DB_HERO_DATA> list2 = this.Filter(GData.PlayerParams.GetHeroList());
-		List<DB_HERO_DATA> list3 = new List<DB_HERO_DATA>();
-		foreach (DB_HERO_DATA dbHeroData in list2)
+		List<DB_HERO_DATA> HeroList = new List<DB_HERO_DATA>();
+		List<DB_HERO_DATA> FilterList = this.Filter(GData.PlayerParams.GetHeroList());
+		List<DB_HERO_DATA> FreeList = new List<DB_HERO_DATA>();
+		foreach (DB_HERO_DATA dbHeroData in FilterList)
 		{
 			if (dbHeroData.IsOrganize() || dbHeroData.IsExplore() || dbHeroData.IsLock() || dbHeroData.IsPVP())
 			{
-				list.Add(dbHeroData);
+				HeroList.Add(dbHeroData);
 			}
 			else
 			{
-				list3.Add(dbHeroData);
+				FreeList.Add(dbHeroData);
 			}
 		}
-		list.AddRange(list3);
-		int i = (list.Count <= GData.PlayerParams.GetALLHeroLimit()) ? GData.PlayerParams.GetALLHeroLimit() : list.Count;
-		if (i % 20 != 0 || i == 0)
+		HeroList.AddRange(FreeList);
+		int Pages = (HeroList.Count <= GData.PlayerParams.GetALLHeroLimit()) ? GData.PlayerParams.GetALLHeroLimit() : HeroList.Count;
+		if (Pages % 20 != 0 || Pages == 0)
 		{
-			i = i / 20 + 1;
+			Pages = Pages / 20 + 1;
 		}
 		else
 		{
-			i /= 20;
+			Pages /= 20;
 		}
-		this.m_CommonList.LoadData(i);
-		UnityEngine.Object @object = Resources.Load("THSGUIEx/HeroWnd/Hero");
-		UnityEngine.Object object2 = Resources.Load("THSGUIEx/HeroWnd/NullHero");
-		UnityEngine.Object object3 = Resources.Load("THSGUIEx/HeroWnd/NotExpand");
+		this.m_CommonList.LoadData(Pages);
+		UnityEngine.Object HeroObj = Resources.Load("THSGUIEx/HeroWnd/Hero");
+		UnityEngine.Object NullHeroObj = Resources.Load("THSGUIEx/HeroWnd/NullHero");
+		UnityEngine.Object NotExpandObj = Resources.Load("THSGUIEx/HeroWnd/NotExpand");
 		for (int j = 0; j < 24; j++)
 		{
-			HeroSet heroSet = null;
-			HeroSet heroSet2 = null;
-			HeroSet heroSet3 = null;
+			HeroSet NewHero = null;
+			HeroSet NewNullHero = null;
+			HeroSet NewNotExpand = null;
 			int k = 0;
 			for (;;)
 			{
-				int num = (k * 6 + j % 6) / 5 * 20 + j / 6 * 5 + (k * 6 + j % 6) % 5;
-				if (num >= i * 20)
+				int Index = (k * 6 + j % 6) / 5 * 20 + j / 6 * 5 + (k * 6 + j % 6) % 5;
+				if (Index >= Pages * 20)
 				{
 					break;
 				}
 				Vector3 center = new Vector3((float)(k * 840 + j % 6 * 140), (float)(j / 6 * -137), 0f);
-				if (num < list.Count)
+				if (Index < HeroList.Count)
 				{
-					if (heroSet == null)
+					if (NewHero == null)
 					{
-						heroSet = (UnityEngine.Object.Instantiate(@object) as GameObject).GetComponent<HeroSet>();
-						heroSet.transform.parent = this.m_CommonList.m_Grid;
-						heroSet.transform.localPosition = center;
-						heroSet.m_FilterFunc = new HeroSet.Filter(this.HeroSetFilter);
-						heroSet.SetData(list[num]);
+						NewHero = (UnityEngine.Object.Instantiate(HeroObj) as GameObject).GetComponent<HeroSet>();
+						NewHero.transform.parent = this.m_CommonList.m_Grid;
+						NewHero.transform.localPosition = center;
+						NewHero.m_FilterFunc = new HeroSet.Filter(this.HeroSetFilter);
+						NewHero.SetData(HeroList[Index]);
 					}
 					else
 					{
-						heroSet = heroSet.Clone();
-						heroSet.m_FilterFunc = new HeroSet.Filter(this.HeroSetFilter);
-						heroSet.SetHeroData(list[num]);
+						NewHero = NewHero.Clone();
+						NewHero.m_FilterFunc = new HeroSet.Filter(this.HeroSetFilter);
+						NewHero.SetHeroData(HeroList[Index]);
 					}
-					heroSet.Center = center;
-					heroSet.m_ClickFunc = new HeroSet.Click(this.HeroClick);
-					heroSet.m_DragFunc = new HeroSet.Drag(this.m_CommonList.Drag);
-					heroSet.m_ReleaseFunc = new HeroSet.Release(this.m_CommonList.Release);
-					this.m_Heros.Add(num, heroSet);
+					NewHero.Center = center;
+					NewHero.m_ClickFunc = new HeroSet.Click(this.HeroClick);
+					NewHero.m_DragFunc = new HeroSet.Drag(this.m_CommonList.Drag);
+					NewHero.m_ReleaseFunc = new HeroSet.Release(this.m_CommonList.Release);
+					this.m_Heros.Add(Index, NewHero);
 				}
-				else if (num < GData.PlayerParams.GetALLHeroLimit())
+				else if (Index < GData.PlayerParams.GetALLHeroLimit())
 				{
-					if (heroSet2 == null)
+					if (NewNullHero == null)
 					{
-						heroSet2 = (UnityEngine.Object.Instantiate(object2) as GameObject).GetComponent<HeroSet>();
-						heroSet2.transform.parent = this.m_CommonList.m_Grid;
-						heroSet2.transform.localPosition = center;
+						NewNullHero = (UnityEngine.Object.Instantiate(NullHeroObj) as GameObject).GetComponent<HeroSet>();
+						NewNullHero.transform.parent = this.m_CommonList.m_Grid;
+						NewNullHero.transform.localPosition = center;
 					}
 					else
 					{
-						heroSet2 = heroSet2.Clone();
+						NewNullHero = NewNullHero.Clone();
 					}
-					heroSet2.Center = center;
-					heroSet2.m_DragFunc = new HeroSet.Drag(this.m_CommonList.Drag);
-					heroSet2.m_ReleaseFunc = new HeroSet.Release(this.m_CommonList.Release);
+					NewNullHero.Center = center;
+					NewNullHero.m_DragFunc = new HeroSet.Drag(this.m_CommonList.Drag);
+					NewNullHero.m_ReleaseFunc = new HeroSet.Release(this.m_CommonList.Release);
 				}
 				else
 				{
-					if (heroSet3 == null)
+					if (NewNotExpand == null)
 					{
-						heroSet3 = (UnityEngine.Object.Instantiate(object3) as GameObject).GetComponent<HeroSet>();
-						heroSet3.transform.parent = this.m_CommonList.m_Grid;
-						heroSet3.transform.localPosition = center;
+						NewNotExpand = (UnityEngine.Object.Instantiate(NotExpandObj) as GameObject).GetComponent<HeroSet>();
+						NewNotExpand.transform.parent = this.m_CommonList.m_Grid;
+						NewNotExpand.transform.localPosition = center;
 					}
 					else
 					{
-						heroSet3 = heroSet3.Clone();
+						NewNotExpand = NewNotExpand.Clone();
 					}
-					heroSet3.Center = center;
-					heroSet3.m_DragFunc = new HeroSet.Drag(this.m_CommonList.Drag);
-					heroSet3.m_ReleaseFunc = new HeroSet.Release(this.m_CommonList.Release);
+					NewNotExpand.Center = center;
+					NewNotExpand.m_DragFunc = new HeroSet.Drag(this.m_CommonList.Drag);
+					NewNotExpand.m_ReleaseFunc = new HeroSet.Release(this.m_CommonList.Release);
 				}
 				k++;
 			}
@@ -307,31 +297,22 @@ public class HeroSellControl : MonoBehaviour
 			int selectNumber = NowHero.m_SelectNumber;
 			this.m_SelectHeros.RemoveAt(NowHero.m_SelectNumber - 1);
 			NowHero.SetSelect(false, 0);
-			using (IEnumerator<HeroSet> enumerator = this.m_Heros.Values.GetEnumerator())
+			foreach (HeroSet heroSet in this.m_Heros.Values)
 			{
-				while (enumerator.MoveNext())
+				if (heroSet.m_SelectNumber > selectNumber)
 				{
-					HeroSet heroSet = enumerator.Current;
-					if (heroSet.m_SelectNumber > selectNumber)
-					{
-						heroSet.SetSelect(true, heroSet.m_SelectNumber - 1);
-					}
+					heroSet.SetSelect(true, heroSet.m_SelectNumber - 1);
 				}
 			}
 		}
 		else if (this.m_SelectHeros.Count < 8)
 		{
-			int selectNumber2 = this.m_SelectHeros.Count + 1;
 			this.m_SelectHeros.Add(Hero);
-			NowHero.SetSelect(true, selectNumber2);
+			NowHero.SetSelect(true, this.m_SelectHeros.Count);
 		}
-		using (IEnumerator<HeroSet> enumerator = this.m_Heros.Values.GetEnumerator())
+		foreach (HeroSet heroSet in this.m_Heros.Values)
 		{
-			while (enumerator.MoveNext())
-			{
-				HeroSet heroSet2 = enumerator.Current;
-				heroSet2.SetMark(this.m_SelectHeros.Count, 8);
-			}
+			heroSet.SetMark(this.m_SelectHeros.Count, 8);
 		}
 		this.CalData();
 		this.SetEnterSprite();
@@ -339,12 +320,12 @@ public class HeroSellControl : MonoBehaviour
 
 	private void CalData()
 	{
-		int num = 0;
+		int Money = 0;
 		foreach (DB_HERO_DATA dbHeroData in this.m_SelectHeros)
 		{
-			num += dbHeroData.GetSellPrice();
+			Money += dbHeroData.GetSellPrice();
 		}
-		this.m_GetMoney.text = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(456u).pString, num);
+		this.m_GetMoney.text = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(456u).pString, Money);
 		this.m_SelectNumber.text = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(457u).pString, this.m_SelectHeros.Count);
 		this.m_TotalHeroNumbers.text = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(437u).pString, string.Format("{0}/{1}", GData.PlayerParams.m_Heros.Count, GData.PlayerParams.GetALLHeroLimit()));
 	}
@@ -379,17 +360,17 @@ public class HeroSellControl : MonoBehaviour
 			this.m_BG03.localScale = new Vector3(this.m_BG03.localScale.x, (this.m_SelectHeros.Count <= 4) ? 420f : 560f, this.m_BG03.localScale.z);
 			this.m_BG04.localScale = new Vector3(this.m_BG04.localScale.x, (this.m_SelectHeros.Count <= 4) ? 420f : 560f, this.m_BG04.localScale.z);
 			this.m_DynamicData.localPosition = new Vector3(this.m_DynamicData.localPosition.x, (this.m_SelectHeros.Count <= 4) ? 40f : 180f, this.m_DynamicData.localPosition.z);
-			int num = 0;
+			int Money = 0;
 			for (int i = 0; i < this.m_SellHeros.Length; i++)
 			{
 				this.m_SellHeros[i].gameObject.SetActive(i < this.m_SelectHeros.Count);
 				if (i < this.m_SelectHeros.Count)
 				{
 					this.m_SellHeros[i].SetData(this.m_SelectHeros[i]);
-					num += this.m_SelectHeros[i].GetSellPrice();
+					Money += this.m_SelectHeros[i].GetSellPrice();
 				}
 			}
-			this.m_TipMsg.text = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(458u).pString, num);
+			this.m_TipMsg.text = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(458u).pString, Money);
 		}
 	}
 
@@ -429,14 +410,10 @@ public class HeroSellControl : MonoBehaviour
 	private void Clear()
 	{
 		this.m_SelectHeros.Clear();
-		using (IEnumerator<HeroSet> enumerator = this.m_Heros.Values.GetEnumerator())
+		foreach (HeroSet heroSet in this.m_Heros.Values)
 		{
-			while (enumerator.MoveNext())
-			{
-				HeroSet heroSet = enumerator.Current;
-				heroSet.SetSelect(false, 0);
-				heroSet.SetMark(this.m_SelectHeros.Count, 8);
-			}
+			heroSet.SetSelect(false, 0);
+			heroSet.SetMark(this.m_SelectHeros.Count, 8);
 		}
 		this.CalData();
 		this.SetEnterSprite();
@@ -458,37 +435,37 @@ public class HeroSellControl : MonoBehaviour
 
 	private void HeroUpdate()
 	{
-		List<DB_HERO_DATA> list = new List<DB_HERO_DATA>();
-		List<DB_HERO_DATA> list2 = this.Filter(GData.PlayerParams.GetHeroList());
-		List<DB_HERO_DATA> list3 = new List<DB_HERO_DATA>();
-		foreach (DB_HERO_DATA dbHeroData in list2)
+		List<DB_HERO_DATA> HeroList = new List<DB_HERO_DATA>();
+		List<DB_HERO_DATA> FilterList = this.Filter(GData.PlayerParams.GetHeroList());
+		List<DB_HERO_DATA> FreeList = new List<DB_HERO_DATA>();
+		foreach (DB_HERO_DATA dbHeroData in FilterList)
 		{
 			if (dbHeroData.IsOrganize() || dbHeroData.IsExplore() || dbHeroData.IsLock())
 			{
-				list.Add(dbHeroData);
+				HeroList.Add(dbHeroData);
 			}
 			else
 			{
-				list3.Add(dbHeroData);
+				FreeList.Add(dbHeroData);
 			}
 		}
-		list.AddRange(list3);
-		if (list.Count == this.m_Heros.Count)
+		HeroList.AddRange(FreeList);
+		if (HeroList.Count == this.m_Heros.Count)
 		{
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < HeroList.Count; i++)
 			{
 				if (this.m_Heros[i].enabled)
 				{
-					this.m_Heros[i].SetData(list[i]);
+					this.m_Heros[i].SetData(HeroList[i]);
 				}
 				else
 				{
-					this.m_Heros[i].SetHeroData(list[i]);
+					this.m_Heros[i].SetHeroData(HeroList[i]);
 				}
-				int num = this.m_SelectHeros.FindIndex((DB_HERO_DATA x) => x.uniqID == list[i].uniqID);
-				if (num >= 0)
+				int SelectIndex = this.m_SelectHeros.FindIndex((DB_HERO_DATA x) => x.uniqID == HeroList[i].uniqID);
+				if (SelectIndex >= 0)
 				{
-					this.m_Heros[i].SetSelect(true, num + 1);
+					this.m_Heros[i].SetSelect(true, SelectIndex + 1);
 					this.m_Heros[i].SetMark(this.m_SelectHeros.Count, 8);
 				}
 				else
