@@ -97,18 +97,18 @@ public class ItemMsgControl : MonoBehaviour
             return;
         List<uint> maplist = new List<uint>();
         // 尋找掉落地圖
-        List<uint> list;
-        if (!TELRELIN.GameData._MONSTERDATA_.g_ItemGroup.TryGetValue(Item.ItemID, out list))
+        List<uint> ItemGroups;
+        if (!TELRELIN.GameData._MONSTERDATA_.g_ItemGroup.TryGetValue(Item.ItemID, out ItemGroups))
         {
             CommonAskWnd.CreateCommonAskWnd("", TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData(2537).pString, null, null);
             return;
         }
-        foreach (uint ItemGroup in list)
+        foreach (uint ItemGroup in ItemGroups)
         {
-            List<uint> list2;
-            if (!TELRELIN.GameData._POINTDATA_.g_MonsterIndex.TryGetValue(ItemGroup, out list2))
+            List<uint> PointMaps;
+            if (!TELRELIN.GameData._POINTDATA_.g_MonsterIndex.TryGetValue(ItemGroup, out PointMaps))
                 continue;
-            foreach (uint MapID in list2)
+            foreach (uint MapID in PointMaps)
             {
                 if (!maplist.Contains(MapID))
                     maplist.Add(MapID);
