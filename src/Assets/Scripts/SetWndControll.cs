@@ -524,7 +524,7 @@ public class SetWndControll : MonoBehaviour
         if( m_MonthLoginControl != null )
             return;
 
-        if (GData.PlayerParams.m_AwardRecords.TryGetValue(14, out MonthRecord) == false)
+        if (GData.PlayerParams.m_AwardRecords.TryGetValue((byte)AWARDRECORD_TYPE.MONTHLOGIN, out MonthRecord) == false)
             return;
 
         m_MonthLoginControl = ((GameObject)Instantiate(Resources.Load("THSGUIEx/MainScreen/MonthLogin"))).GetComponent<MonthLoginControl>();
