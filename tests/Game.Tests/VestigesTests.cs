@@ -197,5 +197,31 @@ namespace Game.Tests
 			Assert.True(Game.Shows(_GAMEDATA_<uint, _STRINGDATA_>.GetData(423).pString));
 			Assert.Null(MainScreenControll.g_Instance.m_BattleWnd);
 		}
+
+		// With no announcement running the window still opens (its buttons move in and take touches), its news picture hidden.
+		[Fact]
+		public void OpensWithNoAnnouncement()
+		{
+			GameServer.World world = m_Fixture.Server.m_World;
+			var news = new List<TELRELIN.Network.Protocols.GameClient.GameServer.M2C_DB_GOVERNMENT_DATA>();
+			lock (world)
+			{
+				news.AddRange(world.m_Governments);
+				world.m_Governments.Clear();
+			}
+			try
+			{
+				m_Fixture.LogInNew("News");
+				Game.Steps("MainScreen(Clone):VestigesOnClick");
+				VestigesWndControll wnd = GameObject.Find("VestigesWnd(Clone)").GetComponent<VestigesWndControll>();
+				Assert.True(Game.Until(() => !MainScreenControll.g_Instance.TransparentMark.activeSelf));
+				Assert.False(wnd.m_NewsSprite.gameObject.activeSelf);
+			}
+			finally
+			{
+				lock (world)
+					world.m_Governments.AddRange(news);
+			}
+		}
 	}
 }

@@ -358,7 +358,7 @@ public class VestigesWndControll : MonoBehaviour
 
     public void SetGovernment()
     {
-        M2C_DB_GOVERNMENT_DATA Data = GData.PlayerParams.m_GovernmentList.Values[m_nNewsIndex];
+        M2C_DB_GOVERNMENT_DATA Data = m_nNewsIndex < GData.PlayerParams.m_GovernmentList.Count ? GData.PlayerParams.m_GovernmentList.Values[m_nNewsIndex] : null;
         if (Data == null || Data.pUrl.Contains("SWITCH"))
         {
             m_NewsSprite.gameObject.SetActive(false);
@@ -563,7 +563,7 @@ public class VestigesWndControll : MonoBehaviour
         for (; ; )
         {
             j++;
-            if (j > 20)
+            if (j > 20 || GData.PlayerParams.m_GovernmentList.Count == 0)
                 break;
             if (i < 0)
             {
@@ -589,7 +589,7 @@ public class VestigesWndControll : MonoBehaviour
         for (; ; )
         {
             j++;
-            if (j > 20)
+            if (j > 20 || GData.PlayerParams.m_GovernmentList.Count == 0)
                 break;
             if (i >= GData.PlayerParams.m_GovernmentList.Count)
             {
@@ -618,7 +618,7 @@ public class VestigesWndControll : MonoBehaviour
         for (; ; )
         {
             j++;
-            if (j > 20)
+            if (j > 20 || GData.PlayerParams.m_GovernmentList.Count == 0)
                 break;
             if (i >= GData.PlayerParams.m_GovernmentList.Count)
             {
