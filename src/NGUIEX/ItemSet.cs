@@ -169,9 +169,9 @@ public class ItemSet : MonoBehaviour
         if (m_ReleaseFunc != null && !m_IsDetail)
         {
             m_ReleaseFunc();
-            StopAllCoroutines();
-            m_IsDetail = false;
         }
+        StopAllCoroutines();
+        m_IsDetail = false;
 
     }
     IEnumerator OnPress(bool IsPress)
